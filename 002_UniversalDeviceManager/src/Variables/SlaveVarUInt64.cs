@@ -1,0 +1,98 @@
+using System;
+using UniversalDeviceManager.ByteConvert;
+
+namespace UniversalDeviceManager.Variables
+{
+    /// <summary>
+    /// Unsigned 64-bit value with configurable byte order and optional BCD decoding.
+    /// </summary>
+    public sealed class SlaveVarUInt64 : ASlaveVariable, IVariableValue<ulong>, INotifyVariableChanged
+    {
+        public static readonly uint Size = 64;
+        private readonly BytesOrder _bytesOrder;
+
+        public SlaveVarUInt64(uint mask, VariableInitOptions initOptions, string name = null, string measUnitStr = null) : base(initOptions, Size, mask, name, measUnitStr)
+        {
+            _bytesOrder = VariableInitOptions.GetMaskBytesOrder(QuantityOfBits, initOptions.ByteOrder);
+        }
+
+        public SlaveVarUInt64(VariableInitOptions initOptions, string name = null, string measUnitStr = null) : base(initOptions, Size, 0, name, measUnitStr)
+        {
+            _bytesOrder = VariableInitOptions.GetMaskBytesOrder(QuantityOfBits, initOptions.ByteOrder);
+        }
+
+        //если код bcd, то нужно сначала значение разложить на байты и потом преобразовывать
+        public bool IsBCD { get; set; }
+
+        public ulong Value
+        {
+            get
+            {
+                if (IsBCD)
+                {
+                    // The Value getter decodes BCD again from the stored word.
+                    var bcdVal = BCDConverter.BCDToUInt64(VariableValue.QWord0);
+                    return GetValueOrDefault(bcdVal, 0);
+                }
+
+                return GetValueOrDefault(VariableValue.QWord0, 0);
+            }
+        }
+
+        //IMPORTANT, данные для данного типа: весь Buff
+        public override bool LoadBytesFromBuffer(byte[] buff)
+        {
+            var oldVal = Value;
+            Reset();
+
+            if (buff.Length < DataSize) return IsLoaded;
+            var data = new byte[DataSize];
+            Buffer.BlockCopy(buff, 0, data, 0, data.Length);
+            // The loaders also convert BCD bytes before storing, so with IsBCD set the getter
+            // decodes data that is already converted.
+            if (IsBCD)
+                BCDConverter.BCDToByteArray(data);
+            IsLoaded = VariableValue.LoadBytes(data, 0, DataSize);
+            if (IsLoaded && oldVal != Value) ValueChangedEventOn();
+            return IsLoaded;
+        }
+
+        //IMPORTANT, данные для данного типа: блок и смещение в блоке
+        public override bool LoadDataFromBuffer(byte[] buff, int dataOffset, int dataBlockSize)
+        {
+            var oldVal = Value;
+            Reset();
+            if (dataOffset + DataSize <= buff.Length)
+            {
+                var data = new byte[DataSize];
+                Buffer.BlockCopy(buff, dataOffset, data, 0, data.Length);
+                // The conversion runs on the copy before the byte order is applied.
+                if (IsBCD)
+                    BCDConverter.BCDToByteArray(data);
+                VariableValue.LoadBytes8(data, dataOffset, _bytesOrder);
+                IsLoaded = true;
+            }
+
+            if (IsLoaded && oldVal != Value) ValueChangedEventOn();
+            return IsLoaded;
+        }
+
+        public override string GetMathValueToString()
+        {
+            if (IsLoaded && MathActionWithVariable != null)
+            {
+                var mathValue = MathActionWithVariable.Invoke(Value, MathСoefficient);
+                if (mathValue != null)
+                    return mathValue.ToString();
+            }
+
+            return GetValueToString();
+        }
+
+        public override string GetValueToString()
+        {
+            if (!IsLoaded) return string.Empty;
+            return Value.ToString();
+        }
+    }
+}
