@@ -1,5 +1,4 @@
 using System;
-using UniversalDeviceManager.Log;
 
 namespace UniversalDeviceManager
 {

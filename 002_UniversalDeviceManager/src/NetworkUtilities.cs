@@ -6,7 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using UniversalDeviceManager.ByteConvert;
 using UniversalDeviceManager.Devices;
-using UniversalDeviceManager.Log;
 using UniversalDeviceManager.Protocol;
 using UniversalDeviceManager.Transactions;
 

@@ -225,7 +225,7 @@ namespace UniversalDeviceManager.Devices
             PreambleModel = new PreambleModel(
                 255,
                 2,
-                PreambleModel.PreambleEnum.Two);
+                PreambleModel.PreambleEnum.INCLUDES);
 
             // These timings apply to every request made through this instance, including the init
             // and archive tasks.

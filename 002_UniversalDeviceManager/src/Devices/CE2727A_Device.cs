@@ -55,26 +55,26 @@ namespace UniversalDeviceManager.Devices
 			this.R_DeviceInfo = new SlaveVarArray(0u, "Чтение информации о счетчике: заводской номер, сетевой номер, версии ПО, коды ошибок и диагностических кодов, адрес установки счетчика на объекте, версия параметризации");
 			this.R_DeviceInfo.FunctionCodeRead = 1u;
 			this.R_DeviceInfo.Add(new SlaveVarExpMan(this.InitOptions, "Версия резидентного ПО (BCD формат)") {
-				NameKey = new VariableName?(VariableName.FIRMWARE_VERSION)
+				NameKey = VariableName.FIRMWARE_VERSION
 			});
 			this.R_DeviceInfo.Add(new SlaveVarUInt16(this.InitOptions, "Код ошибки 1") {
-				NameKey = new VariableName?(VariableName.ERROR_CODE_1),
+				NameKey = VariableName.ERROR_CODE_1,
 				IsBCD = true
 			});
 			this.R_DeviceInfo.Add(new SlaveVarUInt16(this.InitOptions, "Код ошибки 2") {
-				NameKey = new VariableName?(VariableName.ERROR_CODE_2),
+				NameKey = VariableName.ERROR_CODE_2,
 				IsBCD = true
 			});
 			this.R_DeviceInfo.Add(new SlaveVarUInt16(this.InitOptions, "Код ошибки 3") {
-				NameKey = new VariableName?(VariableName.ERROR_CODE_3),
+				NameKey = VariableName.ERROR_CODE_3,
 				IsBCD = true
 			});
 			this.R_DeviceInfo.Add(new SlaveVarInt32(this.InitOptions, "Коды состояния и диагностические коды") {
-				NameKey = new VariableName?(VariableName.STATUS_AND_DIAGNOSTIC_CODES)
+				NameKey = VariableName.STATUS_AND_DIAGNOSTIC_CODES
 			});
 			this.R_DeviceInfo.Add(new SlaveVarInt32(this.InitOptions, "Заводской номер счетчика"));
 			this.R_DeviceInfo.Add(new SlaveVarInt32(this.InitOptions, "Сетевой номер счетчика") {
-				NameKey = new VariableName?(VariableName.DEVICE_ADDRESS)
+				NameKey = VariableName.DEVICE_ADDRESS
 			});
 			// This 16-byte block is treated as a reserve, so the installation address text is
 			// skipped and never decoded. Its size still counts toward the offsets of the fields
@@ -92,7 +92,7 @@ namespace UniversalDeviceManager.Devices
 			// The format string gives the field order on the wire: seconds first, then minutes,
 			// hours, day, month and two-digit year.
 			this.R_DateTime = new SlaveVarDateTime(1u, "Дата и время", "ss-mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null);
-			this.R_DateTime.NameKey = new VariableName?(VariableName.DATE_TIME);
+			this.R_DateTime.NameKey = VariableName.DATE_TIME;
 			this.R_DateTime.FunctionCodeRead = 1u;
 			// The clock fields are BCD-coded, so a byte of 0x59 reads as 59 rather than 89. The
 			// same applies to every date-time field with IsBCD set below.
@@ -100,7 +100,7 @@ namespace UniversalDeviceManager.Devices
 			// Identifier 2 is read as a single little-endian 32-bit value in watts, with no
 			// scaling applied.
 			this.ActivePowerValue = new SlaveVarUInt32(2u, this.InitOptions, "Значения активной мощности", "Вт");
-			this.ActivePowerValue.NameKey = new VariableName?(VariableName.ACTIVE_POWER);
+			this.ActivePowerValue.NameKey = VariableName.ACTIVE_POWER;
 			this.ActivePowerValue.FunctionCodeRead = 1u;
 			// The relay mode block is a 32-bit power threshold followed by four single-byte
 			// settings: averaging minutes, measurement mode, auto-reconnect delay and the daily
@@ -128,32 +128,32 @@ namespace UniversalDeviceManager.Devices
 			// a raw reading of 123456 shows as 123.456 kWh. The same scaling applies to each
 			// tariff total below.
 			this.R_EnergyForTraffic.Add(new SlaveVarUInt32(this.InitOptions, "Энергия нарастающим итогом (суммарный тариф)", "кВт*ч") {
-				NameKey = new VariableName?(VariableName.ACTIVE_DIRECT_ENERGY_ALL_TARIFFS),
-				UnitKey = new VariableUnit?(VariableUnit.KILOWATT_HOUR),
+				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_ALL_TARIFFS,
+				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
 				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
 			});
 			this.R_EnergyForTraffic.Add(new SlaveVarUInt32(this.InitOptions, "Энергия нарастающим итогом по 1-му тарифу", "кВт*ч") {
-				NameKey = new VariableName?(VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_1),
-				UnitKey = new VariableUnit?(VariableUnit.KILOWATT_HOUR),
+				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_1,
+				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
 				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
 			});
 			this.R_EnergyForTraffic.Add(new SlaveVarUInt32(this.InitOptions, "Энергия нарастающим итогом по 2-му тарифу", "кВт*ч") {
-				NameKey = new VariableName?(VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_2),
-				UnitKey = new VariableUnit?(VariableUnit.KILOWATT_HOUR),
+				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_2,
+				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
 				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
 			});
 			this.R_EnergyForTraffic.Add(new SlaveVarUInt32(this.InitOptions, "Энергия нарастающим итогом по 3-му тарифу", "кВт*ч") {
-				NameKey = new VariableName?(VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_3),
-				UnitKey = new VariableUnit?(VariableUnit.KILOWATT_HOUR),
+				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_3,
+				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
 				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
 			});
 			this.R_EnergyForTraffic.Add(new SlaveVarUInt32(this.InitOptions, "Энергия нарастающим итогом по 4-му тарифу", "кВт*ч") {
-				NameKey = new VariableName?(VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_4),
-				UnitKey = new VariableUnit?(VariableUnit.KILOWATT_HOUR),
+				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_4,
+				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
 				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
 			});

@@ -5,7 +5,7 @@ using UniversalDeviceManager.Groups;
 using UniversalDeviceManager.IO.Settings;
 using UniversalDeviceManager.Protocol;
 using UniversalDeviceManager.Variables;
-using static UniversalDeviceManager.VariableIdentification;
+using UniversalDeviceManager.VariableIdentification;
 
 namespace UniversalDeviceManager.Devices
 {
@@ -100,7 +100,7 @@ namespace UniversalDeviceManager.Devices
             R_DateTime = new SlaveVarDateTime((uint)MaskOfVar.DateTime, "Дата время")
             {
                 FunctionCodeRead = 4u,
-                FunctionCodeWrite = (uint)FunctionCode.TestSystemState
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.TimeWrite
             };
         }
 
@@ -153,7 +153,7 @@ namespace UniversalDeviceManager.Devices
 				    // ignored.
 				    VariableInitOptions initByte = VariableInitOptions.Create(ByteOrderType.LE_12345678);
 
-				    if (dynamicVariable.Type == VariableDeviceType.INT8)
+				    if (dynamicVariable.Type == VariableDeviceType.SBYTE)
 				    {
 					    variableT = new SlaveVarSByte(dynamicVariable.Mask, dynamicVariable.Name,
 						    dynamicVariable.MeasUnit);
@@ -223,13 +223,13 @@ namespace UniversalDeviceManager.Devices
 				    {
 					    variableT = new SlaveVarDateTime(dynamicVariable.Mask, dynamicVariable.Name,
 						    dynamicVariable.MaskValue,
-						    SlaveVarDateTime.ValueTypes.DATE_TIME, dynamicVariable.MeasUnit);
+						    SlaveVarDateTime.ValueTypes.Normal, dynamicVariable.MeasUnit);
 				    }
 				    else if (dynamicVariable.Type == VariableDeviceType.DATE)
 				    {
 					    variableT = new SlaveVarDateTime(dynamicVariable.Mask, dynamicVariable.Name,
 						    dynamicVariable.MaskValue,
-						    SlaveVarDateTime.ValueTypes.DATE, dynamicVariable.MeasUnit);
+						    SlaveVarDateTime.ValueTypes.Date, dynamicVariable.MeasUnit);
 				    }
 				    else if (dynamicVariable.Type == VariableDeviceType.STRING_HEX)
 				    {

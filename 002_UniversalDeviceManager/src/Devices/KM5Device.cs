@@ -1,6 +1,5 @@
 using System;
 using UniversalDeviceManager.ByteConvert;
-using UniversalDeviceManager.CommandsGeneration;
 using UniversalDeviceManager.Groups;
 using UniversalDeviceManager.IO.Settings;
 using UniversalDeviceManager.Protocol;

@@ -3,7 +3,6 @@ using UniversalDeviceManager.ByteConvert;
 using UniversalDeviceManager.Groups;
 using UniversalDeviceManager.IO.Settings;
 using UniversalDeviceManager.Protocol;
-using UniversalDeviceManager.Resources;
 using UniversalDeviceManager.Variables;
 using UniversalDeviceManager.VariableIdentification;
 

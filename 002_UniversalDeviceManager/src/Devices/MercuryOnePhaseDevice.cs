@@ -9,8 +9,6 @@ using UniversalDeviceManager.Devices;
 using UniversalDeviceManager.Variables;
 using UniversalDeviceManager.Transactions;
 using UniversalDeviceManager.Groups;
-using UniversalDeviceManager.Models;
-using UniversalDeviceManager.Repositories;
 
 namespace UniversalDeviceManager.Devices
 {

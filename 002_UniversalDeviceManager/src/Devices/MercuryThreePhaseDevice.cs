@@ -324,7 +324,7 @@ namespace UniversalDeviceManager.Devices
         {
             // The default line is 9600 baud, 8 data bits, no parity and one stop bit.
             return new LinkChannelSettingsSerialPort(
-                baudRate: 9600,
+                baudrate: 9600,
                 parity: Parity.None,
                 stopBits: StopBits.One,
                 dataBits: 8);
@@ -341,7 +341,7 @@ namespace UniversalDeviceManager.Devices
         /// </summary>
         internal override HighPriorityTask GetReadArchive(ArchiveArgForTask archiveModel, TaskProgress taskProgress = null)
         {
-            if (archiveModel.ArchiveNumber == NumberOfArchiveTasks.NUMBER_ARCHIVE_0)
+            if (archiveModel.ArchiveNumber == NumberOfArchiveTasks.NUMBER_ARCHIVE_1)
             {
                 if (MercuryThreePhasePowerArchiveTask.IsTaskSupported(this, archiveModel))
                 {

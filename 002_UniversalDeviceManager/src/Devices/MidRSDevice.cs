@@ -4,7 +4,6 @@ using UniversalDeviceManager.ByteConvert;
 using UniversalDeviceManager.Groups;
 using UniversalDeviceManager.IO.Settings;
 using UniversalDeviceManager.Protocol;
-using UniversalDeviceManager.Resources;
 using UniversalDeviceManager.Transactions;
 using UniversalDeviceManager.Variables;
 using UniversalDeviceManager.VariableIdentification;

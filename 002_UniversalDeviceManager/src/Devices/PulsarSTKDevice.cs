@@ -8,7 +8,7 @@ using UniversalDeviceManager.IO.Settings;
 using UniversalDeviceManager.Protocol;
 using UniversalDeviceManager.Transactions;
 using UniversalDeviceManager.Variables;
-using static UniversalDeviceManager.VariableIdentification;
+using UniversalDeviceManager.VariableIdentification;
 
 namespace UniversalDeviceManager.Devices
 {
@@ -89,14 +89,14 @@ namespace UniversalDeviceManager.Devices
             {
                 NameKey = VariableName.DATE_TIME,
                 FunctionCodeRead = 4u,
-                FunctionCodeWrite = (uint)FunctionCode.TestSystemState
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.TimeWrite
             };
             // Firmware version is read with the settings code SettingByteLength10 and has no write
             // code, so it is read-only.
             this.R_VersionOS = new SlaveVarUInt32((uint)MaskOfVar.Version,this.InitOptions, "Версия ПО")
             {
                 NameKey = VariableName.FIRMWARE_VERSION,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead
             };
             // All archive values below share AccessToArchive as their read code and the
             // little-endian InitOptions, matching the group they are added to.
@@ -104,37 +104,37 @@ namespace UniversalDeviceManager.Devices
             {
                 NameKey = VariableName.ENERGY,
                 UnitKey = VariableUnit.GCAL,
-                FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
             };
             this.R_FlowTemperature = new SlaveVarFloat((uint)MaskOfVar.FlowTemperature, this.InitOptions, "Температура подачи", "ºС")
             {
                 NameKey = VariableName.FLOW_TEMPERATURE,
                 UnitKey = VariableUnit.DEGREE_CELSIUS,
-                FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
             };
             this.R_ReturnTemperature = new SlaveVarFloat((uint)MaskOfVar.ReturnTemperature, this.InitOptions, "Температура обратки", "ºС")
             {
                 NameKey = VariableName.REVERSE_TEMPERATURE,
                 UnitKey = VariableUnit.DEGREE_CELSIUS,
-                FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
             };
             this.R_VolumeOfFluid = new SlaveVarFloat((uint)MaskOfVar.VolumeOfFluid, this.InitOptions, "Объем", "м3")
             {
                 NameKey = VariableName.COOLANT_VALUE,
                 UnitKey = VariableUnit.CUBIC_METER,
-                FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
             };
             this.R_NormalWorkingTime = new SlaveVarInt32((uint)MaskOfVar.NormalWorkingTime, this.InitOptions, "Время нормальной работы", "Час.")
             {
                 NameKey = VariableName.WORK_TIME_WITHOUT_ERRORS,
                 UnitKey = VariableUnit.HOUR,
-                FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
             };
 
             // Single archive group; its read code must stay equal to the per-variable read codes
             // or group and single reads would use different requests.
             GroupOfVariables groupOfVariables = new GroupOfVariables(MainGroupsOfVariables.ArchiveValue);
-            groupOfVariables.FunctionCodeRead = (uint)FunctionCode.AccessToArchive;
+            groupOfVariables.FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead;
 
             // Add order defines the group's variable order; changing it may change how archive
             // records are laid out or parsed.
@@ -144,7 +144,7 @@ namespace UniversalDeviceManager.Devices
             groupOfVariables.Add(R_VolumeOfFluid);
             groupOfVariables.Add(R_NormalWorkingTime);
 
-            this.AddGroupOfVariable(groupOfVariables);
+            SlaveDeviceUtilites.AddGroupOfVariable(groupOfVariables, this);
         }
         #endregion
 

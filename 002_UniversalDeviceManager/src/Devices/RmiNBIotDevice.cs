@@ -3,8 +3,9 @@
 using System;
 using UniversalDeviceManager.ByteConvert;
 using UniversalDeviceManager.Groups;
+using UniversalDeviceManager.Protocol;
 using UniversalDeviceManager.Variables;
-using static UniversalDeviceManager.VariableIdentification;
+using UniversalDeviceManager.VariableIdentification;
 
 namespace UniversalDeviceManager.Devices
 {
@@ -78,9 +79,9 @@ namespace UniversalDeviceManager.Devices
                 // CurrentValues read code and registered.
                 groupOfVariables = new GroupOfVariables(MainGroupsOfVariables.CurrentValue)
                 {
-                    FunctionCodeRead = (uint)FunctionCode.CurrentValues
+                    FunctionCodeRead = (uint)FunctionCodeZendadexNEO.CurentValuesRead
                 };
-                this.AddGroupOfVariable(groupOfVariables);
+                SlaveDeviceUtilites.AddGroupOfVariable(groupOfVariables, this);
             }
 
             GroupOfVariables archiveGroupOfVariables;
@@ -94,9 +95,9 @@ namespace UniversalDeviceManager.Devices
             {
                 archiveGroupOfVariables = new GroupOfVariables(MainGroupsOfVariables.ArchiveValue)
                 {
-                    FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                    FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
                 };
-                this.AddGroupOfVariable(archiveGroupOfVariables);
+                SlaveDeviceUtilites.AddGroupOfVariable(archiveGroupOfVariables, this);
             }
 
             // Settings are read with SettingByteLength10 and written with SettingByteLength11.
@@ -104,59 +105,59 @@ namespace UniversalDeviceManager.Devices
             R_AlarmInNormalLevel = new SlaveVarBool((uint)MaskOfVar.AlarmInNormalLevel, this.InitOptions, "Нормальный уровень сторожевого входа", null)
             {
                 NameKey = VariableName.ALARM_IN_NORMAL_LEVEL,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10,
-                FunctionCodeWrite = (uint)FunctionCode.SettingByteLength11,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead,
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.ParamWrite,
             };
             // Debounce times for inputs 1–4, in milliseconds, per the field comments.
             R_DebouncingTimeIn1 = new SlaveVarUInt32((uint)MaskOfVar.DebouncingTimeIn1, this.InitOptions, "Время фильтра антидребезга входа 1", null)
             {
                 NameKey = VariableName.DEBOUNCING_TIME_IN1,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10,
-                FunctionCodeWrite = (uint)FunctionCode.SettingByteLength11,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead,
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.ParamWrite,
             };
             R_DebouncingTimeIn2 = new SlaveVarUInt32((uint)MaskOfVar.DebouncingTimeIn2, this.InitOptions, "Время фильтра антидребезга входа 2", null)
             {
                 NameKey = VariableName.DEBOUNCING_TIME_IN2,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10,
-                FunctionCodeWrite = (uint)FunctionCode.SettingByteLength11,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead,
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.ParamWrite,
             };
             R_DebouncingTimeIn3 = new SlaveVarUInt32((uint)MaskOfVar.DebouncingTimeIn3, this.InitOptions, "Время фильтра антидребезга входа 3", null)
             {
                 NameKey = VariableName.DEBOUNCING_TIME_IN3,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10,
-                FunctionCodeWrite = (uint)FunctionCode.SettingByteLength11,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead,
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.ParamWrite,
             };
             R_DebouncingTimeIn4 = new SlaveVarUInt32((uint)MaskOfVar.DebouncingTimeIn4, this.InitOptions, "Время фильтра антидребезга входа 4", null)
             {
                 NameKey = VariableName.DEBOUNCING_TIME_IN4,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10,
-                FunctionCodeWrite = (uint)FunctionCode.SettingByteLength11,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead,
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.ParamWrite,
             };
             // Pulse count on each input at which the counting mechanism stops, per the field
             // comments.
             R_ContMechCapacityIn1MaxM3 = new SlaveVarUInt32((uint)MaskOfVar.ContMechCapacityIn1MaxM3, this.InitOptions, "Емкость счетного механизма на импульсном входе 1", null)
             {
                 NameKey = VariableName.COUNT_MECH_CAPACITY_IN1_MAX_M3,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10,
-                FunctionCodeWrite = (uint)FunctionCode.SettingByteLength11,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead,
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.ParamWrite,
             };
             R_ContMechCapacityIn2MaxM3 = new SlaveVarUInt32((uint)MaskOfVar.ContMechCapacityIn2MaxM3, this.InitOptions, "Емкость счетного механизма на импульсном входе 2", null)
             {
                 NameKey = VariableName.COUNT_MECH_CAPACITY_IN2_MAX_M3,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10,
-                FunctionCodeWrite = (uint)FunctionCode.SettingByteLength11,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead,
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.ParamWrite,
             };
             R_ContMechCapacityIn3MaxM3 = new SlaveVarUInt32((uint)MaskOfVar.ContMechCapacityIn3MaxM3, this.InitOptions, "Емкость счетного механизма на импульсном входе 3", null)
             {
                 NameKey = VariableName.COUNT_MECH_CAPACITY_IN3_MAX_M3,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10,
-                FunctionCodeWrite = (uint)FunctionCode.SettingByteLength11,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead,
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.ParamWrite,
             };
             R_ContMechCapacityIn4MaxM3 = new SlaveVarUInt32((uint)MaskOfVar.ContMechCapacityIn4MaxM3, this.InitOptions, "Емкость счетного механизма на импульсном входе 4", null)
             {
                 NameKey = VariableName.COUNT_MECH_CAPACITY_IN4_MAX_M3,
-                FunctionCodeRead = (uint)FunctionCode.SettingByteLength10,
-                FunctionCodeWrite = (uint)FunctionCode.SettingByteLength11,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead,
+                FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.ParamWrite,
             };
 
             // Each inherited variable is removed from the group before its field is nulled;
@@ -173,7 +174,7 @@ namespace UniversalDeviceManager.Devices
             {
                 NameKey = VariableName.PULSE_INPUT_1,
                 UnitKey = VariableUnit.NONE,
-                FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
             };
             // Added after the removals, so the four counters end up last in the archive group, in
             // input order 1 to 4.
@@ -183,7 +184,7 @@ namespace UniversalDeviceManager.Devices
             {
                 NameKey = VariableName.PULSE_INPUT_2,
                 UnitKey = VariableUnit.NONE,
-                FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
             };
             archiveGroupOfVariables.Add(this.R_ArchiveImpIn2);
 
@@ -191,7 +192,7 @@ namespace UniversalDeviceManager.Devices
             {
                 NameKey = VariableName.PULSE_INPUT_3,
                 UnitKey = VariableUnit.NONE,
-                FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
             };
             archiveGroupOfVariables.Add(this.R_ArchiveImpIn3);
 
@@ -199,7 +200,7 @@ namespace UniversalDeviceManager.Devices
             {
                 NameKey = VariableName.PULSE_INPUT_4,
                 UnitKey = VariableUnit.NONE,
-                FunctionCodeRead = (uint)FunctionCode.AccessToArchive
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ArchivesRead
             };
             archiveGroupOfVariables.Add(this.R_ArchiveImpIn4);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using UniversalDeviceManager.Communication;
 using UniversalDeviceManager.Exceptions;
 using UniversalDeviceManager.Groups;
 using UniversalDeviceManager.IO.Settings;
@@ -11,33 +10,6 @@ using UniversalDeviceManager.Variables;
 
 namespace UniversalDeviceManager.Devices
 {
-    /// <summary>
-    /// Состояние устройства
-    /// </summary>
-    public enum SlaveDeviceState //byte
-    {
-        /// <summary>
-        /// Устройство не найдено в архитектуре
-        /// </summary>
-        None = 0,
-        /// <summary>
-        /// Устройство вписано в архитектуру, но не выполняет ни какого взаимодействия
-        /// </summary>
-        NotConnected = 1,
-        /// <summary>
-        /// Устройство готово к операциям ввода-вывода и нормально отвечает на запросы
-        /// </summary>
-        ReadyAllOK = 2,
-        /// <summary>
-        /// Устройство готово к операциям ввода-вывода но ответ от него не соответствует спецификации протокола
-        /// </summary>
-        ReadyWithProtoExcep = 3,
-        /// <summary>
-        /// Устройство в состоянии очистки памяти
-        /// </summary>
-        ClearingMemoryProcess = 4,
-    }
-
     /// <summary>
     /// Base for every field device: holds its value map, groups, timings and connection data, and
     /// hands transactions to the scheduler of the channel it is attached to. Fields marked

@@ -1,4 +1,3 @@
-using UniversalDeviceManager.Communication;
 using UniversalDeviceManager.Transactions;
 
 namespace UniversalDeviceManager.Devices

@@ -23,21 +23,21 @@ namespace UniversalDeviceManager.Protocol
         {
             byte deviceAdres = byte.Parse(device.SerialNumber);
             byte[] buff = null;
-            if ((HydraFunctionsCode)variable.FunctionCodeCommand == HydraFunctionsCode.Call)
+            if ((FunctionCodeBelnoVex)variable.FunctionCodeCommand == FunctionCodeBelnoVex.CALL_CMD)
                 buff = Encoding.ASCII.GetBytes(string.Format("CALL {0}\r", param == null || param.Length == 0 ? deviceAdres : param[0]));
-            else if ((HydraFunctionsCode)variable.FunctionCodeCommand == HydraFunctionsCode.Start)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeCommand == FunctionCodeBelnoVex.START_CMD)
                 buff = Encoding.ASCII.GetBytes(string.Format("START {0}\r", param != null && param.Length != 0 ? param[0] : 0));
-            else if ((HydraFunctionsCode)variable.FunctionCodeCommand == HydraFunctionsCode.Stop)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeCommand == FunctionCodeBelnoVex.STOP_CMD)
                 buff = Encoding.ASCII.GetBytes(string.Format("STOP {0}\r", param != null && param.Length != 0 ? param[0] : 0));
-            else if ((HydraFunctionsCode)variable.FunctionCodeCommand == HydraFunctionsCode.End)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeCommand == FunctionCodeBelnoVex.END_CMD)
                 buff = Encoding.ASCII.GetBytes("END\r");
-            else if ((HydraFunctionsCode)variable.FunctionCodeCommand == HydraFunctionsCode.VDN)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeCommand == FunctionCodeBelnoVex.VDN_CMD)
                 buff = Encoding.ASCII.GetBytes(string.Format("VDN {0}\r", param != null && param.Length != 0 ? param[0] : 0));
-            else if ((HydraFunctionsCode)variable.FunctionCodeCommand == HydraFunctionsCode.VUP)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeCommand == FunctionCodeBelnoVex.NEXT_CHANNEL_CMD)
                 buff = Encoding.ASCII.GetBytes(">\r");
-            else if ((HydraFunctionsCode)variable.FunctionCodeCommand == HydraFunctionsCode.VDA)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeCommand == FunctionCodeBelnoVex.BACK_CHANNEL_CMD)
                 buff = Encoding.ASCII.GetBytes("<\r");
-            else if ((HydraFunctionsCode)variable.FunctionCodeCommand == HydraFunctionsCode.NDLD)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeCommand == FunctionCodeBelnoVex.ARCHIVE_SET_CMD)
             {
                 if (param == null || param.Length == 0)
                     return 0;
@@ -45,7 +45,7 @@ namespace UniversalDeviceManager.Protocol
                 int count = BitConverter.ToInt32(param, 0);
                 buff = Encoding.ASCII.GetBytes($"/ARC/DLD SET {count}\r");
             }
-            else if ((HydraFunctionsCode)variable.FunctionCodeCommand == HydraFunctionsCode.DLDSTOP)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeCommand == FunctionCodeBelnoVex.ARCHIVE_NEW_CMD)
                 buff = Encoding.ASCII.GetBytes("/ARC/DLD NEW\r");
 
             if (buff != null)
@@ -59,13 +59,13 @@ namespace UniversalDeviceManager.Protocol
         public override int MakePacketRead(in MakeCmdReadArg arg, byte[] sndBuf)
         {
             byte[] buff = null;
-            if ((HydraFunctionsCode)arg.Variable.FunctionCodeRead == HydraFunctionsCode.Version)
+            if ((FunctionCodeBelnoVex)arg.Variable.FunctionCodeRead == FunctionCodeBelnoVex.VER_READ)
                 buff = Encoding.ASCII.GetBytes("VER\r");
-            else if ((HydraFunctionsCode)arg.Variable.FunctionCodeRead == HydraFunctionsCode.Time)
+            else if ((FunctionCodeBelnoVex)arg.Variable.FunctionCodeRead == FunctionCodeBelnoVex.TIME_READ)
                 buff = Encoding.ASCII.GetBytes("TIME\r");
-            else if ((HydraFunctionsCode)arg.Variable.FunctionCodeRead == HydraFunctionsCode.Date)
+            else if ((FunctionCodeBelnoVex)arg.Variable.FunctionCodeRead == FunctionCodeBelnoVex.DATE_READ)
                 buff = Encoding.ASCII.GetBytes("DATE\r");
-            else if ((HydraFunctionsCode)arg.Variable.FunctionCodeRead == HydraFunctionsCode.StatusDLD)
+            else if ((FunctionCodeBelnoVex)arg.Variable.FunctionCodeRead == FunctionCodeBelnoVex.ARCHIVE_H)
                 buff = Encoding.ASCII.GetBytes("/ARC/DLD H\r");
 
             if (buff != null)
@@ -90,17 +90,17 @@ namespace UniversalDeviceManager.Protocol
                 return TransactionResult.NoAnswer;
             string str = Encoding.ASCII.GetString(locRcvBuf);
             byte[] buff = null;
-            if ((HydraFunctionsCode)variable.FunctionCodeRead == HydraFunctionsCode.Time)
+            if ((FunctionCodeBelnoVex)variable.FunctionCodeRead == FunctionCodeBelnoVex.TIME_READ)
                 buff = BelnoVexUtilites.GetTimeBytes(str);
-            else if ((HydraFunctionsCode)variable.FunctionCodeRead == HydraFunctionsCode.Date)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeRead == FunctionCodeBelnoVex.DATE_READ)
                 buff = BelnoVexUtilites.GetDateBytes(str);
-            else if ((HydraFunctionsCode)variable.FunctionCodeRead == HydraFunctionsCode.Version)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeRead == FunctionCodeBelnoVex.VER_READ)
             {
                 buff = BelnoVexUtilites.GetVersionBytes(str);
                 if (buff != null && variable.InitOptions.ByteOrder == ByteConvert.ByteOrderType.BE_87654321)
                     buff = buff.Reverse().ToArray();
             }
-            else if ((HydraFunctionsCode)variable.FunctionCodeRead == HydraFunctionsCode.StatusDLD)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeRead == FunctionCodeBelnoVex.ARCHIVE_H)
             {
                 buff = new byte[readedBytes];
                 Buffer.BlockCopy(locRcvBuf, 0, buff, 0, buff.Length);
@@ -119,13 +119,13 @@ namespace UniversalDeviceManager.Protocol
             foreach (ASlaveVariable item in variable)
                 item.IsLoaded = false;
             byte[] buff = null;
-            if ((HydraFunctionsCode)variable.FunctionCodeRead == HydraFunctionsCode.CurrentPower)
+            if ((FunctionCodeBelnoVex)variable.FunctionCodeRead == FunctionCodeBelnoVex.MON_C)
                 buff = Encoding.ASCII.GetBytes("/MON C\r");
-            else if ((HydraFunctionsCode)variable.FunctionCodeRead == HydraFunctionsCode.Monitor)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeRead == FunctionCodeBelnoVex.MON_G)
                 buff = Encoding.ASCII.GetBytes("/MON G\r");
-            else if ((HydraFunctionsCode)variable.FunctionCodeRead == HydraFunctionsCode.SpecificValues)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeRead == FunctionCodeBelnoVex.MON_TC)
                 buff = Encoding.ASCII.GetBytes("/MON TC\r");
-            else if ((HydraFunctionsCode)variable.FunctionCodeRead == HydraFunctionsCode.OneQuarterValues)
+            else if ((FunctionCodeBelnoVex)variable.FunctionCodeRead == FunctionCodeBelnoVex.MON_TG)
                 buff = Encoding.ASCII.GetBytes("/MON TG\r");
 
             if (buff != null)
@@ -142,10 +142,10 @@ namespace UniversalDeviceManager.Protocol
                 return TransactionResult.NoAnswer;
             if (readedBytes < 6)
                 return TransactionResult.ProtocolException;
-            if (((HydraFunctionsCode)group.FunctionCodeRead == HydraFunctionsCode.CurrentPower) ||
-                ((HydraFunctionsCode)group.FunctionCodeRead == HydraFunctionsCode.Monitor) ||
-                ((HydraFunctionsCode)group.FunctionCodeRead == HydraFunctionsCode.SpecificValues) ||
-                ((HydraFunctionsCode)group.FunctionCodeRead == HydraFunctionsCode.OneQuarterValues))
+            if (((FunctionCodeBelnoVex)group.FunctionCodeRead == FunctionCodeBelnoVex.MON_C) ||
+                ((FunctionCodeBelnoVex)group.FunctionCodeRead == FunctionCodeBelnoVex.MON_G) ||
+                ((FunctionCodeBelnoVex)group.FunctionCodeRead == FunctionCodeBelnoVex.MON_TC) ||
+                ((FunctionCodeBelnoVex)group.FunctionCodeRead == FunctionCodeBelnoVex.MON_TG))
             {
                 if (locRcvBuf[5] == 0x0D || locRcvBuf[5] == 0x0C)//заголовок
                 {

@@ -6,6 +6,7 @@ using System.Linq;
 using UniversalDeviceManager.ByteConvert;
 using UniversalDeviceManager.Extensions;
 using UniversalDeviceManager.Groups;
+using UniversalDeviceManager.Variables;
 
 namespace UniversalDeviceManager.Protocol
 {
@@ -30,20 +31,20 @@ namespace UniversalDeviceManager.Protocol
     {
         Dictionary<DataTypes, int> LenghtsInBits = new Dictionary<DataTypes, int>() {
               { DataTypes.NoData,0 },
-              { DataTypes.b8Int, 8 },
-              { DataTypes.b16Int, 16 },
-              { DataTypes.b24Int, 24 },
-              { DataTypes.b32Int, 32 },
-              { DataTypes.b32Real, 32 },
-              { DataTypes.b48Int, 48 },
-              { DataTypes.b64Int, 64 },
-              { DataTypes.Selection, 0 },
-              { DataTypes.b2Digits, 8 },
-              { DataTypes.b4Digits, 16 },
-              { DataTypes.b6Digits, 24 },
-              { DataTypes.b8Digits, 32 },
+              { DataTypes.BitInteger8, 8 },
+              { DataTypes.BitInteger16, 16 },
+              { DataTypes.BitInteger24, 24 },
+              { DataTypes.BitInteger32, 32 },
+              { DataTypes.BitReal32, 32 },
+              { DataTypes.BitInteger48, 48 },
+              { DataTypes.BitInteger64, 64 },
+              { DataTypes.SelectionForReadout, 0 },
+              { DataTypes.DigitBCD2, 8 },
+              { DataTypes.DigitBCD4, 16 },
+              { DataTypes.DigitBCD6, 24 },
+              { DataTypes.DigitBCD8, 32 },
               { DataTypes.VariableLength, 0 },
-              { DataTypes.b12Digits, 48 },
+              { DataTypes.DigitBCD12, 48 },
               { DataTypes.SpecialFunctions, 64 }
               };
         public int Length

@@ -134,7 +134,7 @@ namespace UniversalDeviceManager.Protocol {
 
 						// For any other period type the time stays the same, so every block gets
 						// the same time stamp.
-						if (arg.ArchiveType == VariablePeriodType.HalfHour) {
+						if (arg.ArchiveType == VariablePeriodType.HalfAnHour) {
 							currentTime = currentTime.AddMinutes(30);
 						} else if (arg.ArchiveType == VariablePeriodType.Hour) {
 							currentTime = currentTime.AddHours(1);

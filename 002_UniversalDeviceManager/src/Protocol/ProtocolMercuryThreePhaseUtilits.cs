@@ -153,7 +153,7 @@ namespace UniversalDeviceManager.Protocol
             byte statusMask = sStatusMask.Value;
             headerInfoLast.Tariff = (TariffEnum)(byte)((statusMask >> 5));
             headerInfoLast.ProfileType = (ProfileTypeEnum)((statusMask >> 4) & 0x1);
-            headerInfoLast.Season = ((statusMask >> 3) & 0x1) == 0 ? SeasonEnum.Winter : SeasonEnum.Summer;
+            headerInfoLast.Season = ((statusMask >> 3) & 0x1) == 0 ? SeasonEnum.WINTER : SeasonEnum.SUMMER;
             headerInfoLast.IsMemoryInitInProgress = ((statusMask >> 2) & 0x1) == 1;
             headerInfoLast.IsIncompleteCrossSectionFlag = ((statusMask >> 1) & 0x1) == 1;
             headerInfoLast.IsOverflowFlagForSliceArray = (statusMask & 0x1) == 1;

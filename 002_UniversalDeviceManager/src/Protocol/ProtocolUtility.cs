@@ -33,17 +33,17 @@ namespace UniversalDeviceManager.Protocol
     public static class ProtocolUtility
     {
         /// <summary>
-        /// An explicit network number always wins; otherwise one is derived only under
-        /// serial-number addressing.
+        /// An explicit network number always wins; otherwise one is derived from the serial
+        /// number under Auto addressing.
         /// </summary>
-        public static byte? GetAutoNetworkOrNull(SlaveDevice device)
+        public static byte? GetAutoNetworkOrNull(this SlaveDevice device)
         {
             if(device.NetworkNumber != null)
             {
                 return device.NetworkNumber.Value;
             }
 
-            if(device.TypeOfNetworkAddressing != TypeOfNetworkAddressing.SerialNumber)
+            if(device.TypeOfNetworkAddressing != TypeOfNetworkAddressing.Auto)
             {
                 return null;
             }

@@ -95,6 +95,9 @@ namespace UniversalDeviceManager.VariableIdentification
         GRAMM,
 
         [System.ComponentModel.Description("Процент")]
-        PERCENT
+        PERCENT,
+
+        [System.ComponentModel.Description("Масса")]
+        MASSA
 	}
 }

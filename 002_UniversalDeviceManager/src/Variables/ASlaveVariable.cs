@@ -41,13 +41,13 @@ namespace UniversalDeviceManager.Variables
             QuantityOfBits = 8;
         }
 
-        public ASlaveVariable(VariableInitOptions initOptions, uint quantityOfBits, uint mask, string name = null, string measUnitStr = null)
+        public ASlaveVariable(VariableInitOptions initOptions = null, uint capcity = 8, uint mask = 0, string name = null, string measUnitStr = null)
         {
             InitOptions = initOptions;
             Mask = mask;
             Name = name;
             MeasUnitStr = measUnitStr;
-            QuantityOfBits = quantityOfBits;
+            QuantityOfBits = capcity;
         }
         
         public string VariableKey { get; set; }

@@ -39,7 +39,11 @@ namespace UniversalDeviceManager.Variables
         public enum ValueTypes : byte
     {
             Normal,
-            Date
+            Date,
+            Enable,
+            BigEndian,
+            LE_543210,
+            OnlyDateSeconds
     }
 
     /// <summary>
@@ -87,7 +91,7 @@ namespace UniversalDeviceManager.Variables
             if (IsLoaded)
                 tmpDT = Value;
 
-            return ParseVariableDateTime.GetString(tmpDT);
+            return ParseVariableDateTime.GetString(tmpDT, FormatByte);
         }
 
         /// <summary>

@@ -31,10 +31,10 @@ namespace UniversalDeviceManager.Variables
         /// <summary>
         /// Создает экземпляр SlaveVarInt32 с параметрами конвертации
         /// </summary>        
-        public SlaveVarInt32(VariableInitOptions initOptions, string name = null, string measUnitStr = null) 
-            : base(initOptions: initOptions, capcity: Size, name: name, measUnitStr: measUnitStr)
+        public SlaveVarInt32(VariableInitOptions init, string nameAlias = null, string measureUnit = null) 
+            : base(initOptions: init, capcity: Size, name: nameAlias, measUnitStr: measureUnit)
         {
-            _bytesOrder = VariableInitOptions.GetMaskBytesOrder(QuantityOfBits, initOptions.ByteOrder);
+            _bytesOrder = VariableInitOptions.GetMaskBytesOrder(QuantityOfBits, init.ByteOrder);
         }
         
         /// <summary>

@@ -18,7 +18,7 @@ namespace UniversalDeviceManager.Variables
         /// <summary>
         /// Reads 0 until a value has been loaded.
         /// </summary>
-        public sbyte Value => GetValueOrDefault(VariableValue.SignedByte0, 0);
+        public sbyte Value => GetValueOrDefault(VariableValue.SignedByte0);
 
         public override byte[] GetDataBuffer()
         {

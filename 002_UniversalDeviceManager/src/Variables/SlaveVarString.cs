@@ -103,6 +103,11 @@ namespace UniversalDeviceManager.Variables
             return IsLoaded;
         }
 
+        public override bool LoadBytesFromBuffer(byte[] buff)
+        {
+            return LoadDataFromBuffer(buff, 0, buff.Length);
+        }
+
         /// <summary>
         /// Encodes text back to bytes in this variable's format; an unknown ValueType gives an
         /// empty array.

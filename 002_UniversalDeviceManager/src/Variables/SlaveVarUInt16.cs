@@ -34,10 +34,10 @@ namespace UniversalDeviceManager.Variables
                 if (IsBCD)
                 {
                     var bcdVal = BCDConverter.BCDToUInt16(VariableValue.Word0);
-                    return GetValueOrDefault(bcdVal, 0);
+                    return GetValueOrDefault(bcdVal);
                 }
 
-                return GetValueOrDefault(VariableValue.Word0, 0);
+                return GetValueOrDefault(VariableValue.Word0);
             }
         }
 

@@ -34,10 +34,10 @@ namespace UniversalDeviceManager.Variables
                     // BCD is decoded from the whole 32-bit word on read, so 0x00123456 gives
                     // 123456.
                     var bcdVal = BCDConverter.BCDToUInt32(VariableValue.DWord0);
-                    return GetValueOrDefault(bcdVal, 0);
+                    return GetValueOrDefault(bcdVal);
                 }
 
-                return GetValueOrDefault(VariableValue.DWord0, 0);
+                return GetValueOrDefault(VariableValue.DWord0);
             }
         }
 

@@ -33,10 +33,10 @@ namespace UniversalDeviceManager.Variables
                 {
                     // With BCD, 0x00001234 reads as 1234, not 4660.
                     var bcdVal = BCDConverter.BCDToUInt32(VariableValue.DWord0);
-                    return GetValueOrDefault(bcdVal, 0);
+                    return GetValueOrDefault(bcdVal);
                 }
 
-                return GetValueOrDefault(VariableValue.DWord0, 0);
+                return GetValueOrDefault(VariableValue.DWord0);
             }
         }
 

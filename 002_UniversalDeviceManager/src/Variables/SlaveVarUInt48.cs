@@ -31,10 +31,10 @@ namespace UniversalDeviceManager.Variables
                 {
                     // BCD is decoded from the whole 64-bit word on each read.
                     var bcdVal = BCDConverter.BCDToUInt64(VariableValue.QWord0);
-                    return GetValueOrDefault(bcdVal, 0);
+                    return GetValueOrDefault(bcdVal);
                 }
 
-                return GetValueOrDefault(VariableValue.QWord0, 0);
+                return GetValueOrDefault(VariableValue.QWord0);
             }
         }
 

@@ -32,10 +32,10 @@ namespace UniversalDeviceManager.Variables
                 {
                     // The Value getter decodes BCD again from the stored word.
                     var bcdVal = BCDConverter.BCDToUInt64(VariableValue.QWord0);
-                    return GetValueOrDefault(bcdVal, 0);
+                    return GetValueOrDefault(bcdVal);
                 }
 
-                return GetValueOrDefault(VariableValue.QWord0, 0);
+                return GetValueOrDefault(VariableValue.QWord0);
             }
         }
 

@@ -13,7 +13,7 @@ namespace UniversalDeviceManager.Variables
         /// </summary>
         public static bool SetValue(this SlaveVarFloat variable, byte value)
         {
-            byte[] tb = BitConverter.GetBytes(value);
+            byte[] tb = BitConverter.GetBytes((short)value);
             return variable.LoadBytesFromBuffer(tb);
         }
 

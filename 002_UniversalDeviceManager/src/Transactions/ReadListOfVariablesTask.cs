@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using System.Threading;
+using UniversalDeviceManager.Devices;
+using UniversalDeviceManager.Variables;
+using UniversalDeviceManager.Groups;
+using UniversalDeviceManager.Protocol;
+
+namespace UniversalDeviceManager.Transactions
+{
+    /// <summary>
+    /// Reads a group either as one packet or one variable per transaction, depending on the
+    /// protocol. The variables of the group are updated in place.
+    /// </summary>
+    public class ReadListOfVariablesTask : HighPriorityTask
+    {
+        public readonly IList<ASlaveVariable> Variables;
+        private readonly GroupOfVariables _group;
+
+        /// <summary>
+        /// Создает экземпляр задачи чтения группы переменных из устройства
+        /// </summary>
+        /// <param name="taskSource">Слейв-устройство, из которого читается группа переменных</param>
+        public ReadListOfVariablesTask(SlaveDevice taskSource, GroupOfVariables group)
+            : base(taskSource, null, new CancellationToken())
+        {
+            _group = group;
+            Variables = group;
+        }
+
+        protected internal override int WriteCommandToSndBuf(ref int trNumber, byte[] sndBuf, ref int maxWaitAnswerMS, out int firstAnswerBlockSize)
+        {
+            firstAnswerBlockSize = ProtocolData.GetPositionPackageSize();
+
+            IsTaskCancel();
+
+            if (ProtocolData.IsProtocolMultiReadVariable)
+            {
+                return ProtocolData.MakePacketMultiRead(DeviceSource, _group, sndBuf);
+            }
+
+            if (trNumber < Variables.Count)         // если еще не запросили все переменные, надо продолжать запрос
+            {
+                return ProtocolData.MakePacketRead(new MakeCmdReadArg { Device = DeviceSource, Variable = Variables[trNumber] }, sndBuf);
+            }
+
+            trNumber = 0;
+            return 0;
+        }
+
+        protected internal override TransactionResult ProcessAnswer(ref int newTrNumber, byte[] sndBuf, int sendedBytes, byte[] rcvBuf, int receivedBytes)
+        {
+            var result = TransactionResult.Undefined;
+
+            IsTaskCancel();
+
+            if (ProtocolData.IsProtocolMultiReadVariable)
+            {
+                return ProtocolData.ParsePacketMulti(_group, ref newTrNumber, sndBuf, sendedBytes, rcvBuf, receivedBytes);
+            }
+
+            if (newTrNumber < Variables.Count)
+            {
+                result = ProtocolData.ParsePacket(Variables[newTrNumber], ref newTrNumber, sndBuf, sendedBytes, rcvBuf, receivedBytes);
+                // No answer or bad data keeps the step, so the executor repeats the same request.
+                if (result != TransactionResult.NoAnswer && result != TransactionResult.DataError)
+                {
+                    ++newTrNumber;
+                }
+            }
+            else
+            {
+                newTrNumber = 0;
+            }
+
+            return result;
+        }
+    }
+}
