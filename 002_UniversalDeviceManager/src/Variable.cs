@@ -50,6 +50,15 @@ namespace UniversalDeviceManager
 
         #endregion
 
+        /// <summary>
+        /// The overloads take the timeout in seconds, StartAsync waits in milliseconds; zero and
+        /// -1 keep their meaning of no timeout.
+        /// </summary>
+        private static int ToMilliseconds(int secondsTimeout)
+        {
+            return secondsTimeout > 0 ? secondsTimeout * 1000 : secondsTimeout;
+        }
+
         #region GetTask / GetSyncTask
 
         /// <summary>
@@ -203,7 +212,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                TransactionResult res = (await task.StartAsync(token, secondsTimeout)).TrResult;
+                TransactionResult res = (await task.StartAsync(token, ToMilliseconds(secondsTimeout))).TrResult;
                 return new VariableResult(res, task.Message);
             }
             catch (OperationCanceledException)
@@ -368,7 +377,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 // The value is read from the variable after the await, so it reflects whatever the
                 // task stored in it.
                 return new VariableResult<bool>(variable.Value, res.TrResult, task.Message);
@@ -494,15 +503,15 @@ namespace UniversalDeviceManager
         }
 
         /// <summary>
-        /// Although this parameter is named timeoutMs, the public overloads pass their
-        /// secondsTimeout value into it unchanged.
+        /// The public overloads pass their secondsTimeout into timeoutMs; it is turned into
+        /// milliseconds for StartAsync.
         /// </summary>
         private static async Task<VariableResult<byte>> GetValueAsync(SlaveVarByte variable, ReadHighPriorityTask task,
                 CancellationToken cansel = default, int timeoutMs = -1)
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(cansel, timeoutMs);
+                HighPriorityTaskEventArgs res = await task.StartAsync(cansel, ToMilliseconds(timeoutMs));
                 return new VariableResult<byte>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -642,7 +651,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(cansel, timeoutMs);
+                HighPriorityTaskEventArgs res = await task.StartAsync(cansel, ToMilliseconds(timeoutMs));
                 return new VariableResult<byte[]>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -765,7 +774,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, timeoutMs);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(timeoutMs));
                 return new VariableResult<DateTime>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -929,7 +938,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<double>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -1054,7 +1063,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<float>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -1146,7 +1155,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<float>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -1269,7 +1278,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<short>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -1393,7 +1402,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<int>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -1522,7 +1531,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<long>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -1642,7 +1651,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<sbyte>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -1780,7 +1789,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<string>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -1917,7 +1926,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<ushort>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -2040,7 +2049,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<uint>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -2185,7 +2194,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<uint>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -2314,7 +2323,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<ulong>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -2441,7 +2450,7 @@ namespace UniversalDeviceManager
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, secondsTimeout);
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<ulong>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)

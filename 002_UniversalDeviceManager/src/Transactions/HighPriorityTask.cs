@@ -100,7 +100,9 @@ namespace UniversalDeviceManager.Transactions
         /// </summary>
         public async Task<HighPriorityTaskEventArgs> StartAsync(CancellationToken cansel = default(CancellationToken), Int32 timeoutMs = Timeout.Infinite)
         {
-            Task = new TaskCompletionSource<HighPriorityTaskEventArgs>();
+            // The reporter thread completes the source; the caller's continuation must not run on
+            // it, or a blocking call made there would wait for its own report.
+            Task = new TaskCompletionSource<HighPriorityTaskEventArgs>(TaskCreationOptions.RunContinuationsAsynchronously);
             try
             {
                 Start();
