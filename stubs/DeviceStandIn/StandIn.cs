@@ -5,9 +5,10 @@
 // library can be exercised without hardware, e.g. over a socat pseudo-terminal pair.
 // It does not reference the library: framing, length and CRC are done here with its own code.
 //
-// Protocols in this step: ZendadexNEO only (field "protocol" of each device in the table).
-// Like a device it stays silent on a frame it cannot accept (bad CRC, foreign serial number,
-// too short / bad length byte) and drops partial input after a silence of SilenceMs.
+// Each protocol is a class of its own file implementing IProtocolAnswerer; a device of the table
+// names its protocol in the field "protocol". A request ends with a silence of FrameGapMs, as on
+// a serial line. Like a device it stays silent on a frame it cannot accept (bad CRC, foreign
+// address, bad length).
 
 using System;
 using System.Collections.Generic;
@@ -23,9 +24,9 @@ using System.Threading.Tasks;
 namespace DeviceStandIn
 {
     /// <summary>One device on the line. Values are hex byte strings in wire order.</summary>
-    public sealed class StandInDevice
+    public sealed partial class StandInDevice
     {
-        /// <summary>Protocol the device speaks; only "ZendadexNEO" is answered so far.</summary>
+        /// <summary>Protocol the device speaks: the Name of an IProtocolAnswerer.</summary>
         public string Protocol { get; set; } = "ZendadexNEO";
 
         /// <summary>Serial number (decimal, at most 8 digits); on the wire as 4 BCD bytes, most significant first.</summary>
@@ -129,27 +130,30 @@ namespace DeviceStandIn
     }
 
     /// <summary>
+    /// One protocol of the stand-in. Implementations are found by reflection; Name is what a
+    /// device of the table gives in its field "protocol".
+    /// </summary>
+    public interface IProtocolAnswerer
+    {
+        string Name { get; }
+
+        /// <summary>The device's answer to a whole request, or null when it stays silent.</summary>
+        byte[] Answer(StandInDevice device, byte[] request);
+    }
+
+    /// <summary>
     /// Answers requests on a stream (a SerialPort's BaseStream, or any duplex stream in a test) from Table.
     /// Lock on Table when changing it while RunAsync is going.
     /// </summary>
     public sealed class StandIn
     {
-        public const int SilenceMs = 100;
+        /// <summary>A request ends with this much silence on the line.</summary>
+        public const int FrameGapMs = 20;
 
-        // Zendadex NEO error codes (library mapping: ZendadexNEOProtocol.cs GetErrorCode, :102-118).
-        public const byte ErrUndefinedFcode = 0x01;   // UndefinedFcodeError
-        public const byte ErrBitmask = 0x02;          // RequestBitmaskError: no such current-value mask
-        public const byte ErrLength = 0x03;           // RequestLengthError: payload size does not fit the fc
-        public const byte ErrParamMissing = 0x04;     // ParamMissingError: no such parameter
-        public const byte ErrWriteProtected = 0x05;   // WrProtectedError: write without the service password
-        public const byte ErrParamInterval = 0x06;    // ParamIntervalError: wrong password (-> InvalidPassword), bad clock
-        public const byte ErrTooMuchData = 0x08;      // TooManyDataError: answer would exceed 255 bytes
-
-        // The service password goes to param 51 (firmware session, BasicDevice) or 383 (R_PasswordIot, NB-IoT).
-        static readonly ushort[] PasswordParams = { 51, 383 };
-        static readonly byte[] BroadcastMarker = { 0xF0, 0x0F, 0x0F, 0xF0 };
-        const int BroadcastLength = 11; // F0 0F 0F F0, 5 zero bytes, CRC16 (NetworkUtilities.cs:28-33)
-        const byte FcAddress = 254;     // FunctionCodeZendadexNEO.Address
+        static readonly Dictionary<string, IProtocolAnswerer> Protocols = typeof(StandIn).Assembly.GetTypes()
+            .Where(t => typeof(IProtocolAnswerer).IsAssignableFrom(t) && !t.IsAbstract)
+            .Select(t => (IProtocolAnswerer)Activator.CreateInstance(t))
+            .ToDictionary(p => p.Name, StringComparer.OrdinalIgnoreCase);
 
         public StandInTable Table { get; }
 
@@ -162,7 +166,7 @@ namespace DeviceStandIn
 
         public Task RunAsync(SerialPort port, CancellationToken ct) => RunAsync(port.BaseStream, ct);
 
-        /// <summary>Reads, reassembles and answers frames until ct is cancelled or the stream ends.</summary>
+        /// <summary>Reads requests, each ended by a silence of FrameGapMs, and answers them until ct is cancelled or the stream ends.</summary>
         public async Task RunAsync(Stream stream, CancellationToken ct)
         {
             var buf = new List<byte>();
@@ -171,11 +175,19 @@ namespace DeviceStandIn
             while (!ct.IsCancellationRequested)
             {
                 pending ??= stream.ReadAsync(chunk, 0, chunk.Length, ct);
-                if (buf.Count > 0 && await Task.WhenAny(pending, Task.Delay(SilenceMs, ct)) != pending)
+                if (buf.Count > 0 && await Task.WhenAny(pending, Task.Delay(FrameGapMs, ct)) != pending)
                 {
-                    if (!ct.IsCancellationRequested)
-                        Log?.Invoke("drop after silence: " + Hex(buf));
+                    if (ct.IsCancellationRequested)
+                        break;
+                    var frame = buf.ToArray();
                     buf.Clear();
+                    var answer = Answer(frame);
+                    Log?.Invoke("rx " + Hex(frame) + (answer == null ? "  (silent)" : "\ntx " + Hex(answer)));
+                    if (answer != null)
+                    {
+                        await stream.WriteAsync(answer, 0, answer.Length, ct);
+                        await stream.FlushAsync(ct);
+                    }
                     continue;
                 }
                 int n;
@@ -184,152 +196,24 @@ namespace DeviceStandIn
                 pending = null;
                 if (n <= 0) break;
                 buf.AddRange(chunk.Take(n));
-
-                byte[] frame;
-                while ((frame = TakeFrame(buf, Log)) != null)
-                {
-                    var answer = Answer(frame);
-                    Log?.Invoke("rx " + Hex(frame) + (answer == null ? "  (silent)" : "\ntx " + Hex(answer)));
-                    if (answer != null)
-                    {
-                        await stream.WriteAsync(answer, 0, answer.Length, ct);
-                        await stream.FlushAsync(ct);
-                    }
-                }
             }
         }
 
-        /// <summary>Cuts one whole frame off the front of buf, or returns null to wait for more bytes.</summary>
-        static byte[] TakeFrame(List<byte> buf, Action<string> log)
+        /// <summary>The answer to one whole request: the first device of the table that answers it, or null.</summary>
+        public byte[] Answer(byte[] request)
         {
-            if (buf.Count < 6) return null;
-            int len = buf.Take(4).SequenceEqual(BroadcastMarker) ? BroadcastLength : buf[5];
-            if (len < 10) // cannot be a frame: drop all, as a device that lost sync would
-            {
-                log?.Invoke("drop (length byte < 10): " + Hex(buf));
-                buf.Clear();
-                return null;
-            }
-            if (buf.Count < len) return null;
-            var frame = buf.Take(len).ToArray();
-            buf.RemoveRange(0, len);
-            return frame;
-        }
-
-        /// <summary>The answer to one whole request frame, or null when the device stays silent.</summary>
-        public byte[] Answer(byte[] req)
-        {
-            if (req == null || req.Length < 10 || !CrcOk(req)) return null;
             lock (Table)
             {
-                if (req.Take(4).SequenceEqual(BroadcastMarker))
+                foreach (var device in Table.Devices)
                 {
-                    // Address broadcast: only meant for a single device on the line. The answer has the
-                    // request's shape: marker, fc 254, serial as 4 BCD bytes right before the CRC
-                    // (NetworkUtilities.cs:64-83 reads the 4 bytes before the CRC, reversed, as BCD).
-                    var dev = Table.Devices.FirstOrDefault(d => IsZendadex(d));
-                    if (dev == null) return null;
-                    return WithCrc(BroadcastMarker.Concat(new[] { FcAddress }).Concat(Bcd(dev.Serial)).ToArray());
+                    if (!Protocols.TryGetValue(device.Protocol ?? "", out var protocol))
+                        continue;
+                    var answer = protocol.Answer(device, request);
+                    if (answer != null)
+                        return answer;
                 }
-                if (req[5] != req.Length) return null;
-                var device = Table.Devices.FirstOrDefault(d => IsZendadex(d) && Bcd(d.Serial).SequenceEqual(req.Take(4)));
-                return device == null ? null : Zendadex(device, req);
+                return null;
             }
-        }
-
-        static bool IsZendadex(StandInDevice d) => string.Equals(d.Protocol ?? "ZendadexNEO", "ZendadexNEO", StringComparison.OrdinalIgnoreCase);
-
-        // Request: SN(4 BCD) fc L param data ID(2) CRC(2); param 4 bytes LE, 2 for fc 10/11, none for fc 4/5.
-        byte[] Zendadex(StandInDevice dev, byte[] req)
-        {
-            byte fc = req[4];
-            var p = req.Skip(6).Take(req.Length - 10).ToArray(); // param + data
-            switch (fc)
-            {
-                case 1: // read current value by 4-byte mask
-                {
-                    if (p.Length != 4) return Error(req, ErrLength);
-                    var v = StandInDevice.Get(dev.Current, BitConverter.ToUInt32(p, 0));
-                    return v == null ? Error(req, ErrBitmask) : Reply(req, v);
-                }
-                case 10: // read parameter by 2-byte number
-                {
-                    if (p.Length != 2) return Error(req, ErrLength);
-                    var v = StandInDevice.Get(dev.Parameters, BitConverter.ToUInt16(p, 0));
-                    return v == null ? Error(req, ErrParamMissing) : Reply(req, v);
-                }
-                case 4: // read clock: YY MM DD hh mm ss
-                {
-                    if (p.Length != 0) return Error(req, ErrLength);
-                    var t = dev.Now();
-                    return Reply(req, new[] { (byte)(t.Year % 100), (byte)t.Month, (byte)t.Day, (byte)t.Hour, (byte)t.Minute, (byte)t.Second });
-                }
-                case 3: // write current value: mask(4) data (not padded). Ack with the mask: the library's
-                        // "00 00" path re-reads the value at offset 2, which is only right for fc 11 (:324-329 vs :353-358).
-                {
-                    if (p.Length < 5) return Error(req, ErrLength);
-                    uint mask = BitConverter.ToUInt32(p, 0);
-                    if (StandInDevice.Get(dev.Current, mask) == null) return Error(req, ErrBitmask);
-                    if (!dev.WritesAllowed) return Error(req, ErrWriteProtected);
-                    StandInDevice.Set(dev.Current, mask, p.Skip(4).ToArray());
-                    return Reply(req, p.Take(4).ToArray());
-                }
-                case 11: // write parameter: number(2) data (zero-padded to 8/16 by the library). Ack "00 00".
-                {
-                    if (p.Length < 3) return Error(req, ErrLength);
-                    ushort param = BitConverter.ToUInt16(p, 0);
-                    var data = p.Skip(2).ToArray();
-                    if (PasswordParams.Contains(param) && !string.IsNullOrEmpty(dev.Password) && (!dev.WritesOpen || IsPassword(dev, data)))
-                    {
-                        if (!IsPassword(dev, data)) return Error(req, ErrParamInterval); // -> InvalidPassword in ZendadexUpdatingFirmwareTask.cs:222-227
-                        dev.WritesOpen = true;
-                        return Reply(req, new byte[2]);
-                    }
-                    if (StandInDevice.Get(dev.Parameters, param) == null) return Error(req, ErrParamMissing);
-                    if (!dev.WritesAllowed) return Error(req, ErrWriteProtected);
-                    StandInDevice.Set(dev.Parameters, param, data);
-                    return Reply(req, new byte[2]);
-                }
-                case 5: // write clock: YY MM DD hh mm ss, no param
-                {
-                    if (p.Length != 6) return Error(req, ErrLength);
-                    if (!dev.WritesAllowed) return Error(req, ErrWriteProtected);
-                    DateTime t;
-                    try { t = new DateTime(2000 + p[0], p[1], p[2], p[3], p[4], p[5]); }
-                    catch (ArgumentOutOfRangeException) { return Error(req, ErrParamInterval); }
-                    dev.SetClock(t);
-                    return Reply(req, new byte[2]);
-                }
-                case 14: // command: mask(4) [params]; acknowledged with the mask
-                {
-                    if (p.Length < 4) return Error(req, ErrLength);
-                    return Reply(req, p.Take(4).ToArray());
-                }
-                default:
-                    return Error(req, ErrUndefinedFcode);
-            }
-        }
-
-        static bool IsPassword(StandInDevice dev, byte[] data)
-        {
-            var pw = StandInTable.ParseHex(dev.Password);
-            return data.Length >= pw.Length && data.Take(pw.Length).SequenceEqual(pw) && data.Skip(pw.Length).All(b => b == 0);
-        }
-
-        /// <summary>SN fc L payload ID CRC, with L the exact total length and ID echoed from the request.</summary>
-        static byte[] Reply(byte[] req, byte[] payload) =>
-            payload.Length + 10 > 255 ? Error(req, ErrTooMuchData) : Frame(req, req[4], payload);
-
-        /// <summary>Error frame: SN 00 0B code ID CRC (rcv[4] == 0, code at rcv[6]; ZendadexNEOProtocol.cs:268-277).</summary>
-        static byte[] Error(byte[] req, byte code) => Frame(req, 0x00, new[] { code });
-
-        static byte[] Frame(byte[] req, byte fc, byte[] payload)
-        {
-            var f = new List<byte>(req.Take(4)) { fc, (byte)(payload.Length + 10) };
-            f.AddRange(payload);
-            f.Add(req[req.Length - 4]);
-            f.Add(req[req.Length - 3]);
-            return WithCrc(f.ToArray());
         }
 
         public static byte[] Bcd(uint serial)

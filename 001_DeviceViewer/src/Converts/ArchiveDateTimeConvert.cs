@@ -35,7 +35,7 @@ namespace DeviceViewer.Converts
                         // The result takes the form "yyyy-MM-dd : HH".
                         case VariablePeriodType.Hour: line = dateTime.ToString("yyyy-MM-dd HH").Replace(" ", " : "); break;
                         case VariablePeriodType.Day: line = dateTime.ToString("yyyy-MM-dd"); break;
-                        case VariablePeriodType.Month: line = dateTime.ToString("yyyy-MM"); break;
+                        case VariablePeriodType.Monthly: line = dateTime.ToString("yyyy-MM"); break;
                     }
                     // A period outside the three cases still yields the prefix, with no date after
                     // it.

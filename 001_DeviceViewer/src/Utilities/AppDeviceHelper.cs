@@ -67,14 +67,14 @@ namespace DeviceViewer.Utilities
 
         /// <summary>
         /// Asks the device for its type and returns a new, configured device of the matching model.
-        /// Returns null for an unlisted type value or for any status other than OK or TIMEOUT.
+        /// Returns null for an unlisted type value or for any status other than Done or NoAnswer.
         /// </summary>
         public static async Task<SlaveDevice> DefineOrDefaultAsync(SlaveDevice slaveDevice)
         {
             SlaveDevice device = null;
             SlaveVarUInt32 deviceType = ZendadexVariable.CreateDeviceTypeParam();
             var valueResult = await Variable.GetValueAsync(slaveDevice, deviceType);
-            if (valueResult.ResultStatus == TransactionResult.OK)
+            if (valueResult.ResultStatus == TransactionResult.Done)
             {
 
                 // A reply of 128 gives a BasicDevice under the bootloader name, not a metering
@@ -136,7 +136,7 @@ namespace DeviceViewer.Utilities
                     };
                 }
             }
-            else if (valueResult.ResultStatus == TransactionResult.TIMEOUT)
+            else if (valueResult.ResultStatus == TransactionResult.NoAnswer)
             {
                 device = new MarsSTKDevice
                 {
@@ -172,19 +172,19 @@ namespace DeviceViewer.Utilities
 
         public static async Task<ResultListTask<ArchiveGroupParamModel>> ReadDeviceArchiveAsync(SlaveDevice device, VariablePeriodType variablePeriodType, DateTime dateStart, DateTime dateEnd)
         {
-            GroupOfVariables group = SlaveDeviceUtilites.GetGroupOfVariables(MainGroupsOfVariables.G0, device);
+            GroupOfVariables group = SlaveDeviceUtilites.GetGroupOfVariables(MainGroupsOfVariables.ArchiveValue, device);
             ArchiveArgForTask archiveTask = new ArchiveArgForTask(variablePeriodType, dateStart, dateEnd,
-                group, NumberOfArchiveTasks.T0);
+                group, NumberOfArchiveTasks.NUMBER_ARCHIVE_1);
             return await ReadArchiveAsync(device, archiveTask);
         }
 
         /// <summary>
-        /// Reads only those G0 variables whose name matches an entry with IsVariable set. Rows
+        /// Reads only those archive variables whose name matches an entry with IsVariable set. Rows
         /// follow the group's order, and duplicate names in archiveds add nothing.
         /// </summary>
         public static async Task<ResultListTask<ArchiveGroupParamModel>> ReadDeviceArchiveAsync(SlaveDevice device, VariablePeriodType variablePeriodType, List<ArchivedParamModel> archiveds, DateTime dateStart, DateTime dateEnd)
         {
-            GroupOfVariables group = SlaveDeviceUtilites.GetGroupOfVariables(MainGroupsOfVariables.G0, device);
+            GroupOfVariables group = SlaveDeviceUtilites.GetGroupOfVariables(MainGroupsOfVariables.ArchiveValue, device);
             List<ASlaveVariable> variables = group.Where(r => archiveds.Any(i => i.IsVariable && i.Name == r.Name)).ToList();
             // The subset group copies mask, name and function codes so the request uses the same
             // addressing as the full group.
@@ -196,7 +196,7 @@ namespace DeviceViewer.Utilities
 
             select.AddRange(variables);
             ArchiveArgForTask archiveTask = new ArchiveArgForTask(variablePeriodType, dateStart, dateEnd,
-                select, NumberOfArchiveTasks.T0);
+                select, NumberOfArchiveTasks.NUMBER_ARCHIVE_1);
 
             return await ReadArchiveAsync(device, archiveTask);
         }
@@ -214,12 +214,12 @@ namespace DeviceViewer.Utilities
                 taskArchive.CallBackReport += (object sender, UniversalDeviceManager.TransactionReport.HighPriorityTaskEventArgs e) =>
                 {
                     List<ArchiveDataModel> datas = new List<ArchiveDataModel>();
-                    // ARCHIVE_EMPTY still takes the data block. Any other status leaves the list
+                    // ArchiveRecordNotPresented still takes the data block. Any other status leaves the list
                     // empty and is passed on in TransactionResult.
                     switch (e.TrResult)
                     {
-                        case TransactionResult.OK:
-                        case TransactionResult.ARCHIVE_EMPTY:
+                        case TransactionResult.Done:
+                        case TransactionResult.ArchiveRecordNotPresented:
                             datas = archive.ArchiveDataBlock;
                             break;
                     }
@@ -250,11 +250,11 @@ namespace DeviceViewer.Utilities
         }
 
         /// <summary>
-        /// One entry per G0 variable, in group order.
+        /// One entry per archive variable, in group order.
         /// </summary>
         public static List<ArchivedParamModel> GetArchivedParams(SlaveDevice device)
         {
-            GroupOfVariables group = SlaveDeviceUtilites.GetGroupOfVariables(MainGroupsOfVariables.G0, device);
+            GroupOfVariables group = SlaveDeviceUtilites.GetGroupOfVariables(MainGroupsOfVariables.ArchiveValue, device);
             return group.Select(r => new ArchivedParamModel(r.Name)).ToList();
         }
     }

@@ -288,6 +288,79 @@ namespace DeviceViewer.ViewModels
         }
 
         /// <summary>
+        /// Registers on the device the group NAME_GROUP_CURRENT that ParamAboutLoadAction reads:
+        /// the variables of its Parameters group, then those of its CurrentValue group. A group
+        /// already registered under that name is replaced.
+        /// </summary>
+        private void InitDeviceCurrentGroup(SlaveDevice device)
+        {
+            var group = new GroupOfVariables(NAME_GROUP_CURRENT);
+            foreach (var groupType in new[] { MainGroupsOfVariables.Parameters, MainGroupsOfVariables.CurrentValue })
+            {
+                var source = SlaveDeviceUtilites.GetGroupOfVariables(groupType, device);
+                if (source != null)
+                {
+                    group.AddRange(source.ToList());
+                }
+            }
+
+            device.GroupOfVariables.Remove(NAME_GROUP_CURRENT);
+            SlaveDeviceUtilites.AddGroupOfVariable(group, device);
+        }
+
+        /// <summary>
+        /// Reads the variables of the NAME_GROUP_CURRENT group one by one into AboutDeviceParams,
+        /// as name, value and unit. A variable that fails is logged and listed without a value; a
+        /// device that does not answer ends the read.
+        /// </summary>
+        public async Task ParamAboutLoadAction()
+        {
+            var device = Device;
+            var group = SlaveDeviceUtilites.GetGroupOfVariables(NAME_GROUP_CURRENT, device);
+            if (group == null)
+            {
+                SendMessageToLog("Ошибка: Не удалось получить параметры устройства!", DeviceFlashStatus.Error);
+                return;
+            }
+
+            AboutDeviceParams.Clear();
+            SendMessageToLog("Чтение параметров устройства...", DeviceFlashStatus.Info);
+
+            var isAllRead = true;
+            foreach (var variable in group)
+            {
+                var result = await Task.Run(() => Variable.GetValue(device, variable));
+                if (result.ResultStatus == TransactionResult.NoAnswer || result.ResultStatus == TransactionResult.ChannelNotReady)
+                {
+                    SendMessageToLog($"Ошибка: Устройство не отвечает! Статус: {result.ResultStatus}", DeviceFlashStatus.Error);
+                    return;
+                }
+
+                if (!result.IsSuccessfully)
+                {
+                    isAllRead = false;
+                    SendMessageToLog($"Ошибка при чтении параметра: {variable.Name} - Статус: {result.ResultStatus}!", DeviceFlashStatus.Error);
+                }
+
+                AboutDeviceParams.Add(new ParamModel
+                {
+                    Name = variable.Name,
+                    Value = result.IsSuccessfully ? variable.GetMathValueToString() : string.Empty,
+                    MeasUnit = variable.MeasUnitStr
+                });
+            }
+
+            if (isAllRead)
+            {
+                SendMessageToLog("Параметры устройства считаны!", DeviceFlashStatus.Success);
+            }
+            else
+            {
+                SendMessageToLog("Параметры устройства считаны не полностью!", DeviceFlashStatus.Warring);
+            }
+        }
+
+        /// <summary>
         /// Runs the callback at once on the dispatcher thread; on other threads it runs inline
         /// under the captured execution context.
         /// </summary>
@@ -373,7 +446,7 @@ namespace DeviceViewer.ViewModels
                 IsVisibilityProgressBar = true;
                 IsRunningReadArchive = true;
 
-                var timeSlaveVar = DeviceHelper.GetVariableOrDefault<SlaveVarDateTime>(Device, VariableIdentification.VariableName.Timestamp);
+                var timeSlaveVar = DeviceHelper.GetVariableOrDefault<SlaveVarDateTime>(Device, UniversalDeviceManager.VariableIdentification.VariableName.DATE_TIME);
                 if (timeSlaveVar == null)
                 {
                     SendMessageToLog("Ошибка: Не удалось получить параметр времени устройства!", DeviceFlashStatus.Error);
@@ -428,7 +501,7 @@ namespace DeviceViewer.ViewModels
                     }
 
                     var transResult = await AppDeviceHelper.ReadDeviceArchiveAsync(Device, peritodType, readVariables, item.DateStart, item.DateEnd);
-                    if (transResult.TransactionResult == TransactionResult.ReadOutOfBounds)
+                    if (transResult.TransactionResult == TransactionResult.ArchTypeMissingError)
                     {
 
                         SendMessageToLog("Архив не считан!\nАрхивов некоторых типов нет в устройстве.", DeviceFlashStatus.Error);
@@ -436,7 +509,7 @@ namespace DeviceViewer.ViewModels
 
                     // Any non-successful slice ends the whole read; slices already read stay in
                     // the list.
-                    if (transResult.TransactionResult != TransactionResult.Successfully)
+                    if (transResult.TransactionResult != TransactionResult.Done)
                     {
                         return;
                     }

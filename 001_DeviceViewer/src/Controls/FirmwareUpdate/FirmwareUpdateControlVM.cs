@@ -125,14 +125,14 @@ namespace DeviceViewer.Controls.FirmwareUpdate
                 IsConfigurate = true;
 
                 _appAssistant.SendMessageToLog("Началось обновления прошивки устройства, это может занять несколько минут...", DeviceFlashStatus.Info);
-                // A cancelled run normally comes back as TransactionResult.Cancel and is logged as
+                // A cancelled run normally comes back as TransactionResult.Cancelled and is logged as
                 // a warning; a thrown OperationCanceledException is swallowed without a log entry.
                 var r = await DeviceTask.UpdateFremwareAsync(device, firmware, Password, _taskProgress, _cancellationTokenSource.Token);
 
                 if (r.IsSuccessfully)
                     _appAssistant.SendMessageToLog("Прошивка устройства обновлена!", DeviceFlashStatus.Success);
                 else
-                if (r.ResultStatus == TransactionResult.Cancel)
+                if (r.ResultStatus == TransactionResult.Cancelled)
                     _appAssistant.SendMessageToLog($"Обновлении прошивки - отменино!", DeviceFlashStatus.Warring);
                 else
                     _appAssistant.SendMessageToLog($"Ошибка при обновлении прошивки устройства! {r.ResultStatus}", DeviceFlashStatus.Error);

@@ -24,7 +24,7 @@ namespace DeviceViewer.Controls.NbIot
         public readonly IAppAssistant _appAssistant;
 
         /// <summary>
-        /// The variable descriptors are never assigned in this class, yet every write action uses
+        /// The variable descriptors come from the device in InVisibility; every write action uses
         /// them, for example _apnConnection.Name or _passwordIot in SetPassword.
         /// </summary>
         private SlaveVarString _passwordIot;
@@ -674,7 +674,7 @@ namespace DeviceViewer.Controls.NbIot
 
         /// <summary>
         /// Unlocks the device by writing the service password before each protected write; returns
-        /// true only when the device answers Success. An empty password returns false without
+        /// true only when the device answers Done. An empty password returns false without
         /// logging anything, so the caller silently stops. A wrong password is logged as a warning,
         /// any other status as an error, and false is returned in both cases.
         /// </summary>
@@ -701,9 +701,9 @@ namespace DeviceViewer.Controls.NbIot
                 await Variable.SetValueAsync(_appAssistant.Device, _passwordIot, passwordIot);
             switch (resultPasswordWrite.ResultStatus)
             {
-                case TransactionResult.Success:
+                case TransactionResult.Done:
                     return true;
-                case TransactionResult.IncorrectPasswordFault:
+                case TransactionResult.InvalidPassword:
                     _appAssistant.SendMessageToLog(
                         "Неверный сервисный пароль!", DeviceViewer.Models.DeviceFlashStatus.Warring);
                     break;
@@ -714,6 +714,40 @@ namespace DeviceViewer.Controls.NbIot
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Запоминает устройство и берёт дескрипторы переменных из его карты, которые используют
+        /// команды записи. Контрол подходит только NB-IoT устройствам (IWanNBIotDevice и его
+        /// наследник RmiNBIotDevice); для других устройств дескрипторы не меняются.
+        /// </summary>
+        /// <param name="device">Подключенное устройство.</param>
+        /// <returns>true, если контрол нужно показать.</returns>
+        public bool InVisibility(SlaveDevice device)
+        {
+            _device = device;
+            if (_device is not IWanNBIotDevice nbIotDevice)
+                return false;
+
+            _passwordIot = nbIotDevice.R_PasswordIot;
+            _timeZone = nbIotDevice.R_TimeZone;
+            _range = nbIotDevice.R_Range;
+            _apnConnection = nbIotDevice.R_APNConnection;
+
+            _messageTransmissionPeriod = nbIotDevice.R_MessageTransmissionPeriod;
+            _t3412 = nbIotDevice.R_T3412;
+            _t3324 = nbIotDevice.R_T3324;
+
+            _connectionType = nbIotDevice.R_ConnectionType;
+            _networkAddress = nbIotDevice.R_MqttAddress;
+            _networkPort = nbIotDevice.R_MqttPort;
+
+            _mqttLogin = nbIotDevice.R_MqttLogin;
+            _mqttPassword = nbIotDevice.R_MqttPassword;
+            _mqttPublishTopyc = nbIotDevice.R_MqttPublishTopic;
+            _mqttSubscribeTopyc = nbIotDevice.R_MqttSubscribeTopic;
+
+            return true;
         }
 
         #endregion Методы

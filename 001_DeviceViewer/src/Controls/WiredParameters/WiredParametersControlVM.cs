@@ -465,14 +465,14 @@ namespace DeviceViewer.Controls.WiredParameters
             // command authenticates on its own and does not rely on an earlier write.
             var result = await Variable.SetValueAsync(_appAssistant.Device, _passwordIot, passwordIot);
 
-            // Only an explicit Success allows the caller to continue; AccessDenied and every other
+            // Only an explicit Done allows the caller to continue; InvalidPassword and every other
             // status are logged and return false, so the parameter is not written.
-            if (result.ResultStatus == TransactionResult.Success)
+            if (result.ResultStatus == TransactionResult.Done)
             {
                 return true;
             }
 
-            if (result.ResultStatus == TransactionResult.AccessDenied)
+            if (result.ResultStatus == TransactionResult.InvalidPassword)
             {
                 _appAssistant.SendMessageToLog("Неверный сервисный пароль!", DeviceFlashStatus.Warring);
                 return false;
@@ -480,6 +480,33 @@ namespace DeviceViewer.Controls.WiredParameters
 
             _appAssistant.SendMessageToLog($"Не удалось записать параметр! Статус: {result.ResultStatus}", DeviceFlashStatus.Error);
             return false;
+        }
+
+        /// <summary>
+        /// Запоминает устройство и берёт дескрипторы переменных из его карты, которые используют
+        /// команды записи. Контрол подходит только RMI NB-IoT (RmiNBIotDevice); для других
+        /// устройств дескрипторы не меняются.
+        /// </summary>
+        /// <param name="device">Подключенное устройство.</param>
+        /// <returns>true, если контрол нужно показать.</returns>
+        public bool InVisibility(SlaveDevice device)
+        {
+            _device = device;
+            if (_device is not RmiNBIotDevice rmiDevice)
+                return false;
+
+            _passwordIot = rmiDevice.R_PasswordIot;
+            _alarmInNormalLevel = rmiDevice.R_AlarmInNormalLevel;
+            _debouncingTimeIn1 = rmiDevice.R_DebouncingTimeIn1;
+            _debouncingTimeIn2 = rmiDevice.R_DebouncingTimeIn2;
+            _debouncingTimeIn3 = rmiDevice.R_DebouncingTimeIn3;
+            _debouncingTimeIn4 = rmiDevice.R_DebouncingTimeIn4;
+            _countMechCapacityIn1MaxM3 = rmiDevice.R_ContMechCapacityIn1MaxM3;
+            _countMechCapacityIn2MaxM3 = rmiDevice.R_ContMechCapacityIn2MaxM3;
+            _countMechCapacityIn3MaxM3 = rmiDevice.R_ContMechCapacityIn3MaxM3;
+            _countMechCapacityIn4MaxM3 = rmiDevice.R_ContMechCapacityIn4MaxM3;
+
+            return true;
         }
         #endregion
     }
