@@ -3,13 +3,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using static DeviceStandIn.StandIn;
 
 namespace DeviceStandIn
 {
     /// <summary>
     /// Zendadex NEO: SN(4 BCD) fc L param data ID(2) CRC16, L the exact frame length; the
-    /// F0 0F 0F F0 address broadcast.
+    /// F0 0F 0F F0 address broadcast; the archive (fc 6); the bootloader over params 51-54 and 64.
     /// </summary>
     public sealed class ZendadexNeoAnswerer : IProtocolAnswerer
     {
@@ -19,7 +20,8 @@ namespace DeviceStandIn
         public const byte ErrLength = 0x03;           // RequestLengthError: payload size does not fit the fc
         public const byte ErrParamMissing = 0x04;     // ParamMissingError: no such parameter
         public const byte ErrWriteProtected = 0x05;   // WrProtectedError: write without the service password
-        public const byte ErrParamInterval = 0x06;    // ParamIntervalError: wrong password (-> InvalidPassword), bad clock
+        public const byte ErrParamInterval = 0x06;    // ParamIntervalError: wrong password (-> InvalidPassword), bad clock or range, block out of turn
+        public const byte ErrArchType = 0x07;         // ArchTypeMissingError: no archive of the asked type
         public const byte ErrTooMuchData = 0x08;      // TooManyDataError: answer would exceed 255 bytes
 
         // The service password goes to param 51 (firmware session, BasicDevice) or 383 (R_PasswordIot, NB-IoT).
@@ -84,16 +86,25 @@ namespace DeviceStandIn
                     if (p.Length < 3) return Error(req, ErrLength);
                     ushort param = BitConverter.ToUInt16(p, 0);
                     var data = p.Skip(2).ToArray();
-                    if (PasswordParams.Contains(param) && !string.IsNullOrEmpty(dev.Password) && (!dev.WritesOpen || IsPassword(dev, data)))
+                    bool passwordParam = PasswordParams.Contains(param) && !string.IsNullOrEmpty(dev.Password);
+                    bool boot = param >= 51 && param <= 53 && StandInDevice.Get(dev.Parameters, 52) != null;
+                    if (passwordParam && IsPassword(dev, data))
                     {
-                        if (!IsPassword(dev, data)) return Error(req, ErrParamInterval); // -> InvalidPassword in ZendadexUpdatingFirmwareTask.cs:222-227
                         dev.WritesOpen = true;
                         return Reply(req, new byte[2]);
                     }
+                    if (passwordParam && !dev.WritesOpen && !(boot && BootloaderOpen(dev)))
+                        return Error(req, ErrParamInterval); // -> InvalidPassword in ZendadexUpdatingFirmwareTask.cs:222-227
+                    if (boot) return Bootloader(dev, req, param, data);
                     if (StandInDevice.Get(dev.Parameters, param) == null) return Error(req, ErrParamMissing);
                     if (!dev.WritesAllowed) return Error(req, ErrWriteProtected);
                     StandInDevice.Set(dev.Parameters, param, data);
                     return Reply(req, new byte[2]);
+                }
+                case 6: // archive: mask(4) type(2) start(6) end(6)
+                {
+                    if (p.Length != 18) return Error(req, ErrLength);
+                    return Archive(dev, req, p);
                 }
                 case 5: // write clock: YY MM DD hh mm ss, no param
                 {
@@ -119,6 +130,73 @@ namespace DeviceStandIn
         {
             var pw = StandInTable.ParseHex(dev.Password);
             return data.Length >= pw.Length && data.Take(pw.Length).SequenceEqual(pw) && data.Skip(pw.Length).All(b => b == 0);
+        }
+
+        // Archive answer: mask(4) and start(6) echoed (the library skips these 10 bytes), then one
+        // record per hour/day/month from start to end, both included (ZendadexReadArchiveTask
+        // stamps record i with start + i units); FF bytes where the table has no record.
+        static byte[] Archive(StandInDevice dev, byte[] req, byte[] p)
+        {
+            int type = BitConverter.ToUInt16(p, 4);
+            var archive = dev.Archive(type);
+            if (archive == null) return Error(req, ErrArchType);
+            var records = archive.Get(BitConverter.ToUInt32(p, 0));
+            if (records == null) return Error(req, ErrBitmask);
+            DateTime from, to;
+            try
+            {
+                from = new DateTime(2000 + p[6], p[7], p[8], p[9], p[10], p[11]);
+                to = new DateTime(2000 + p[12], p[13], p[14], p[15], p[16], p[17]);
+            }
+            catch (ArgumentOutOfRangeException) { return Error(req, ErrParamInterval); }
+            if (from > to) return Error(req, ErrParamInterval);
+            int first = archive.Index(type, from), last = archive.Index(type, to);
+            int size = records.Count > 0 ? records[0].Length : 4;
+            if ((last - first + 1) * size + 20 > 255) return Error(req, ErrTooMuchData);
+            var payload = new List<byte>(p.Take(4).Concat(p.Skip(6).Take(6)));
+            for (int i = first; i <= last; i++)
+                payload.AddRange(i >= 0 && i < records.Count ? records[i] : Enumerable.Repeat((byte)0xFF, size));
+            return Reply(req, payload.ToArray());
+        }
+
+        // Bootloader, as ZendadexUpdatingFirmwareTask drives it: param 51 = blockCount(2) deviceId 0
+        // starts a session; param 52 = index(2) + 16-byte blocks, index the current block (param 52
+        // read); param 53 = CRC(2) once every block is in. Open after the password, or when the
+        // device is in its bootloader (param 64 = 0x80) or param 54 byte 1 allows the upgrade.
+        static byte[] Bootloader(StandInDevice dev, byte[] req, ushort param, byte[] data)
+        {
+            if (data.Length < 3) return Error(req, ErrLength);
+            if (!dev.WritesAllowed && !BootloaderOpen(dev)) return Error(req, ErrWriteProtected);
+            int current = BitConverter.ToUInt16(StandInDevice.Get(dev.Parameters, 52).Concat(new byte[2]).ToArray(), 0);
+            if (param == 51)
+            {
+                dev.Firmware = new byte[BitConverter.ToUInt16(data, 0) * 16];
+                dev.FirmwareDeviceId = data[2];
+                dev.FirmwareCrc = null;
+                StandInDevice.Set(dev.Parameters, 52, new byte[2]);
+                return Reply(req, new byte[2]);
+            }
+            if (dev.Firmware == null) return Error(req, ErrParamInterval);
+            if (param == 52)
+            {
+                if (data.Length < 18 || (data.Length - 2) % 16 != 0) return Error(req, ErrLength);
+                int index = BitConverter.ToUInt16(data, 0), count = (data.Length - 2) / 16;
+                if (index != current || (index + count) * 16 > dev.Firmware.Length) return Error(req, ErrParamInterval);
+                Array.Copy(data, 2, dev.Firmware, index * 16, count * 16);
+                Thread.Sleep(dev.BlockWriteMs);
+                StandInDevice.Set(dev.Parameters, 52, BitConverter.GetBytes((ushort)(index + count)));
+                return Reply(req, new byte[2]);
+            }
+            if (current * 16 != dev.Firmware.Length) return Error(req, ErrParamInterval);
+            dev.FirmwareCrc = BitConverter.ToUInt16(data, 0);
+            return Reply(req, new byte[2]);
+        }
+
+        static bool BootloaderOpen(StandInDevice dev)
+        {
+            var type = StandInDevice.Get(dev.Parameters, 64);
+            var status = StandInDevice.Get(dev.Parameters, 54);
+            return (type != null && type.Length > 0 && type[0] == 0x80 && type.Skip(1).All(b => b == 0)) || (status != null && status.Length > 1 && status[1] != 0);
         }
 
         /// <summary>SN fc L payload ID CRC, with L the exact total length and ID echoed from the request.</summary>

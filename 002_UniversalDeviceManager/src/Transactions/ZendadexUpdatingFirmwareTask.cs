@@ -126,12 +126,11 @@ namespace UniversalDeviceManager.Transactions
                 // so ProcessAnswer finds the last packet by comparing it with _blockCount.
                 _indexCurrentBlock += count;
 
-                // This only raises the wait: maxWaitAnswerMS gets the shortfall below
-                // BLOCK_ANSWER_MS, e.g. 4500 for a configured 1000 ms. At 5500 or more it is left
-                // as passed in.
+                // This only raises the wait: below BLOCK_ANSWER_MS maxWaitAnswerMS becomes
+                // BLOCK_ANSWER_MS. At 5500 or more it is left as passed in.
                 if (DeviceSource.IOTimings.MaxWaitAnswerMS < BLOCK_ANSWER_MS)
                 {
-                    maxWaitAnswerMS = BLOCK_ANSWER_MS - DeviceSource.IOTimings.MaxWaitAnswerMS;
+                    maxWaitAnswerMS = BLOCK_ANSWER_MS;
                 }
 
                 return ProtocolData.MakePacketWrite(DeviceSource, DeviceSource.R_WriteSoftwareBlocks, sndBuf, block);
