@@ -180,6 +180,12 @@ namespace UniversalDeviceManager.Devices
             G_ArchiveVariable.Add(new SlaveVarFloat(InitOptions, "V2(M4) – Объем в обратном трубопроводе", "м3"));//12
             G_ArchiveVariable.Add(new SlaveVarFloat(InitOptions, "Q – тепловая энергия нарастающим итогом", "Гкал"));//13
             G_ArchiveVariable.Add(new SlaveVarFloat(InitOptions, "Tр – cуммарное время нормальной работы прибора", "час"));//14
+
+            SlaveDeviceUtilites.AddGroupOfVariable(new GroupOfVariables(MainGroupsOfVariables.CurrentValue)
+            {
+                R_DisplayContents, R_VeraionOS, R_DateTime, R_Q1, R_M1, R_M2, R_WorkingTimeTr,
+                R_CurrentValueGroup1, R_G1, R_CurrentValueGroup2, R_CurrentValueGroup3, R_CurrentValueGroup4
+            }, this);
         }
 
         /// <summary>

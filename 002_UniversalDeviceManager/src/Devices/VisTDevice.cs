@@ -581,6 +581,9 @@ namespace UniversalDeviceManager.Devices
             G_ArchiveGroup.Add(R_AbsenceOfPowerSupply);
             G_ArchiveGroup.Add(R_TotalRecordedTime);
             G_ArchiveGroup.Add(R_DownTime);
+
+            SlaveDeviceUtilites.AddGroupOfVariable(G_Group, this);
+            SlaveDeviceUtilites.AddGroupOfVariable(G_CurrentGroup, this);
         }
 
         /// <summary>

@@ -89,7 +89,7 @@ namespace UniversalDeviceManager.Transactions
                 //  pres_type
                 if (sndBuf[4] != rcvBuf[4])
                     // Ошибка ответа
-                    return KM5ProtocolUtilites.GetErrorStatus(sndBuf[4]);
+                    return KM5ProtocolUtilites.GetErrorStatus(rcvBuf[4]);
 
                 // The parser gets a copy cut to the received length, so stale bytes past the
                 // answer never reach it.
