@@ -32,9 +32,10 @@ namespace UniversalDeviceManager.Devices
             R_GetValueInKilogramm.UnitKey = VariableUnit.KILOGRAM;
             R_GetValueInKilogramm.FunctionCodeRead = 0x51;
 
-            // No unit key or unit text is set, so this reading is the one used when the device's
-            // current unit is wanted as is.
+            // No unit text is set; MASSA takes the number as the scale sends it, in its current
+            // unit.
             R_GetValue = new SlaveVarFloat("Вес", null);
+            R_GetValue.UnitKey = VariableUnit.MASSA;
             R_GetValue.FunctionCodeRead = 0x51;
 
             R_ModeCommand = new SlaveVarCommand("Команда смены единицы измерения");

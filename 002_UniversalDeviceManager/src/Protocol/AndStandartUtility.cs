@@ -13,8 +13,8 @@ namespace UniversalDeviceManager.Protocol {
 	static class AndStandartUtility {
 
 		static readonly byte[] Q_STABILITY = Encoding.ASCII.GetBytes("ST,+");
-		static readonly byte[] Q_NOT_STABILITY = Encoding.ASCII.GetBytes("ST,+");
-		static readonly byte[] Q_OVERLOAD = Encoding.ASCII.GetBytes("ST,+");
+		static readonly byte[] Q_NOT_STABILITY = Encoding.ASCII.GetBytes("US,");
+		static readonly byte[] Q_OVERLOAD = Encoding.ASCII.GetBytes("OL,");
 
 		static readonly byte[] VALUE_G = Encoding.ASCII.GetBytes("  g");
 		static readonly byte[] VALUE_KG = Encoding.ASCII.GetBytes(" kg");
@@ -95,28 +95,28 @@ namespace UniversalDeviceManager.Protocol {
 			if (measure == UnitOfMeasure.Gramm) {
 				if (variable == VariableUnit.GRAMM) return value;
 
-				if (variable == VariableUnit.KILOGRAM) return value * 1000;
+				if (variable == VariableUnit.KILOGRAM) return value / 1000;
 
 			} else if (measure == UnitOfMeasure.Kilogram) {
 
 				if (variable == VariableUnit.KILOGRAM) return value;
 
-				if (variable == VariableUnit.GRAMM) return value / 1000;
+				if (variable == VariableUnit.GRAMM) return value * 1000;
 			}
 
 			throw new NotImplementedException();
 		}
 
 		/// <summary>
-		/// Writes the nonzero bytes of the function code in little-endian order, then CR LF;
+		/// Writes the nonzero bytes of the function code, most significant first, then CR LF;
 		/// returns the packet length. sndBuf must hold the whole packet.
 		/// </summary>
 		public static int MakePacet(uint function, byte[] sndBuf)
 		{
 			var ret = new List<byte>();
-			// Zero bytes are dropped, so 81 becomes the single byte 0x51 and 4407628 becomes three
-			// bytes.
-			var A = BitConverter.GetBytes(function).Where(r => r != 0);
+			// Zero bytes are dropped, so 81 becomes the single byte 0x51 and 4407628 (0x43414C)
+			// becomes "CAL".
+			var A = BitConverter.GetBytes(function).Where(r => r != 0).Reverse();
 			ret.AddRange(A);
 			ret.Add(0x0d);// ВК
 			ret.Add(0x0a);// ПС

@@ -33,7 +33,7 @@ namespace UniversalDeviceManager.Devices.Rigol
         {
             // Each variable is told apart by its function code: 0 for the read, 1 and 2 for the
             // two commands.
-            R_GetCurrentDC = new SlaveVarFloat("Значение тока", "вольт");
+            R_GetCurrentDC = new SlaveVarFloat("Значение тока", "ампер");
             R_GetCurrentDC.FunctionCodeRead = 0u;
 
 
