@@ -335,9 +335,10 @@ namespace UniversalDeviceManager.Devices
         #region Задачи
 
         /// <summary>
-        /// Archive 0 maps to the power-profile task and archive 2 to the monthly energy task. Any
-        /// other number, or a task that reports it is not supported, returns null, so callers must
-        /// check for null before running the result.
+        /// Archive 0 maps to the power-profile task and archive 2 to the day/month energy task for
+        /// a group read with function 0x18, else to the monthly energy task. Any other number, or a
+        /// task that reports it is not supported, returns null, so callers must check for null
+        /// before running the result.
         /// </summary>
         internal override HighPriorityTask GetReadArchive(ArchiveArgForTask archiveModel, TaskProgress taskProgress = null)
         {
@@ -350,6 +351,10 @@ namespace UniversalDeviceManager.Devices
             }
             else if (archiveModel.ArchiveNumber == NumberOfArchiveTasks.NUMBER_ARCHIVE_2)
             {
+                if (MercuryThreePhaseEnergyMonthDayArchiveTask.IsTaskSupported(this, archiveModel))
+                {
+                    return new MercuryThreePhaseEnergyMonthDayArchiveTask(this, archiveModel, taskProgress);
+                }
                 if (MercuryThreePhaseEnergyMonthArchiveTask.IsTaskSupported(this, archiveModel))
                 {
                     return new MercuryThreePhaseEnergyMonthArchiveTask(this, archiveModel, taskProgress);

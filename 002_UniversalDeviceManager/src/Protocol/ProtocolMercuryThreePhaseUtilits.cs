@@ -267,7 +267,7 @@ namespace UniversalDeviceManager.Protocol
             }
             ArchiveDataModel archive = new ArchiveDataModel();
             archive.DateTime = dateTime;
-            archive.Variables.AddRange(multiArray.ToList());
+            archive.Variables.AddRange(multiArray.Select(r => r.Clone() as ASlaveVariable));
             return archive;
         }
 

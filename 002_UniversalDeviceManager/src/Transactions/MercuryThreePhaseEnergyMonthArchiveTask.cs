@@ -81,7 +81,7 @@ namespace UniversalDeviceManager.Transactions
             if (receivedBytes < 2)
                 return TransactionResult.ProtocolError;
             var statReceived = ProtocolMercuryThreePhaseUtilits.GetErrorCode(rcvBuf[1]);
-            if (statReceived != TransactionResult.Done)
+            if (receivedBytes == 4 && statReceived != TransactionResult.Done)
                 return statReceived;
             var ansBuf = new byte[receivedBytes];
             Buffer.BlockCopy(rcvBuf, 0, ansBuf, 0, ansBuf.Length);

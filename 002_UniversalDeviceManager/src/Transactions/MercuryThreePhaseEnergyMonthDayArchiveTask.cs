@@ -59,10 +59,10 @@ namespace UniversalDeviceManager.Transactions
                 return TransactionResult.NoAnswer;
             if (receivedBytes < 2)
                 return TransactionResult.ProtocolError;
-            // The second byte of the answer carries the meter's status; anything other than
-            // success is returned as is.
+            // A 4-byte answer (address, status, CRC) carries the meter's status instead of data;
+            // anything other than success is returned as is.
             var statReceived = ProtocolMercuryThreePhaseUtilits.GetErrorCode(rcvBuf[1]);
-            if (statReceived != TransactionResult.Done)
+            if (receivedBytes == 4 && statReceived != TransactionResult.Done)
                 return statReceived;
 
             var ansBuf = new byte[receivedBytes];
