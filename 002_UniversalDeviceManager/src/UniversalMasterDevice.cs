@@ -454,6 +454,9 @@ namespace UniversalDeviceManager {
                 sheduler.MsTickToNextLoop = sheduler.WatcherLocal.Elapsed.Add(MAX_RESCAN_SLAVEDEVICES_LIST);
             } else {
                 SubWorkScheduledGroup(sheduler);
+                // The next loop is due when the earliest scheduled group is; auto-update groups
+                // get the time until then.
+                sheduler.MsTickToNextLoop = sheduler.WorkingParam.Devices.SelectMany(r => r.TimeUpdateGroups).Where(r => r.UpdateEnabled).Min(r => r.TickToNextUpdate);
             }
             SubWorkGroupAutoUpdate(sheduler);
             var devs = sheduler.WorkingParam.Devices;

@@ -225,8 +225,8 @@ namespace UniversalDeviceManager
             }
         }
         /// <summary>
-        /// Writes raw bytes to any variable type with no conversion, using the task's default
-        /// lifetime.
+        /// Writes bytes to any variable type, in host order like the typed SetValue (Modbus puts
+        /// them in the variable's byte order), using the task's default lifetime.
         /// </summary>
         public static VariableResult SetBytes(SlaveDevice device, ASlaveVariable variable, byte[] value)
         {

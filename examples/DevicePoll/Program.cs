@@ -1,13 +1,18 @@
 using System;
+using System.Linq;
 using UniversalDeviceManager;
 using UniversalDeviceManager.Devices;
+using UniversalDeviceManager.Groups;
+using UniversalDeviceManager.Variables;
 
 namespace DevicePoll
 {
     /// <summary>
-    /// The library's example: creates a device by its class name, reads every variable of its map
-    /// and prints what came back.
-    /// Usage: DevicePoll port className serialOrNetworkNumber [baud]
+    /// The library's example: creates a device by its class name, runs the commands named after the
+    /// baud (command fields of its map, e.g. a session's C_OpenConnect), reads every variable of its
+    /// map and prints what came back. A protocol that reads a group in one frame reads each group of
+    /// the map at once; a map without groups has its variable fields read one by one.
+    /// Usage: DevicePoll port className serialOrNetworkNumber [baud [command...]]
     /// </summary>
     public static class Program
     {
@@ -15,7 +20,7 @@ namespace DevicePoll
         {
             if (args.Length < 3)
             {
-                Console.WriteLine("Usage: DevicePoll <port> <device class> <serial or network number> [baud]");
+                Console.WriteLine("Usage: DevicePoll <port> <device class> <serial or network number> [baud [command...]]");
                 return 2;
             }
 
@@ -31,17 +36,54 @@ namespace DevicePoll
             using (var master = new UniversalMasterDevice())
             {
                 master.AddDevice(device);
-                foreach (var group in device.GroupOfVariables.Values)
+                foreach (var name in args.Skip(4))
                 {
-                    foreach (var variable in group)
+                    if (!(device.GetType().GetField(name)?.GetValue(device) is SlaveVarCommand command))
                     {
-                        VariableResult<string> result = Variable.GetValue(device, variable);
-                        Console.WriteLine($"{group.Name} | {variable.Name} | {result.Value} | {variable.MeasUnitStr} | {result.ResultStatus}");
+                        Console.WriteLine($"Unknown command: {name}");
+                        return 2;
                     }
+                    Console.WriteLine($"{name} | {command.Name} | {Variable.RunCommand(device, command).ResultStatus}");
+                }
+
+                var groups = device.GroupOfVariables.Values.ToList();
+                if (groups.Count == 0)
+                {
+                    var fields = new GroupOfVariables("Переменные карты");
+                    fields.AddRange(device.GetType().GetFields().Select(f => f.GetValue(device)).OfType<ASlaveVariable>().ToList());
+                    groups.Add(fields);
+                }
+                foreach (var group in groups)
+                {
+                    // The fields of a map hold no contiguous block: they are read one by one.
+                    if (device.GetConnectionInfo().ProtocolData.IsProtocolMultiReadVariable && device.GroupOfVariables.Count > 0)
+                    {
+                        var result = Variable.ReadGroup(device, group);
+                        foreach (var variable in group)
+                            Print(group, variable, result.ResultStatus);
+                        continue;
+                    }
+                    foreach (var variable in group)
+                        Print(group, variable, Variable.GetValue(device, variable).ResultStatus);
                 }
                 master.RemoveDevice(device);
             }
             return 0;
+        }
+
+        /// <summary>
+        /// An array prints member by member, its reserved bytes left out.
+        /// </summary>
+        private static void Print(GroupOfVariables group, ASlaveVariable variable, TransactionResult status)
+        {
+            if (variable is SlaveVarArray array)
+            {
+                foreach (var member in array.Where(m => !(m is SlaveVarReserve)))
+                    Print(group, member, status);
+                return;
+            }
+            string value = variable.IsLoaded ? variable.GetMathValueToString() : "";
+            Console.WriteLine($"{group.Name} | {variable.Name} | {value} | {variable.MeasUnitStr} | {status}");
         }
     }
 }

@@ -235,6 +235,7 @@ namespace UniversalDeviceManager.Devices
                 MinimumTimeToProcessRequestMS = 100,
                 PacketToPacketIntervalMS = 100
             };
+            TaskReadCurrentValue = new SequentialTransactions(this, new BKT7DeviceReadCurrentVariableTask(this));
         }
         #endregion
         /// <summary>

@@ -118,11 +118,11 @@ namespace UniversalDeviceManager.Extensions
             var unit = new ConditionalUnit<TValue>(variable, unload);
 
             // Evaluated on every value change. The event fires each time the value matches, not
-            // just on the first transition.
+            // just on the first transition. IsConditional(a, b, More) holds when b > a.
             variable.VariableChangedEvent += (sender, e) =>
             {
-                if (ConditionalMatching.IsConditional(variable.Value
-                    , value
+                if (ConditionalMatching.IsConditional(value
+                    , variable.Value
                     , @operator))
                 {
                     unit.OnExpressionEvent();

@@ -7,6 +7,7 @@ using UniversalDeviceManager.Extensions.Variable;
 using UniversalDeviceManager.Variables;
 using UniversalDeviceManager.Groups;
 using UniversalDeviceManager.Devices;
+using UniversalDeviceManager.ByteConvert;
 
 namespace UniversalDeviceManager.Protocol
 {
@@ -74,8 +75,9 @@ namespace UniversalDeviceManager.Protocol
 
         #region MakePacketMultiRead
         /// <summary>
-        /// Reads the whole group in one request starting at the group's Mask; the quantity is the
-        /// sum of the cells of every member, so members are expected to be contiguous and in order.
+        /// Reads the whole group in one request starting at the group's Mask (or its first member);
+        /// the quantity is the sum of the cells of every member, so members are expected to be
+        /// contiguous and in order.
         /// </summary>
         public override int MakePacketMultiRead(
             SlaveDevice device,
@@ -87,13 +89,17 @@ namespace UniversalDeviceManager.Protocol
             if (network == null)
                 return -1;
 
-            ModbusRTUProtocol.CheckFunctionCode((byte)group.FunctionCodeRead);
+            // A group without a read code (the maps' auto-update groups, AddConditional's) is read
+            // from its first member with that member's code.
+            uint functionCode = group.FunctionCodeRead != 0 ? group.FunctionCodeRead : group[0].FunctionCodeRead;
+            uint start = group.FunctionCodeRead != 0 ? group.Mask : group[0].Mask.GetValueOrDefault();
+            ModbusRTUProtocol.CheckFunctionCode((byte)functionCode);
 
             var body = new List<byte>();
             body.Add(network.Value);
-            body.Add(Convert.ToByte(group.FunctionCodeRead));
-            body.Add((byte)(group.Mask >> 8));
-            body.Add((byte)(group.Mask & 0xFF));
+            body.Add(Convert.ToByte(functionCode));
+            body.Add((byte)(start >> 8));
+            body.Add((byte)(start & 0xFF));
 
             // Only the low 16 bits of the sum are sent; for example a total of 0x10005 cells goes
             // out as 5.
@@ -151,7 +157,7 @@ namespace UniversalDeviceManager.Protocol
                 body.Add((byte)writeBuff.Length); // byte count
             }
 
-            body.AddRange(writeBuff);
+            body.AddRange(ToVariableOrder(variable, writeBuff));
             body.AddRange(BitConverter.GetBytes(CRCHash.GetCRC16(body.ToArray())));
 
             Buffer.BlockCopy(
@@ -194,7 +200,7 @@ namespace UniversalDeviceManager.Protocol
                 var quantity = (uint)group.Sum(r => r.GetQuantityOfCells());
                 body.Add((byte)(quantity >> 8));
                 body.Add((byte)(quantity & 0xFF));
-                var data = group.SelectMany(s => s.GetDataBuffer()).ToArray();
+                var data = group.SelectMany(s => ToVariableOrder(s, s.GetDataBuffer())).ToArray();
                 // The byte count is cut to 8 bits, so data longer than 255 bytes gives a wrong
                 // count.
                 body.Add((byte)data.Length);
@@ -212,6 +218,19 @@ namespace UniversalDeviceManager.Protocol
             return body.Count();
         }
         #endregion MakePacetMultiWrite
+
+        /// <summary>
+        /// SetValue and GetDataBuffer give a value's bytes in host order; the device takes them in
+        /// the variable's byte order, the one its reads are decoded with.
+        /// </summary>
+        private static byte[] ToVariableOrder(ASlaveVariable variable, byte[] data)
+        {
+            if (variable.InitOptions == null || (data.Length != 2 && data.Length != 4 && data.Length != 8))
+                return data;
+            var ordered = (byte[])data.Clone();
+            variable.VariableValue.ReorderBytes(ordered, 0, VariableInitOptions.GetMaskBytesOrder((uint)data.Length * 8, variable.InitOptions.ByteOrder));
+            return ordered;
+        }
 
         #region ParsePacketMulti
         /// <summary>

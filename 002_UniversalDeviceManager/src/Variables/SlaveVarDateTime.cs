@@ -113,6 +113,7 @@ namespace UniversalDeviceManager.Variables
                     //если все нули значит не стоит адаптер
                     if (dataBytes.All(r => r == 0))
                     {
+                        _getDateTime = default(DateTime);
                         IsLoaded = true;
                         return IsLoaded;
                     }
@@ -178,8 +179,11 @@ namespace UniversalDeviceManager.Variables
 
         public override bool LoadBytesFromBuffer(byte[] buff)
         {
-            // Always false, so LoadValue never stores anything.
-            return false;
+            if (buff == null || buff.Length != DataSize)
+                return false;
+            VariableValue.LoadBytes(buff, 0, buff.Length);
+            IsLoaded = true;
+            return true;
         }
 
         public bool LoadValue(DateTime value)

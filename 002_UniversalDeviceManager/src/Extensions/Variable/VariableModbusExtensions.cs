@@ -6,12 +6,12 @@ namespace UniversalDeviceManager.Extensions.Variable
     public static class VariableModbusExtensions
     {
         /// <summary>
-        /// Rounds up the number of cells. For example, 20 bits in 16-bit cells gives 1 + 1 = 2. The
-        /// cast throws if InitOptions is not Modbus options.
+        /// Rounds up the number of cells. For example, 20 bits in 16-bit cells gives 1 + 1 = 2. A
+        /// variable without Modbus options counts in 16-bit registers.
         /// </summary>
         public static uint GetQuantityOfCells(this ASlaveVariable variable)
         {
-            uint cellSize = GetSegmentCellSizeBits(((ModBusSlaveVariableInitOptions)variable.InitOptions).CellStoreType);
+            uint cellSize = GetSegmentCellSizeBits((variable.InitOptions as ModBusSlaveVariableInitOptions)?.CellStoreType ?? SegmentCellType.Word);
 
             return variable.QuantityOfBits / cellSize + (uint)(variable.QuantityOfBits % cellSize != 0 ? 1 : 0);
         }
