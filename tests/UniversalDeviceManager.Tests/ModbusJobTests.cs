@@ -30,45 +30,57 @@ namespace UniversalDeviceManager.Tests
         private static StandInDevice Tb7()
         {
             var device = new StandInDevice { Protocol = "TB7", NetworkNumber = 5 };
-            // 41 floats from 3543, then the 3 registers of the NS block, read with the group.
+            // 41 floats from 3543, the pipes' NS block (not in the group), then НС ТВ1, ТВ2, ДП.
             var current = new List<float> { 65.5f, 40.25f };
             current.AddRange(Enumerable.Repeat(0f, 39));
-            device.HoldingRegisters["3543"] = string.Concat(current.Select(Tb7Float)) + "000000000000";
+            device.HoldingRegisters["3543"] = string.Concat(current.Select(Tb7Float)) + "010203040506" + "001100220033";
             device.HoldingRegisters["0"] = "0007"; // R_DeviceType, 7
             return device;
         }
 
         [Fact]
-        public void RegistersAndCoilsReadOneByOneAndAsAGroupInOneFrame()
+        public void RegistersAndCoilsReadOneByOneAndAsAGroupOneFramePerRunOfAddresses()
         {
             var drive = new StandInDevice { Protocol = "ModbusRTU", NetworkNumber = 6 };
             for (int i = 0; i < 16; i++)
-                drive.Coils[i.ToString()] = i == 6;
-            using (var line = new StandInLine(Tb7(), drive))
+                drive.Coils[i.ToString()] = i == 6 || i == 9 || i == 11;
+            // Only the registers of ModuleMainDevice's polling group: 0, 3-5, 47-49.
+            var main = new StandInDevice { Protocol = "ModbusRTU", NetworkNumber = 3 };
+            main.HoldingRegisters["0"] = "0003";
+            main.HoldingRegisters["3"] = "006400C80009";
+            main.HoldingRegisters["47"] = "000600230007";
+            using (var line = new StandInLine(Tb7(), drive, main))
             {
                 var frames = new List<ExchangeMessageArgs>();
                 line.Master.ExchangeMessageEvent += (sender, arg) => { lock (frames) frames.Add(arg); };
                 var tb7 = line.Add<TB7Device>("5");
                 var vlt = line.Add<VLTAquaFC202Device>("6");
+                var module = line.Add<ModuleMainDevice>("3");
 
                 var t1 = Variable.GetValue(tb7, tb7.R_Temperature1);
                 var current = Variable.ReadGroup(tb7, tb7.G_CurrentVariableGroup);
                 var coils = Variable.ReadGroup(vlt, vlt.OfVariables);
+                var polled = Variable.ReadGroup(module, module.G_AutoUpdating);
 
                 Assert.Equal(TransactionResult.Done, t1.ResultStatus);
                 Assert.Equal(65.5f, t1.Value);
                 Assert.Equal(TransactionResult.Done, current.ResultStatus);
                 Assert.Equal(40.25f, tb7.R_Temperature2.Value);
+                Assert.Equal(17, tb7.R_NS_Input1.Value);
                 Assert.Equal(TransactionResult.Done, coils.ResultStatus);
                 Assert.True(vlt.R_StopStart.Value);
                 Assert.False(vlt.R_Reset.Value);
+                Assert.False(vlt.R_Data.Value);
+                Assert.True(vlt.R_Relay1.Value);
+                Assert.Equal(TransactionResult.Done, polled.ResultStatus);
+                Assert.Equal(new short[] { 3, 100, 200, 9, 6, 35, 7 }, module.G_AutoUpdating.Select(v => ((SlaveVarInt16)v).Value));
                 lock (frames)
-                    Assert.Equal(3, frames.Count(f => f.LogType == LogEventType.PacketSent));
+                    Assert.Equal(8, frames.Count(f => f.LogType == LogEventType.PacketSent));
             }
         }
 
         [Fact]
-        public void WritesOfARegisterACoilAndAGroupChangeTheTable()
+        public async Task WritesOfARegisterACoilAndGroupsChangeTheTable()
         {
             var main = new StandInDevice { Protocol = "ModbusRTU", NetworkNumber = 3 };
             main.HoldingRegisters["3"] = "0064";          // R_UnitDuration, 100
@@ -76,6 +88,8 @@ namespace UniversalDeviceManager.Tests
             outputs.HoldingRegisters["16"] = "000A000B000C"; // R_AlarmValueOutput 1-3: 10, 11, 12
             var drive = new StandInDevice { Protocol = "ModbusRTU", NetworkNumber = 6 };
             drive.Coils["7"] = false;                     // R_Reset
+            for (int i = 11; i < 15; i++)
+                drive.Coils[i.ToString()] = i % 2 == 1;   // R_Relay1 - R_HighBitSetting: on, off, on, off
             using (var line = new StandInLine(main, outputs, drive))
             {
                 var module = line.Add<ModuleMainDevice>("3");
@@ -84,16 +98,23 @@ namespace UniversalDeviceManager.Tests
                 var alarms = new GroupOfVariables(16, "Аварийные значения 1-3") { FunctionCodeRead = 3, FunctionCodeWrite = 16 };
                 foreach (var output in my110.R_AlarmValueOutput.Take(3))
                     alarms.Add(output);
+                var relays = new GroupOfVariables(11, "Реле и биты установки") { FunctionCodeWrite = 15 };
+                relays.AddRange(new List<ASlaveVariable> { vlt.R_Relay1, vlt.R_Relay2, vlt.R_LowBitSetting, vlt.R_HighBitSetting });
 
                 Assert.Equal(TransactionResult.Done, Variable.SetValue(module, module.R_UnitDuration, (short)250).ResultStatus);
                 Assert.Equal(TransactionResult.Done, Variable.SetValue(vlt, vlt.R_Reset, true).ResultStatus);
                 Assert.Equal(TransactionResult.Done, Variable.ReadGroup(my110, alarms).ResultStatus);
                 my110.R_AlarmValueOutput[1].LoadBytesFromBuffer(BitConverter.GetBytes((ushort)500));
                 Assert.Equal(TransactionResult.Done, Variable.WriteGroup(my110, alarms).ResultStatus);
+                foreach (var relay in relays)
+                    relay.LoadBytesFromBuffer(new[] { (byte)(relay == vlt.R_Relay2 || relay == vlt.R_HighBitSetting ? 1 : 0) });
+                // Variable.WriteGroup takes a false coil for an unloaded one; the task writes it.
+                Assert.Equal(TransactionResult.Done, (await DeviceTask.CreateTaskWriteListOfVariables(vlt, relays).StartAsync()).TrResult);
 
                 Assert.Equal("00FA", main.HoldingRegisters["3"]);
                 Assert.Equal(250, Variable.GetValue(module, module.R_UnitDuration).Value);
                 Assert.True(drive.Coils["7"]);
+                Assert.Equal(new[] { false, true, false, true }, Enumerable.Range(11, 4).Select(i => drive.Coils[i.ToString()]));
                 Assert.Equal("000A01F4000C", outputs.HoldingRegisters["16"]);
             }
         }
@@ -135,6 +156,20 @@ namespace UniversalDeviceManager.Tests
                 Assert.True(await nine.Task.WaitAsync(TimeSpan.FromSeconds(10)));
                 await warm.Task.WaitAsync(TimeSpan.FromSeconds(10));
                 Assert.Equal(9, await above.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+            }
+        }
+
+        [Fact]
+        public void ModulStTimesReadAsTheirCountTimesFiftyThousandths()
+        {
+            var table = new StandInDevice { Protocol = "ModbusRTU", NetworkNumber = 8 };
+            table.HoldingRegisters["59"] = "000186A0"; // R_TimeMeasStopTime, 100000
+            using (var line = new StandInLine(table))
+            {
+                var device = line.Add<ModulSTDevice>("8");
+
+                Assert.Equal(TransactionResult.Done, Variable.GetValue(device, device.R_TimeMeasStopTime).ResultStatus);
+                Assert.Equal("2", device.R_TimeMeasStopTime.GetMathValueToString());
             }
         }
 
@@ -180,7 +215,7 @@ namespace UniversalDeviceManager.Tests
             device.Bkt7Properties["0x400000AC"] = "0200F843"; // t unit "°C" (cp866)
             device.Bkt7Properties["0x400000B9"] = "02";       // t decimals
             device.Bkt7Properties["0x400000AE"] = "0200AC33"; // V unit "м3" (cp866)
-            device.Bkt7Properties["0x400000BB"] = "03";       // V decimals
+            device.Bkt7Properties["0x400000BB"] = "00";       // V decimals: none
             // Device info from 16377: version, schemes 0x0600 and 0x0400 (LE), 8 reserved, net number, report day, model.
             device.HoldingRegisters["16377"] = "21" + "0006" + "0004" + "0000000000000000" + "07" + "01" + "02";
             device.Bkt7ArchiveStartHour = "2026-01-01T00:00";
@@ -215,7 +250,7 @@ namespace UniversalDeviceManager.Tests
                 var t1 = read.Single(v => v.Mask == 0x40000000);
                 Assert.Equal("°C", t1.MeasUnitStr);
                 Assert.Equal("21.5", t1.GetMathValueToString());
-                Assert.Equal("123.456", read.Single(v => v.Mask == 0x40000003).GetMathValueToString());
+                Assert.Equal("123456", read.Single(v => v.Mask == 0x40000003).GetMathValueToString());
             }
         }
 

@@ -47,10 +47,10 @@ namespace UniversalDeviceManager.Devices
             R_State.FunctionCodeRead = 3;
             R_State.FunctionCodeWrite = 6;
 
-            // Raw count is multiplied by 0.00002 on read, so a raw 50000 is shown as 1.
+            // Raw count is multiplied by 0.00002 on read (divided by 50000), so a raw 50000 is shown as 1.
             R_MeasurementTime = new SlaveVarUInt32(52, InitOptionsByte, "Время измерения", "мкс такты");
-            R_MeasurementTime.MathСoefficient = 0.00002;
-            R_MeasurementTime.MathActionWithVariable = VariableMathAction.MathMul;
+            R_MeasurementTime.MathСoefficient = 50000;
+            R_MeasurementTime.MathActionWithVariable = VariableMathAction.MathDiv;
             R_MeasurementTime.FunctionCodeRead = 3;
             
             R_InputInversion = new SlaveVarInt16(54, InitOptionsByte, "Инверсия входов");
@@ -76,8 +76,8 @@ namespace UniversalDeviceManager.Devices
             // Same scaling as the measurement time: a raw 100000 is shown as 2. Writable with
             // function code 6.
             R_TimeMeasStopTime = new SlaveVarUInt32(59, InitOptionsWord, "Время останова измерения по времени", "мкс такты");
-            R_TimeMeasStopTime.MathСoefficient = 0.00002;
-            R_TimeMeasStopTime.MathActionWithVariable = VariableMathAction.MathMul;
+            R_TimeMeasStopTime.MathСoefficient = 50000;
+            R_TimeMeasStopTime.MathActionWithVariable = VariableMathAction.MathDiv;
             R_TimeMeasStopTime.FunctionCodeRead = 3;
             R_TimeMeasStopTime.FunctionCodeWrite = 6;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UniversalDeviceManager.Devices;
 using UniversalDeviceManager.Groups;
 using UniversalDeviceManager.Transactions;
@@ -53,6 +54,12 @@ namespace UniversalDeviceManager.Protocol
         public virtual int MakePacketMultiRead(SlaveDevice device, GroupOfVariables group, byte[] sndBuf)
         {
             throw new NotImplementedException();
+        }
+
+        /// <summary>Части группы, каждая из которых читается одним пакетом MakePacketMultiRead; по умолчанию вся группа</summary>
+        public virtual IList<GroupOfVariables> GetReadParts(GroupOfVariables group)
+        {
+            return new[] { group };
         }
 
         /// <summary>

@@ -119,6 +119,30 @@ namespace UniversalDeviceManager.Protocol
         }
         #endregion MakePacketMultiRead
 
+        /// <summary>
+        /// The maps lay groups out by address, with gaps: each run of members whose addresses
+        /// follow one another is read by a request of its own. A group without gaps stays whole.
+        /// </summary>
+        public override IList<GroupOfVariables> GetReadParts(GroupOfVariables group)
+        {
+            var runs = new List<List<ASlaveVariable>>();
+            for (int i = 0; i < group.Count; i++)
+            {
+                if (i == 0 || group[i].Mask != group[i - 1].Mask + group[i - 1].GetQuantityOfCells())
+                    runs.Add(new List<ASlaveVariable>());
+                runs.Last().Add(group[i]);
+            }
+            if (runs.Count < 2)
+                return base.GetReadParts(group);
+
+            return runs.Select(run =>
+            {
+                var part = new GroupOfVariables(run[0].Mask.GetValueOrDefault(), group.Name) { FunctionCodeRead = group.FunctionCodeRead };
+                part.NewVariableList(run);
+                return part;
+            }).ToList();
+        }
+
 
         #region MakePacketWrite
         /// <summary>
@@ -201,6 +225,13 @@ namespace UniversalDeviceManager.Protocol
                 body.Add((byte)(quantity >> 8));
                 body.Add((byte)(quantity & 0xFF));
                 var data = group.SelectMany(s => ToVariableOrder(s, s.GetDataBuffer())).ToArray();
+                // Coils go packed one per bit, least significant bit first, as fc 1 reads them.
+                if (header == 0x0F)
+                {
+                    var coils = new BitArray(group.Select(s => s.GetDataBuffer().Any(b => b != 0)).ToArray());
+                    data = new byte[(coils.Length + 7) / 8];
+                    coils.CopyTo(data, 0);
+                }
                 // The byte count is cut to 8 bits, so data longer than 255 bytes gives a wrong
                 // count.
                 body.Add((byte)data.Length);

@@ -216,11 +216,11 @@ namespace UniversalDeviceManager.Transactions
 
                                             if (tag.Accuracy != null)
                                             {
-                                                // Precision is the number of decimal places. The raw
-                                                // value is divided by 10^n. Example: 2 gives a
-                                                // divisor of 100, so 1234 reads as 12.34.
+                                                // Precision is the number of decimal places n. The raw
+                                                // value is divided by 10^n: MathDiv takes n as that
+                                                // exponent. Example: 2 gives 100, so 1234 reads as 12.34.
                                                 var size = reader.ReadByte();
-                                                variable.MathСoefficient = Math.Pow(10, size);
+                                                variable.MathСoefficient = size;
                                                 variable.MathActionWithVariable =
                                                     VariableMathAction.MathDiv;
                                                 reader.ReadBytes(2);

@@ -15,6 +15,7 @@ namespace UniversalDeviceManager.Transactions
     {
         public readonly IList<ASlaveVariable> Variables;
         private readonly GroupOfVariables _group;
+        private IList<GroupOfVariables> _parts;
 
         /// <summary>
         /// Создает экземпляр задачи чтения группы переменных из устройства
@@ -35,7 +36,9 @@ namespace UniversalDeviceManager.Transactions
 
             if (ProtocolData.IsProtocolMultiReadVariable)
             {
-                return ProtocolData.MakePacketMultiRead(DeviceSource, _group, sndBuf);
+                if (trNumber == 0)
+                    _parts = ProtocolData.GetReadParts(_group);
+                return ProtocolData.MakePacketMultiRead(DeviceSource, _parts[trNumber], sndBuf);
             }
 
             if (trNumber < Variables.Count)         // если еще не запросили все переменные, надо продолжать запрос
@@ -55,7 +58,12 @@ namespace UniversalDeviceManager.Transactions
 
             if (ProtocolData.IsProtocolMultiReadVariable)
             {
-                return ProtocolData.ParsePacketMulti(_group, ref newTrNumber, sndBuf, sendedBytes, rcvBuf, receivedBytes);
+                var part = newTrNumber;
+                result = ProtocolData.ParsePacketMulti(_parts[part], ref newTrNumber, sndBuf, sendedBytes, rcvBuf, receivedBytes);
+                // Each part is one request; the next one follows a read part, 0 ends the task.
+                if (result == TransactionResult.Done && _parts.Count > 1)
+                    newTrNumber = part + 1 < _parts.Count ? part + 1 : 0;
+                return result;
             }
 
             if (newTrNumber < Variables.Count)
