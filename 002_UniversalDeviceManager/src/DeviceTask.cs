@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using UniversalDeviceManager.Devices;
@@ -66,9 +67,17 @@ namespace UniversalDeviceManager
             TaskProgress? taskProgress = null, CancellationToken cansel = default)
         {
             // Progress, when given, is reported through taskProgress; the result pairs the
-            // transaction outcome with the task's message.
-            ZendadexUpdatingFirmwareTask deviceTask = new ZendadexUpdatingFirmwareTask(device, firmwareFile, password, taskProgress);
-            return new VariableResult((await deviceTask.StartAsync(cansel)).TrResult, deviceTask.Message);
+            // transaction outcome with the task's message. The task holds the token too, so a
+            // cancel stops its block writes, and comes back as Cancelled.
+            ZendadexUpdatingFirmwareTask deviceTask = new ZendadexUpdatingFirmwareTask(device, firmwareFile, password, taskProgress, cansel);
+            try
+            {
+                return new VariableResult((await deviceTask.StartAsync(cansel)).TrResult, deviceTask.Message);
+            }
+            catch (OperationCanceledException)
+            {
+                return new VariableResult(TransactionResult.Cancelled, deviceTask.Message);
+            }
         }
     }
 }

@@ -16,11 +16,11 @@ namespace UniversalDeviceManager.Tests
     /// </summary>
     public class MercuryJobTests
     {
-        private static readonly DateTime Clock = new DateTime(2026, 1, 5, 12, 34, 56);
+        private static readonly DateTime Clock = new DateTime(2026, 1, 5, 16, 34, 56);
 
         private static StandInDevice OnePhase()
         {
-            var device = new StandInDevice { Protocol = "MercuryOnePhase", Serial = 12345678, Clock = "2026-01-05T12:34:56" };
+            var device = new StandInDevice { Protocol = "MercuryOnePhase", Serial = 12345678, Clock = "2026-01-05T16:34:56" };
             device.Mercury1Reads["0x63"] = "2305 0512 110075";
             device.Mercury1Reads["0x27"] = "00123456 00078901 00000000 00000000";
             device.Mercury1EnergyArchive["2026-01-03"] = "00120000 00070000 00000000 00000000";
@@ -33,7 +33,7 @@ namespace UniversalDeviceManager.Tests
 
         private static StandInDevice ThreePhase()
         {
-            var device = new StandInDevice { Protocol = "MercuryThreePhase", Serial = 12345678, Password = "010101010101", Clock = "2026-01-05T12:34:56" };
+            var device = new StandInDevice { Protocol = "MercuryThreePhase", Serial = 12345678, Password = "010101010101", Clock = "2026-01-05T16:34:56" };
             device.Mercury3Answers["0803"] = "090102";
             device.Mercury3Answers["050000"] = "BC004E6100000000230080CA00000000";
             device.Mercury3EnergyArchive["2025-12"] = Energy("A700C0D8000000001E00808400000000");
@@ -80,6 +80,8 @@ namespace UniversalDeviceManager.Tests
                 Assert.Equal(123456u, ((SlaveVarUInt32)device.R_ContentsTariffBatteriesEnergy[0]).Value);
                 Assert.Equal(78901u, ((SlaveVarUInt32)device.R_ContentsTariffBatteriesEnergy[1]).Value);
                 Assert.Equal(Clock, device.R_DateTime.Value);
+                // Its format NN-hh-mm-ss-dd-MM-yy: the afternoon hour prints as held.
+                Assert.Equal("05.01.2026 16-34-56", device.R_DateTime.GetMathValueToString());
                 Assert.Equal(TransactionResult.Done, clock.ResultStatus);
             }
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using DeviceStandIn;
 using UniversalDeviceManager.Devices;
@@ -131,6 +132,28 @@ namespace UniversalDeviceManager.Tests
                 Assert.Equal(file.Skip(10).Take(30 * 16), table.Firmware);
                 Assert.Equal((byte)3, table.FirmwareDeviceId);
                 Assert.Equal((ushort)0x1234, table.FirmwareCrc);
+            }
+        }
+
+        [Fact]
+        public async Task ACancelledFirmwareUpdateWritesNoMoreBlocks()
+        {
+            var table = IWanRS();
+            var file = FirmwareFile(30);
+            using (var line = new StandInLine(table))
+            {
+                var device = line.Add<IWanRSDevice>("12345678");
+                var cancel = new CancellationTokenSource();
+                var progress = new TaskProgress();
+                // Cancelled as the first packet of 12 blocks is reported.
+                progress.ValueProgressEvent += (sender, e) => cancel.Cancel();
+
+                var result = await DeviceTask.UpdateFremwareAsync(device, file, "1234", progress, cancel.Token);
+                await Task.Delay(1000);
+
+                Assert.Equal(TransactionResult.Cancelled, result.ResultStatus);
+                Assert.Equal(file.Skip(10).Take(12 * 16).Concat(new byte[18 * 16]), table.Firmware);
+                Assert.Null(table.FirmwareCrc);
             }
         }
 

@@ -19,7 +19,7 @@ namespace UniversalDeviceManager.Transactions
     public abstract class HighPriorityTask<TDevice> :HighPriorityTask where TDevice : SlaveDevice
 
     {
-        public HighPriorityTask(TDevice device,TaskProgress taskProgress=null) : base(device, taskProgress)
+        public HighPriorityTask(TDevice device,TaskProgress taskProgress=null, CancellationToken cancellationToken=default(CancellationToken)) : base(device, taskProgress, cancellationToken)
         {
             DeviceSource = device;
         }

@@ -2,6 +2,7 @@ using UniversalDeviceManager.Devices;
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Threading;
 using UniversalDeviceManager.Variables;
 using UniversalDeviceManager.Exceptions;
 using System.IO;
@@ -46,7 +47,7 @@ namespace UniversalDeviceManager.Transactions
         private short _blockCount;
         private UInt16 _indexCurrentBlock;
 
-        public ZendadexUpdatingFirmwareTask(BasicDevice device, byte[] firmwareFile, string password, TaskProgress taskProgress = null) : base(device, taskProgress)
+        public ZendadexUpdatingFirmwareTask(BasicDevice device, byte[] firmwareFile, string password, TaskProgress taskProgress = null, CancellationToken cansel = default) : base(device, taskProgress, cansel)
         {
             _firmwareFile = firmwareFile;
             _password = password;

@@ -19,15 +19,15 @@ namespace UniversalDeviceManager.Utilites
         /// <summary>
         /// Keeps only those user-format parts whose text contains a device-format part, joined with
         /// '-'. Parts are split on '-' and ':' only, so a space-separated date and time stays a
-        /// single part.
+        /// single part. The text gives the hour on a 24-hour clock (HH), as the devices' hh holds it.
         /// </summary>
-        public static string GetString(DateTime dateTime, string deviceFormat, string userFormat = "dd.MM.yyyy hh:mm:ss")
+        public static string GetString(DateTime dateTime, string deviceFormat, string userFormat = "dd.MM.yyyy HH:mm:ss")
         {
             if (string.IsNullOrEmpty(deviceFormat))
                 return dateTime.ToString(userFormat);
 
             var userParts = userFormat.Split(new char[] { '-', ':' }).ToList();
-            var deviceParts = deviceFormat.Split(new char[] { '-', ':' }).ToList();
+            var deviceParts = deviceFormat.Replace("hh", "HH").Split(new char[] { '-', ':' }).ToList();
 
             List<string> finalParts = new List<string>();
 

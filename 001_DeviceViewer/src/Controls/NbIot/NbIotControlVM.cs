@@ -703,7 +703,7 @@ namespace DeviceViewer.Controls.NbIot
             {
                 case TransactionResult.Done:
                     return true;
-                case TransactionResult.InvalidPassword:
+                case TransactionResult.ParamIntervalError:
                     _appAssistant.SendMessageToLog(
                         "Неверный сервисный пароль!", DeviceViewer.Models.DeviceFlashStatus.Warring);
                     break;

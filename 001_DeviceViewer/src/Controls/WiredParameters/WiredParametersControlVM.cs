@@ -465,14 +465,15 @@ namespace DeviceViewer.Controls.WiredParameters
             // command authenticates on its own and does not rely on an earlier write.
             var result = await Variable.SetValueAsync(_appAssistant.Device, _passwordIot, passwordIot);
 
-            // Only an explicit Done allows the caller to continue; InvalidPassword and every other
-            // status are logged and return false, so the parameter is not written.
+            // Only an explicit Done allows the caller to continue; a wrong password (the device's
+            // ParamIntervalError) and every other status are logged and return false, so the
+            // parameter is not written.
             if (result.ResultStatus == TransactionResult.Done)
             {
                 return true;
             }
 
-            if (result.ResultStatus == TransactionResult.InvalidPassword)
+            if (result.ResultStatus == TransactionResult.ParamIntervalError)
             {
                 _appAssistant.SendMessageToLog("Неверный сервисный пароль!", DeviceFlashStatus.Warring);
                 return false;
