@@ -8,8 +8,9 @@ using UniversalDeviceManager.Protocol;
 namespace UniversalDeviceManager.Transactions
 {
     /// <summary>
-    /// Reads a group either as one packet or one variable per transaction, depending on the
-    /// protocol. The variables of the group are updated in place.
+    /// Reads a group either one packet per part the protocol splits it into (GetReadParts) or one
+    /// variable per transaction, depending on the protocol. The variables of the group are updated
+    /// in place.
     /// </summary>
     public class ReadListOfVariablesTask : HighPriorityTask
     {
