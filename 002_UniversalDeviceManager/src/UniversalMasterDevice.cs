@@ -409,7 +409,7 @@ namespace UniversalDeviceManager {
         /// </summary>
         /// <param name="sheduler"></param>
         private void SubWorkScheduledGroup(ShedulerArgument sheduler) {
-            foreach (var device in sheduler.WorkingParam.Devices) {
+            foreach (var device in sheduler.WorkingParam.Devices.ToList()) {
                 // Groups are due once the local stopwatch has passed their next update time. The
                 // list is taken before any group is processed.
                 var groupsForUpdate = device.TimeUpdateGroups.Where(r => r.UpdateEnabled && sheduler.WatcherLocal.Elapsed >= r.TickToNextUpdate).ToList();
@@ -454,9 +454,9 @@ namespace UniversalDeviceManager {
                 sheduler.MsTickToNextLoop = sheduler.WatcherLocal.Elapsed.Add(MAX_RESCAN_SLAVEDEVICES_LIST);
             } else {
                 SubWorkScheduledGroup(sheduler);
-                // The next loop is due when the earliest scheduled group is; auto-update groups
-                // get the time until then.
-                sheduler.MsTickToNextLoop = sheduler.WorkingParam.Devices.SelectMany(r => r.TimeUpdateGroups).Where(r => r.UpdateEnabled).Min(r => r.TickToNextUpdate);
+                // The next loop is due when the earliest scheduled group is (as above if the last
+                // one was stopped meanwhile); auto-update groups get the time until then.
+                sheduler.MsTickToNextLoop = sheduler.WorkingParam.Devices.SelectMany(r => r.TimeUpdateGroups).Where(r => r.UpdateEnabled).Select(r => r.TickToNextUpdate).DefaultIfEmpty(sheduler.WatcherLocal.Elapsed.Add(MAX_RESCAN_SLAVEDEVICES_LIST)).Min();
             }
             SubWorkGroupAutoUpdate(sheduler);
             var devs = sheduler.WorkingParam.Devices;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using DeviceStandIn;
 using UniversalDeviceManager.Devices;
@@ -156,6 +157,69 @@ namespace UniversalDeviceManager.Tests
                 Assert.True(await nine.Task.WaitAsync(TimeSpan.FromSeconds(10)));
                 await warm.Task.WaitAsync(TimeSpan.FromSeconds(10));
                 Assert.Equal(9, await above.Task.WaitAsync(TimeSpan.FromSeconds(10)));
+            }
+        }
+
+        /// <summary>A ModuleMainDevice at the given number whose outputs' register is polled every 100 ms; each good poll releases polled.</summary>
+        private static TimeUpdatingGroup OutputsPolled(StandInLine line, string number, SemaphoreSlim polled, out ModuleMainDevice device)
+        {
+            device = Device.Create<ModuleMainDevice>(number, line.Port);
+            var timed = new TimeUpdatingGroup("Выходы") { UpdateEnabled = true, UpdatePeriod = TimeSpan.FromMilliseconds(100) };
+            timed.Add(device.R_OutputStatus);
+            device.R_OutputStatus.AutoUpdateEnabled = true;
+            timed.CallBackUpdate = (s, e) => { if (e.IsSuccessfully) polled.Release(); };
+            device.TimeUpdateGroups.Add(timed);
+            return timed;
+        }
+
+        private static StandInDevice Outputs(byte number) => new StandInDevice { Protocol = "ModbusRTU", NetworkNumber = number, HoldingRegisters = { ["5"] = "0005" } };
+
+        [Fact]
+        public async Task DevicesAddedAndRemovedWhileATimedGroupIsPolledLeaveTheLinePolling()
+        {
+            using (var line = new StandInLine(Outputs(35), Outputs(36)))
+            {
+                var firstPolled = new SemaphoreSlim(0);
+                var secondPolled = new SemaphoreSlim(0);
+                OutputsPolled(line, "35", firstPolled, out var first);
+                OutputsPolled(line, "36", secondPolled, out var second);
+                // The command is queued while a group's frame is on the line, so it runs between two scheduled groups.
+                Action duringPoll = null;
+                line.Master.ExchangeMessageEvent += (sender, arg) =>
+                {
+                    if (arg.LogType == LogEventType.PacketSent) Interlocked.Exchange(ref duringPoll, null)?.Invoke();
+                };
+                line.Master.AddDevice(first);
+                Assert.True(await firstPolled.WaitAsync(TimeSpan.FromSeconds(10)));
+
+                duringPoll = () => line.Master.AddDevice(second);
+                Assert.True(await secondPolled.WaitAsync(TimeSpan.FromSeconds(10)));
+                duringPoll = () => line.Master.RemoveDevice(second);
+                SpinWait.SpinUntil(() => Volatile.Read(ref duringPoll) == null, TimeSpan.FromSeconds(10));
+
+                Assert.Equal(TransactionResult.Done, Variable.GetValue(first, first.R_OutputStatus).ResultStatus);
+                while (firstPolled.Wait(0)) { }
+                Assert.True(await firstPolled.WaitAsync(TimeSpan.FromSeconds(10)));
+            }
+        }
+
+        [Fact]
+        public void StoppingTheLastTimedGroupWhileItIsPolledLeavesTheDeviceReadable()
+        {
+            using (var line = new StandInLine(Outputs(35)))
+            {
+                var timed = OutputsPolled(line, "35", new SemaphoreSlim(0), out var device);
+                var stopped = new ManualResetEventSlim();
+                line.Master.ExchangeMessageEvent += (sender, arg) =>
+                {
+                    if (arg.LogType == LogEventType.PacketSent && !stopped.IsSet) { timed.UpdateEnabled = false; stopped.Set(); }
+                };
+                line.Master.AddDevice(device);
+                Assert.True(stopped.Wait(TimeSpan.FromSeconds(10)));
+
+                // The first read may run right after the stopped group, the second after the next loop is set.
+                Assert.Equal(TransactionResult.Done, Variable.GetValue(device, device.R_OutputStatus).ResultStatus);
+                Assert.Equal(TransactionResult.Done, Variable.GetValue(device, device.R_OutputStatus).ResultStatus);
             }
         }
 
