@@ -195,7 +195,7 @@ namespace UniversalDeviceManager.Tests
                 duringPoll = () => line.Master.AddDevice(second);
                 Assert.True(await secondPolled.WaitAsync(TimeSpan.FromSeconds(10)));
                 duringPoll = () => line.Master.RemoveDevice(second);
-                SpinWait.SpinUntil(() => Volatile.Read(ref duringPoll) == null, TimeSpan.FromSeconds(10));
+                Assert.True(SpinWait.SpinUntil(() => Volatile.Read(ref duringPoll) == null, TimeSpan.FromSeconds(10)));
 
                 Assert.Equal(TransactionResult.Done, Variable.GetValue(first, first.R_OutputStatus).ResultStatus);
                 while (firstPolled.Wait(0)) { }
