@@ -6,7 +6,7 @@ namespace DeviceViewer.Controls.NbIot
     /// <summary>
     /// Named value range the user can tick; starts unticked.
     /// </summary>
-    public class RangeItem
+    public class RangeItem : ReactiveObject
     {
         public string Name { get; set; }
         public Range Value { get; set; }
