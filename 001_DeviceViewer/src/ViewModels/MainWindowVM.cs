@@ -361,8 +361,8 @@ namespace DeviceViewer.ViewModels
         }
 
         /// <summary>
-        /// Runs the callback at once on the dispatcher thread; on other threads it runs inline
-        /// under the captured execution context.
+        /// Runs the callback at once on the dispatcher thread; on other threads it is invoked
+        /// on the dispatcher thread.
         /// </summary>
         private void RunContextUI(Action callback)
         {
@@ -372,7 +372,7 @@ namespace DeviceViewer.ViewModels
             }
             else
             {
-                ExecutionContext.Run(ExecutionContext.Capture(), state => callback?.Invoke(), null);
+                App.Current.Dispatcher.Invoke(() => callback?.Invoke());
             }
         }
 
