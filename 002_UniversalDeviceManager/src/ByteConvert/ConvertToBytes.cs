@@ -13,6 +13,11 @@ namespace UniversalDeviceManager.ByteConvert
 				return new[] { Convert.ToByte(hex, 16) };
 			}
 
+			if (hex.Length % 2 != 0)
+			{
+				hex = "0" + hex;
+			}
+
 			var numberChars = hex.Length;
 			var bytes = new byte[numberChars / 2];
 			for (var i = 0; i < numberChars; i += 2)
