@@ -40,8 +40,7 @@ namespace UniversalDeviceManager
         /// <returns>Задача.</returns>
         public static HighPriorityTask CreateTaskReadListOfVariables(SlaveDevice slaveDevice, GroupOfVariables group, params VariableCommandParam[] commandParams)
         {
-            // The command parameters are not passed to the task.
-            return new ReadListOfVariablesTask(slaveDevice, group);
+            return new ReadListOfVariablesTask(slaveDevice, group, commandParams);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading;
 using UniversalDeviceManager.Devices;
@@ -10,23 +11,27 @@ namespace UniversalDeviceManager.Transactions
     /// <summary>
     /// Reads a group either one packet per part the protocol splits it into (GetReadParts) or one
     /// variable per transaction, depending on the protocol. The variables of the group are updated
-    /// in place.
+    /// in place. Commands given with their parameters are run first, one per transaction.
     /// </summary>
     public class ReadListOfVariablesTask : HighPriorityTask
     {
         public readonly IList<ASlaveVariable> Variables;
         private readonly GroupOfVariables _group;
         private IList<GroupOfVariables> _parts;
+        private readonly VariableCommandParam[] _commandParams;
+        private int _commandNumber;
 
         /// <summary>
         /// Создает экземпляр задачи чтения группы переменных из устройства
         /// </summary>
         /// <param name="taskSource">Слейв-устройство, из которого читается группа переменных</param>
-        public ReadListOfVariablesTask(SlaveDevice taskSource, GroupOfVariables group)
+        /// <param name="commandParams">Команды с параметрами, выполняемые перед чтением</param>
+        public ReadListOfVariablesTask(SlaveDevice taskSource, GroupOfVariables group, params VariableCommandParam[] commandParams)
             : base(taskSource, null, new CancellationToken())
         {
             _group = group;
             Variables = group;
+            _commandParams = commandParams;
         }
 
         protected internal override int WriteCommandToSndBuf(ref int trNumber, byte[] sndBuf, ref int maxWaitAnswerMS, out int firstAnswerBlockSize)
@@ -34,6 +39,19 @@ namespace UniversalDeviceManager.Transactions
             firstAnswerBlockSize = ProtocolData.GetPositionPackageSize();
 
             IsTaskCancel();
+
+            if (_commandNumber < _commandParams.Length)
+            {
+                var commandParam = _commandParams[_commandNumber];
+                return ProtocolData.MakePacketCommand(DeviceSource, commandParam.VariableCommand, commandParam.Param ?? Array.Empty<byte>(), sndBuf);
+            }
+
+            // The first read after the commands starts from the first part or variable.
+            if (_commandNumber == _commandParams.Length && _commandNumber > 0)
+            {
+                _commandNumber++;
+                trNumber = 0;
+            }
 
             if (ProtocolData.IsProtocolMultiReadVariable)
             {
@@ -56,6 +74,18 @@ namespace UniversalDeviceManager.Transactions
             var result = TransactionResult.Undefined;
 
             IsTaskCancel();
+
+            if (_commandNumber < _commandParams.Length)
+            {
+                result = ProtocolData.ParsePacketCommand(_commandParams[_commandNumber].VariableCommand, ref newTrNumber, sndBuf, sendedBytes, rcvBuf, receivedBytes);
+                // A step number above 0 keeps the exchange going to the next command or the reads.
+                if (result == TransactionResult.Done)
+                {
+                    _commandNumber++;
+                    newTrNumber = 1;
+                }
+                return result;
+            }
 
             if (ProtocolData.IsProtocolMultiReadVariable)
             {
