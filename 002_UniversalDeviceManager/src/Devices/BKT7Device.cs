@@ -815,83 +815,81 @@ namespace UniversalDeviceManager.Devices
                     R_V3_2Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
                     _flowVolumeWater++;
 
-                    // From this case on, the names written are those of the R_…_1Type variables
-                    // together with R_P3P_Type. The counters still advance as in InitTW1.
-                    R_P1_1Type.Name = "Прямое избыточное давление";
-                    R_P2_1Type.Name = "Обратное избыточное давление";
+                    R_P1_2Type.Name = "Прямое избыточное давление";
+                    R_P2_2Type.Name = "Обратное избыточное давление";
                     R_P3P_Type.Name = $"Прямое избыточное давление {_flowOverpressure}";
                     _flowOverpressure++;
 
                     break;
 
                 case 0x05:
-                    R_T1_1Type.Name = "Температура подачи";
-                    R_T2_1Type.Name = "Температура обратки";
-                    R_T3_1Type.Name = $"Температура подачи {_temperatureFlowChannel}";
+                    R_t1_2Type.Name = "Температура подачи";
+                    R_t2_2Type.Name = "Температура обратки";
+                    R_t3_2Type.Name = $"Температура подачи {_temperatureFlowChannel}";
                     _temperatureFlowChannel++;
 
-                    R_V2_1Type.Name = "Обратный обьем воды";
-                    R_V3_1Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
+                    R_V2_2Type.Name = "Обратный обьем воды";
+                    R_V3_2Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
                     _flowVolumeWater++;
 
-                    R_P1_1Type.Name = "Прямое избыточное давление";
-                    R_P2_1Type.Name = "Обратное избыточное давление";
+                    R_P1_2Type.Name = "Прямое избыточное давление";
+                    R_P2_2Type.Name = "Обратное избыточное давление";
                     R_P3P_Type.Name = $"Прямое избыточное давление {_flowOverpressure}";
                     _flowOverpressure++;
                     break;
 
                 case 0x06:
-                    R_T1_1Type.Name = "Температура подачи";
-                    R_T3_1Type.Name = $"Температура подачи {_temperatureFlowChannel}";
+                    R_t1_2Type.Name = "Температура подачи";
+                    R_t3_2Type.Name = $"Температура подачи {_temperatureFlowChannel}";
                     _temperatureFlowChannel++;
-                    R_V1_1Type.Name = "Прямой обьем воды";
-                    R_V3_1Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
+                    R_V1_2Type.Name = "Прямой обьем воды";
+                    R_V3_2Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
                     _flowVolumeWater++;
 
-                    R_P1_1Type.Name = "Прямое избыточное давление";
+                    R_P1_2Type.Name = "Прямое избыточное давление";
                     R_P3P_Type.Name = $"Прямое избыточное давление {_flowOverpressure}";
                     _flowOverpressure++;
 
                     break;
 
                 case 0x07:
-                    R_T2_1Type.Name = "Температура подачи";
-                    R_T3_1Type.Name = $"Температура подачи {_temperatureFlowChannel}";
+                    R_t2_2Type.Name = "Температура подачи";
+                    R_t3_2Type.Name = $"Температура подачи {_temperatureFlowChannel}";
                     _temperatureFlowChannel++;
-                    R_V2_1Type.Name = "Прямой обьем воды";
-                    R_V3_1Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
+                    R_V2_2Type.Name = "Прямой обьем воды";
+                    R_V3_2Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
                     _flowVolumeWater++;
-                    R_P2_1Type.Name = "Прямое избыточное давление";
+                    R_P2_2Type.Name = "Прямое избыточное давление";
                     R_P3P_Type.Name = $"Прямое избыточное давление {_flowOverpressure}";
                     _flowOverpressure++;
 
                     break;
 
                 case 0x08:
-                    R_T1_1Type.Name = "Температура подачи";
-                    R_T2_1Type.Name = $"Температура подачи {_temperatureFlowChannel}";
+                    R_t1_2Type.Name = "Температура подачи";
+                    R_t2_2Type.Name = $"Температура подачи {_temperatureFlowChannel}";
                     _temperatureFlowChannel++;
-                    R_T3_1Type.Name = $"Температура подачи {_temperatureFlowChannel}";
+                    R_t3_2Type.Name = $"Температура подачи {_temperatureFlowChannel}";
                     _temperatureFlowChannel++;
 
-                    R_V1_1Type.Name = "Прямой обьем воды";
-                    R_V2_1Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
+                    R_V1_2Type.Name = "Прямой обьем воды";
+                    R_V2_2Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
                     _flowVolumeWater++;
-                    R_V3_1Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
+                    R_V3_2Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
                     _flowVolumeWater++;
 
-                    R_P1_1Type.Name = "Прямое избыточное давление";
-                    R_P2_1Type.Name = $"Прямое избыточное давление {_flowOverpressure}";
+                    R_P1_2Type.Name = "Прямое избыточное давление";
+                    R_P2_2Type.Name = $"Прямое избыточное давление {_flowOverpressure}";
                     _flowOverpressure++;
                     R_P3P_Type.Name = $"Прямое избыточное давление {_flowOverpressure}";
                     _flowOverpressure++;
                     break;
 
                 case 0x09:
-                    R_V1_1Type.Name = "Прямой обьем воды";
-                    R_V2_1Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
+                    R_V1_2Type.Name = "Прямой обьем воды";
+                    R_V2_2Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
                     _flowVolumeWater++;
-                    R_V3_1Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
+                    R_V3_2Type.Name = $"Прямой обьем воды {_flowVolumeWater}";
                     _flowVolumeWater++;
 
                     break;
