@@ -65,9 +65,8 @@ namespace UniversalDeviceManager.Devices
             // The inherited water variable is removed before it is replaced, so the group never
             // holds both the old and the new object under one mask.
             currentValuesGroup.Remove(R_WaterValue);
-            // The unit key here is cubic metres per hour, while the archive copy below uses cubic
-            // metres.
-            R_WaterValue = new SlaveVarFloat(0x00000080, InitOptions, "Объем воды", "м3") { NameKey = VariableIdentification.VariableName.WATER_VALUE, UnitKey = VariableIdentification.VariableUnit.CUBIC_METER_HOUR, FunctionCodeRead = 1 };
+            // The unit key here is cubic metres, the same as the archive copy below.
+            R_WaterValue = new SlaveVarFloat(0x00000080, InitOptions, "Объем воды", "м3") { NameKey = VariableIdentification.VariableName.WATER_VALUE, UnitKey = VariableIdentification.VariableUnit.CUBIC_METER, FunctionCodeRead = 1 };
             currentValuesGroup.Add(R_WaterValue);
 
             // The archive reverse volume takes mask 0x100 and water takes 0x80, so the two never
