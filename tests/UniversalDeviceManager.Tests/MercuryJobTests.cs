@@ -111,11 +111,13 @@ namespace UniversalDeviceManager.Tests
                 var device = line.Add<MercuryOnePhaseDevice>("12345678");
 
                 var archive = await ReadArchive(device, new ArchiveArgForTask(VariablePeriodType.HalfAnHour,
-                    new DateTime(2026, 1, 5, 2, 30, 0), new DateTime(2026, 1, 5, 5, 0, 0), device.G_GroupOfArchiveHalfAnHourValue));
+                    new DateTime(2026, 1, 5, 2, 30, 0), new DateTime(2026, 1, 5, 5, 30, 0), device.G_GroupOfArchiveHalfAnHourValue));
 
-                Assert.Equal(Enumerable.Range(0, 6).Select(i => new DateTime(2026, 1, 5, 2, 30, 0).AddMinutes(30 * i)),
+                Assert.Equal(Enumerable.Range(0, 7).Select(i => new DateTime(2026, 1, 5, 2, 30, 0).AddMinutes(30 * i)),
                     archive.ArchiveDataBlock.Select(r => r.DateTime));
-                Assert.Equal(new short[] { 10, 11, 12, 13, 14, 15 }, archive.ArchiveDataBlock.Select(r => ((SlaveVarInt16)r.Variables.Single()).Value));
+                Assert.Equal(new short[] { 10, 11, 12, 13, 14, 15, 0 }, archive.ArchiveDataBlock.Select(r => ((SlaveVarInt16)r.Variables.Single()).Value));
+                // 05:30 holds no power: it reads 0 kW, and a raw 15 reads 0.2 * 15 / 0.5.
+                Assert.Equal(new[] { "6", "0" }, archive.ArchiveDataBlock.Skip(5).Select(r => r.Variables.Single().GetMathValueToString()));
             }
         }
 

@@ -258,10 +258,8 @@ namespace UniversalDeviceManager.Devices
                     return 0;
                 }
 
-                // A zero reading is not left at zero: it becomes coff / 0.5, i.e. 0.4 with the 0.2
-                // coefficient. Otherwise the raw value is scaled by coff and doubled, so a raw 15
-                // gives 0.2 * 15 / 0.5 = 6.
-                return doubleValue == 0 ? (object)(coff / 0.5) : ((coff * doubleValue) / 0.5);
+                // The raw value is scaled by coff and doubled, so a raw 15 gives 0.2 * 15 / 0.5 = 6.
+                return (coff * doubleValue) / 0.5;
 
             };
             // Both archive groups use request code 0x37, but only this one is registered with the
