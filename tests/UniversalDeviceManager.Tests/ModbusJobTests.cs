@@ -227,13 +227,17 @@ namespace UniversalDeviceManager.Tests
         public void ModulStTimesReadAsTheirCountTimesFiftyThousandths()
         {
             var table = new StandInDevice { Protocol = "ModbusRTU", NetworkNumber = 8 };
-            table.HoldingRegisters["59"] = "000186A0"; // R_TimeMeasStopTime, 100000
+            // 50-51, R_MeasurementTime 50000, 54-58, R_TimeMeasStopTime 100000, 61
+            table.HoldingRegisters["50"] = "00010002" + "0000C350" + "00050006000700080009" + "000186A0" + "000A";
             using (var line = new StandInLine(table))
             {
                 var device = line.Add<ModulSTDevice>("8");
 
                 Assert.Equal(TransactionResult.Done, Variable.GetValue(device, device.R_TimeMeasStopTime).ResultStatus);
                 Assert.Equal("2", device.R_TimeMeasStopTime.GetMathValueToString());
+                Assert.Equal(TransactionResult.Done, Variable.ReadGroup(device, device.G_AutoUpdating).ResultStatus);
+                Assert.Equal("1", device.R_MeasurementTime.GetMathValueToString());
+                Assert.Equal(9, device.R_AntiBounce.Value);
             }
         }
 

@@ -48,28 +48,28 @@ namespace UniversalDeviceManager.Devices
             R_State.FunctionCodeWrite = 6;
 
             // Raw count is multiplied by 0.00002 on read (divided by 50000), so a raw 50000 is shown as 1.
-            R_MeasurementTime = new SlaveVarUInt32(52, InitOptionsByte, "Время измерения", "мкс такты");
+            R_MeasurementTime = new SlaveVarUInt32(52, InitOptionsWord, "Время измерения", "мкс такты");
             R_MeasurementTime.MathСoefficient = 50000;
             R_MeasurementTime.MathActionWithVariable = VariableMathAction.MathDiv;
             R_MeasurementTime.FunctionCodeRead = 3;
             
-            R_InputInversion = new SlaveVarInt16(54, InitOptionsByte, "Инверсия входов");
+            R_InputInversion = new SlaveVarInt16(54, InitOptionsWord, "Инверсия входов");
             R_InputInversion.FunctionCodeRead = 3;
             R_InputInversion.FunctionCodeWrite = 6;
 
-            R_PotentialSignal = new SlaveVarInt16(55, InitOptionsByte, "Потенциальный сигнал");
+            R_PotentialSignal = new SlaveVarInt16(55, InitOptionsWord, "Потенциальный сигнал");
             R_PotentialSignal.FunctionCodeRead = 3;
             R_PotentialSignal.FunctionCodeWrite = 6;
 
-            R_StartEntry = new SlaveVarInt16(56, InitOptionsByte, "Вход старта");
+            R_StartEntry = new SlaveVarInt16(56, InitOptionsWord, "Вход старта");
             R_StartEntry.FunctionCodeRead = 3;
             R_StartEntry.FunctionCodeWrite = 6;
 
-            R_StopEntry = new SlaveVarInt16(57, InitOptionsByte, "Вход стопа");
+            R_StopEntry = new SlaveVarInt16(57, InitOptionsWord, "Вход стопа");
             R_StopEntry.FunctionCodeRead = 3;
             R_StopEntry.FunctionCodeWrite = 6;
 
-            R_AntiBounce = new SlaveVarInt16(58, InitOptionsByte, "Антидребезг");
+            R_AntiBounce = new SlaveVarInt16(58, InitOptionsWord, "Антидребезг");
             R_AntiBounce.FunctionCodeRead = 3;
             R_AntiBounce.FunctionCodeWrite = 6;
 
@@ -83,7 +83,7 @@ namespace UniversalDeviceManager.Devices
 
             // Declared and read/write, but not added to the auto-update group below, so it is
             // refreshed only when read explicitly.
-            R_StatusOfInputs = new SlaveVarInt16(61, InitOptionsByte, "Состояние входов");
+            R_StatusOfInputs = new SlaveVarInt16(61, InitOptionsWord, "Состояние входов");
             R_StatusOfInputs.FunctionCodeRead = 3;
             R_StatusOfInputs.FunctionCodeWrite = 6;
 
@@ -118,11 +118,6 @@ namespace UniversalDeviceManager.Devices
         }
         #endregion
 
-        /// <summary>
-        /// Byte cells versus the Word cells below; which one a register uses decides how its value
-        /// is taken from the response.
-        /// </summary>
-        private readonly VariableInitOptions InitOptionsByte = new ModBusSlaveVariableInitOptions(SegmentCellType.Byte, ByteOrderType.BE_87654321);
         private readonly VariableInitOptions InitOptionsWord = new ModBusSlaveVariableInitOptions(SegmentCellType.Word, ByteOrderType.BE_87654321);
     }
 }
