@@ -32,7 +32,7 @@ namespace UniversalDeviceManager.Tests
         private static StandInDevice VisT() => StandInTable.Parse(@"{
             ""protocol"": ""BelnoVex"", ""serial"": 5, ""clock"": ""2026-01-02T03:04:05"",
             ""belnoVex"": { ""version"": 215, ""channels"": [ {
-                ""mon"": { ""C"": { ""0x01"": ""000004E2 03"", ""0x40"": ""1B8A 02"", ""0x400"": ""3C 01"" } },
+                ""mon"": { ""C"": { ""0x01"": ""000004E2 03"", ""0x40"": ""1B8A 02"", ""0x200"": ""F830 02"", ""0x400"": ""3C 01"" } },
                 ""archive"": { ""type"": ""hour"", ""mask"": ""0x4003"", ""newest"": ""2026-01-02T03:00:00"", ""rows"": [
                     ""01 0001E240 00000064"", ""01 0001E1DC 00000063"", ""01 0001E178 00000062"", ""01 0001E114 00000061"" ] }
             } ] } }").Devices[0];
@@ -81,7 +81,8 @@ namespace UniversalDeviceManager.Tests
                 Assert.Equal(TransactionResult.Done, Variable.ReadGroup(device, device.G_CurrentGroup).ResultStatus);
                 Assert.Equal(1250, ((SlaveVarInt32)device.R_VolumetricServingRate[0]).Value);
                 Assert.Equal(1000, device.R_VolumetricServingRate[0].MathСoefficient);
-                Assert.Equal(7050, ((SlaveVarUInt16)device.R_FlowTemperature[0]).Value);
+                Assert.Equal(7050, ((SlaveVarInt16)device.R_FlowTemperature[0]).Value);
+                Assert.Equal(-2000, ((SlaveVarInt16)device.R_AmbientTemperature[0]).Value);
                 Assert.Equal((byte)60, ((SlaveVarByte)device.R_SupplyPressure[0]).Value);
 
                 var archive = new ArchiveArgForTask(VariablePeriodType.Hour, new DateTime(2026, 1, 2, 1, 0, 0), new DateTime(2026, 1, 2, 2, 0, 0), device.G_ArchiveGroup);

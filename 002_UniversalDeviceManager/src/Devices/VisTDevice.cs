@@ -468,22 +468,21 @@ namespace UniversalDeviceManager.Devices
             R_MassFeedConsumption.Add(new SlaveVarInt32(InitOptions, "Расход подпитки массовый", "т/ч"));
             R_MassFeedConsumption.Add(new SlaveVarByte("Точность представления расхода подпитки"));
 
-            // Temperatures are read as unsigned 16-bit values, while the matching archive averages
-            // are signed 16-bit.
+            // Temperatures are read as signed 16-bit values, like the matching archive averages.
             R_FlowTemperature = new SlaveVarArray(0x40);
-            R_FlowTemperature.Add(new SlaveVarUInt16(InitOptions, "Темпеpатуpа подающая", "°С"));
+            R_FlowTemperature.Add(new SlaveVarInt16(InitOptions, "Темпеpатуpа подающая", "°С"));
             R_FlowTemperature.Add(new SlaveVarByte("Точность представления подающей температуры"));
 
             R_ReverseTemperature = new SlaveVarArray(0x80);
-            R_ReverseTemperature.Add(new SlaveVarUInt16(InitOptions, "Темпеpатуpа обратная", "°С"));
+            R_ReverseTemperature.Add(new SlaveVarInt16(InitOptions, "Темпеpатуpа обратная", "°С"));
             R_ReverseTemperature.Add(new SlaveVarByte("Точность представления обратной температуры"));
 
             R_TemperatureFeed = new SlaveVarArray(0x100);
-            R_TemperatureFeed.Add(new SlaveVarUInt16(InitOptions, "Темпеpатуpа подпитки", "°С"));
+            R_TemperatureFeed.Add(new SlaveVarInt16(InitOptions, "Темпеpатуpа подпитки", "°С"));
             R_TemperatureFeed.Add(new SlaveVarByte("Точность представления температуры подпитки "));
 
             R_AmbientTemperature = new SlaveVarArray(0x200);
-            R_AmbientTemperature.Add(new SlaveVarUInt16(InitOptions, "Темпеpатуpа окружающей среды", "°С"));
+            R_AmbientTemperature.Add(new SlaveVarInt16(InitOptions, "Темпеpатуpа окружающей среды", "°С"));
             R_AmbientTemperature.Add(new SlaveVarByte("Точность представления температуры окружающей среды"));
 
             // Pressures are single bytes, both for the value and for its precision.
