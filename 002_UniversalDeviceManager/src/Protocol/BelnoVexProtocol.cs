@@ -80,7 +80,7 @@ namespace UniversalDeviceManager.Protocol
         {
             if (readedBytes == 0)
                 return TransactionResult.NoAnswer;
-            string str = Encoding.ASCII.GetString(locRcvBuf);
+            string str = Encoding.ASCII.GetString(locRcvBuf, 0, readedBytes);
             return BelnoVexUtilites.СheckForErrors(str);
         }
 
@@ -88,7 +88,7 @@ namespace UniversalDeviceManager.Protocol
         {
             if (readedBytes == 0)
                 return TransactionResult.NoAnswer;
-            string str = Encoding.ASCII.GetString(locRcvBuf);
+            string str = Encoding.ASCII.GetString(locRcvBuf, 0, readedBytes);
             byte[] buff = null;
             if ((FunctionCodeBelnoVex)variable.FunctionCodeRead == FunctionCodeBelnoVex.TIME_READ)
                 buff = BelnoVexUtilites.GetTimeBytes(str);
@@ -159,7 +159,7 @@ namespace UniversalDeviceManager.Protocol
                 {
                     uint checkMask = 0;
                     int offset = 0;
-                    byte[] body = BelnoVexUtilites.GetBody(locRcvBuf);
+                    byte[] body = BelnoVexUtilites.GetBody(locRcvBuf.Take(readedBytes).ToArray());
                     for (int i = 0; i < 32; i++)
                     {
                         checkMask = (uint)1 << i;
