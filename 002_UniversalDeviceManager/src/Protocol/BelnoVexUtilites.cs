@@ -146,9 +146,8 @@ namespace UniversalDeviceManager.Protocol
             if (pacet[5] == 13 || pacet[5] == 12)           // DLC32
             {
                 start = 13;
-                // For these frames the mask takes the rest of the packet, and ToUInt32 reads only
-                // its first 4 bytes after reversing.
-                count = pacet.Length - start;
+                // For these frames the mask is the 4 bytes before the data at offset 17.
+                count = 4;
             }
             var fullMask = new byte[count];
             Buffer.BlockCopy(pacet, start, fullMask, 0, fullMask.Length);
@@ -178,11 +177,11 @@ namespace UniversalDeviceManager.Protocol
             {
                 value.ArchiveType = VariablePeriodType.Hour;
             }
-            else if (bTmp[10] == 1)
+            else if (bTmp[9] == 1)
             {
                 value.ArchiveType = VariablePeriodType.Day;
             }
-            else if (bTmp[10] == 2)
+            else if (bTmp[9] == 2)
             {
                 value.ArchiveType = VariablePeriodType.Monthly;
             }
