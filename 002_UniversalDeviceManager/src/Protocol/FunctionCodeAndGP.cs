@@ -73,7 +73,7 @@ namespace UniversalDeviceManager.Protocol
 		/// <summary>
 		/// Итого по второму байту сводки
 		/// </summary>
-		S2 = ('S' << 8) | '1',
+		S2 = ('S' << 8) | '2',
 
 		/// <summary>
 		/// Температурная поправка и коефициент линейного расширения
