@@ -185,7 +185,7 @@ namespace UniversalDeviceManager.Protocol
         public static byte[] PacketMakeCmdGroup(UInt32 functionCode)
         {
             List<byte> packet = new List<byte>() { 0x10 };
-            byte[] hexVal = BitConverter.GetBytes(functionCode).Where(r => r != 0).ToArray();
+            byte[] hexVal = BitConverter.GetBytes(functionCode).Take(2).ToArray();
             byte crc = CRCHash.CheckSumCRC(hexVal, 0, hexVal.Length);
             packet.AddRange(hexVal);
             packet.Add(crc);
@@ -247,6 +247,16 @@ namespace UniversalDeviceManager.Protocol
             return res.ToArray();
         }
 
+        private static ulong DecodeValue(byte[] buff, DataTypes type)
+        {
+            bool bcd = type == DataTypes.DigitBCD2 || type == DataTypes.DigitBCD4 || type == DataTypes.DigitBCD6
+                || type == DataTypes.DigitBCD8 || type == DataTypes.DigitBCD12;
+            ulong res = 0;
+            for (int i = buff.Length - 1; i >= 0; i--)
+                res = bcd ? res * 100 + (ulong)((buff[i] >> 4) * 10 + (buff[i] & 0x0F)) : (res << 8) | buff[i];
+            return res;
+        }
+
         public static bool LoadVariableData(BinaryReader source, GroupOfVariables group)
         {
             List<string> lst = new List<string>();
@@ -264,19 +274,15 @@ namespace UniversalDeviceManager.Protocol
                     byte[] buff = source.ReadBytes(difb.Length);
                     if (vifb.Units == UnitsVariableData.TimePoint)
                         buff = ConvertDateTime(buff, (TimePointMagnitudes)vifb.Magnitude);
-                    if (vifb.Mask != 0x6d)
+                    if (vifb.Mask != 0x6d && vifb.Units != UnitsVariableData.TimePoint)
                     {
-                        uint hres = (uint)((buff[0] & 0x0F) + 10 * (buff[0] >> 4));
-                        hres += (uint)(buff[1] & 0x0F) * 100 + (uint)(1000 * (buff[1] >> 4));
-                        hres += (uint)(buff[2] & 0x0F) * 10000 + (uint)(100_000 * (buff[2] >> 4));
-                        if (buff.Length == 4)
-                            hres += (uint)(buff[3] & 0x0F) * 1000000 + (uint)(10_000_000 * (buff[3] >> 4));
+                        ulong hres = DecodeValue(buff, difb.DataType);
 
 
                         ASlaveVariable v = group.GetVariable(vifb.Mask);
                         if (v != null && !v.IsLoaded)
                         {
-                            byte[] b = BitConverter.GetBytes(hres);
+                            byte[] b = hres <= uint.MaxValue ? BitConverter.GetBytes((uint)hres) : BitConverter.GetBytes(hres);
                             v.LoadDataFromBuffer(b, 0, b.Length);
                             lst.Add($"Value: {v.GetMathValueToString()} - Name: {v.Name}");
                         }
@@ -285,12 +291,15 @@ namespace UniversalDeviceManager.Protocol
                     {
                         ASlaveVariable v = group.GetVariable(vifb.Mask);
                         if (v != null)
+                        {
                             v.LoadDataFromBuffer(buff, 0, buff.Length);
-                        lst.Add($"Value: {v.GetMathValueToString()} - Name: {v.Name}");
+                            lst.Add($"Value: {v.GetMathValueToString()} - Name: {v.Name}");
+                        }
                     }
                 }
                 catch (Exception)
                 {
+                    break;
                 }
             }
             return false;
