@@ -283,15 +283,18 @@ namespace UniversalDeviceManager.Protocol
             if (readedBytes < 5 || readedBytes < ModbusRTUProtocol.LENGTH_SERVICE_DATA)
                 return TransactionResult.ProtocolException;
 
-            // A differing function code is taken as an exception reply, whose third byte is the
-            // error code.
-            if (locRcvBuf[1] != sndBuf[1])
-                return ModbusRTUProtocol.GetErrorCode(locRcvBuf[2]);
-
             // Running the CRC over the whole frame including its own CRC yields 0 when the frame
             // is intact.
             if (CRCHash.GetCRCModbus(locRcvBuf, 0, readedBytes) != 0)
                 return TransactionResult.DataError;
+
+            // A differing function code is taken as an exception reply, whose third byte is the
+            // error code.
+            if (locRcvBuf[1] != sndBuf[1])
+            {
+                var errorResult = ModbusRTUProtocol.GetErrorCode(locRcvBuf[2]);
+                return errorResult == TransactionResult.Done ? TransactionResult.ProtocolError : errorResult;
+            }
             
             // Write replies echo address and quantity with no data, so nothing is loaded.
             if (locRcvBuf[1] == 0x10 || locRcvBuf[1] == 0x0F)
@@ -310,9 +313,9 @@ namespace UniversalDeviceManager.Protocol
                 0,
                 (int)locRcvBuf[2]);
 
-            // Coil replies pack one coil per bit, least significant bit first; each variable gets
-            // one byte, 1 or 0.
-            if (locRcvBuf[1] == 0x01)
+            // Coil and discrete input replies pack one bit per item, least significant bit first;
+            // each variable gets one byte, 1 or 0.
+            if (locRcvBuf[1] == 0x01 || locRcvBuf[1] == 0x02)
             {
                 var signal = new BitArray(numArray);
                 // The check sums DataSize, but the loop below takes one bit per variable.
@@ -370,11 +373,14 @@ namespace UniversalDeviceManager.Protocol
             if (readedBytes < 5 || readedBytes < ModbusRTUProtocol.LENGTH_SERVICE_DATA)
                 return TransactionResult.ProtocolException;
 
-            if (locRcvBuf[1] != sndBuf[1])
-                return ModbusRTUProtocol.GetErrorCode(locRcvBuf[2]);
-
             if (CRCHash.GetCRCModbus(locRcvBuf, 0, readedBytes) != 0)
                 return TransactionResult.DataError;
+
+            if (locRcvBuf[1] != sndBuf[1])
+            {
+                var errorResult = ModbusRTUProtocol.GetErrorCode(locRcvBuf[2]);
+                return errorResult == TransactionResult.Done ? TransactionResult.ProtocolError : errorResult;
+            }
             
             if (locRcvBuf[1] == 0x06 || locRcvBuf[1] == 0x05 || locRcvBuf[1] == 0x10 || locRcvBuf[1] == 0x0F)
                 return TransactionResult.Done;
