@@ -225,11 +225,11 @@ namespace UniversalDeviceManager.Protocol
         {
             List<ArchiveDataModel> ret = new List<ArchiveDataModel>();
             int shift = 0;
-            using (MemoryStream mStream = new MemoryStream(pacet, 1, pacet.Length - 2))
+            using (MemoryStream mStream = new MemoryStream(pacet, 1, pacet.Length - LENGTH_SERVICE_DATA))
             {
                 using (BinaryReader bReader = new BinaryReader(mStream))
                 {
-                    shift = (int)mStream.Length / (variables.Sum(r => (r.DataSize)) + 6);
+                    shift = (int)mStream.Length / (variables.Sum(r => (r.DataSize)) + 7);
                     while (count-- > 0)
                     {
                         ArchiveDataModel archiveData = new ArchiveDataModel();
