@@ -200,7 +200,8 @@ namespace UniversalDeviceManager.Transactions
                                     {
                                         if (tag != null)
                                         {
-                                            if (tag.Measure != null)
+                                            if (tag.Measure != null
+                                                && !_variablesWithProperties.Any(r => r.Mask == tag.Measure.Mask))
                                             {
                                                 // The unit text is stored as a 16-bit length
                                                 // followed by that many code page 866 bytes. Two
@@ -214,7 +215,8 @@ namespace UniversalDeviceManager.Transactions
                                                 reader.ReadBytes(2);
                                             }
 
-                                            if (tag.Accuracy != null)
+                                            if (tag.Accuracy != null
+                                                && !_variablesWithProperties.Any(r => r.Mask == tag.Accuracy.Mask))
                                             {
                                                 // Precision is the number of decimal places n. The raw
                                                 // value is divided by 10^n: MathDiv takes n as that
