@@ -17,7 +17,7 @@ namespace UniversalDeviceManager.Transactions
         private readonly List<ASlaveVariable> _result;
         /// <summary>
         /// Raised with every value whose quality marks it as usable. The same list instance is
-        /// passed each time and keeps growing across cycles.
+        /// passed each time and holds only the values of the latest cycle.
         /// </summary>
         public EventHandler<List<ASlaveVariable>> Completed;
         private readonly SlaveVarBytes _variableButes;
@@ -147,6 +147,7 @@ namespace UniversalDeviceManager.Transactions
                     var buffer = new byte[rcvBuf[2]];
                     Buffer.BlockCopy(rcvBuf, ModbusRTUProtocol.LENGTH_HEDER, buffer, 0, rcvBuf[2]);
                     var index = 0;
+                    _result.Clear();
                     // Walks the masks in the order they were written. A mask missing from the
                     // device group does not advance index, so the offsets of the following entries
                     // shift.
