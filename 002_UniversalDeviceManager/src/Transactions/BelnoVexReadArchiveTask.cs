@@ -122,9 +122,9 @@ namespace UniversalDeviceManager.Transactions
 
                 _archiveArg.ArchiveDataBlock.Add(adm);
 
-                // Exact equality is required. A record time that skips past DateStart never sets 0
-                // here.
-                if (adm.DateTime == _archiveArg.DateStart)
+                // Reaching or passing DateStart sets 0 here, even when no record time equals it
+                // exactly.
+                if (adm.DateTime <= _archiveArg.DateStart)
                 {
                     newTrNumber = 0;
                   
