@@ -577,7 +577,17 @@ namespace UniversalDeviceManager
                 IsReporterEnabeled = true; // пара
                 do
                 {
-                    while (_sharedOutEventsList.TryDequeue(out Action<object> res)) res(this);
+                    while (_sharedOutEventsList.TryDequeue(out Action<object> res))
+                    {
+                        try
+                        {
+                            res(this);
+                        }
+                        catch (Exception e)
+                        {
+                            Debug.WriteLine(e);
+                        }
+                    }
                     _reportResetEvent.WaitOne();
                 }
                 while (!canselToken.IsCancellationRequested);

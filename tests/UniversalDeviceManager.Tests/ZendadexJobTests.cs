@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using UniversalDeviceManager.Devices;
+using UniversalDeviceManager.Transactions;
 using UniversalDeviceManager.Variables;
 using Xunit;
 
@@ -74,6 +76,10 @@ namespace UniversalDeviceManager.Tests
             using (var line = new StandInLine(StandInLine.Zendadex()))
             {
                 var device = line.Add<IWanNBIotDevice>("12345678");
+                // A report callback that throws leaves the later reports coming.
+                var reported = new ManualResetEventSlim();
+                new ReadHighPriorityTask(device, device.R_TimeZone) { CallBackReport = (sender, arg) => { reported.Set(); throw new InvalidOperationException(); } }.Start();
+                Assert.True(reported.Wait(TimeSpan.FromSeconds(10)));
 
                 var water = await Variable.GetValueAsync(device, device.R_WaterValue, 10);
                 var zone = Variable.GetValue(device, device.R_TimeZone);
