@@ -84,7 +84,8 @@ namespace UniversalDeviceManager.Utilites
                         {
                             phase = Phase.Days;
                             current = current.AddMonths(months);
-                            if (current.Day < officialDay && officialDay <= DateTime.DaysInMonth(current.Year, current.Month))
+                            if (current.Day < officialDay && officialDay <= DateTime.DaysInMonth(current.Year, current.Month)
+                                && current.AddDays(officialDay - current.Day) <= date2)
                                 current = current.AddDays(officialDay - current.Day);
                         }
                         else
