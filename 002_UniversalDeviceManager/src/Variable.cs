@@ -821,7 +821,7 @@ namespace UniversalDeviceManager
             if (string.IsNullOrEmpty(variable.FormatByte))
                 p = device.GetProtocol().GetUsefulDataForSend(value);
             else
-                p = ParseVariableDateTime.ConvertDateTimeToBytes(variable.Value, variable.FormatByte);
+                p = ParseVariableDateTime.ConvertDateTimeToBytes(value, variable.FormatByte);
 
             // The write uses the bytes chosen above. The task is not given the DateTime itself.
             WriteHighPriorityTask task = new WriteHighPriorityTask(device, variable, p);
@@ -834,7 +834,7 @@ namespace UniversalDeviceManager
             if (string.IsNullOrEmpty(variable.FormatByte))
                 p = device.GetProtocol().GetUsefulDataForSend(value);
             else
-                p = ParseVariableDateTime.ConvertDateTimeToBytes(variable.Value, variable.FormatByte);
+                p = ParseVariableDateTime.ConvertDateTimeToBytes(value, variable.FormatByte);
 
             WriteHighPriorityTask task = new WriteHighPriorityTask(device, variable, p);
             task.TaskMaxTimeToLifeSec = secondsTimeout;
@@ -846,7 +846,7 @@ namespace UniversalDeviceManager
             if (string.IsNullOrEmpty(variable.FormatByte))
                 p = device.GetProtocol().GetUsefulDataForSend(value);
             else
-                p = ParseVariableDateTime.ConvertDateTimeToBytes(variable.Value, variable.FormatByte);
+                p = ParseVariableDateTime.ConvertDateTimeToBytes(value, variable.FormatByte);
             return await SetValueAsync(new WriteHighPriorityTask(device, variable, p), default, 0);
         }
 
@@ -857,7 +857,7 @@ namespace UniversalDeviceManager
             if (string.IsNullOrEmpty(variable.FormatByte))
                 p = device.GetProtocol().GetUsefulDataForSend(value);
             else
-                p = ParseVariableDateTime.ConvertDateTimeToBytes(variable.Value, variable.FormatByte);
+                p = ParseVariableDateTime.ConvertDateTimeToBytes(value, variable.FormatByte);
             return await SetValueAsync(new WriteHighPriorityTask(device, variable, p), default, secondsTimeout);
         }
 
@@ -868,7 +868,7 @@ namespace UniversalDeviceManager
             if (string.IsNullOrEmpty(variable.FormatByte))
                 p = device.GetProtocol().GetUsefulDataForSend(value);
             else
-                p = ParseVariableDateTime.ConvertDateTimeToBytes(variable.Value, variable.FormatByte);
+                p = ParseVariableDateTime.ConvertDateTimeToBytes(value, variable.FormatByte);
             // This overload passes 0 as the timeout, unlike the other token-only writes, which
             // pass -1.
             return await SetValueAsync(new WriteHighPriorityTask(device, variable, p), token, 0);
@@ -881,7 +881,7 @@ namespace UniversalDeviceManager
             if (string.IsNullOrEmpty(variable.FormatByte))
                 p = device.GetProtocol().GetUsefulDataForSend(value);
             else
-                p = ParseVariableDateTime.ConvertDateTimeToBytes(variable.Value, variable.FormatByte);
+                p = ParseVariableDateTime.ConvertDateTimeToBytes(value, variable.FormatByte);
             return await SetValueAsync(new WriteHighPriorityTask(device, variable, p), token, secondsTimeout);
         }
         /// <summary>
