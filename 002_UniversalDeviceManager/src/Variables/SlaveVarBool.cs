@@ -24,7 +24,7 @@ namespace UniversalDeviceManager.Variables
         }
 
         /// <summary>
-        /// Always reads from index 0 of body, not from dataOffset. The change event fires only when
+        /// Reads from dataOffset of body. The change event fires only when
         /// a successful load flips the value.
         /// </summary>
         public override bool LoadDataFromBuffer(byte[] body, int dataOffset, int dataBlockSize)
@@ -36,7 +36,7 @@ namespace UniversalDeviceManager.Variables
             {
                 try
                 {
-                    IsLoaded = VariableValue.LoadBytes(body, 0, DataSize);
+                    IsLoaded = VariableValue.LoadBytes(body, dataOffset, DataSize);
                 }
                 catch
                 {
@@ -60,10 +60,9 @@ namespace UniversalDeviceManager.Variables
                 return false;
             }
 
-            VariableValue.LoadBytes(buff, 0, DataSize);
-            // Here IsLoaded follows the value: loading false leaves the variable unloaded and
-            // returns false.
-            IsLoaded = VariableValue.Byte0 > 0;
+            bool loaded = VariableValue.LoadBytes(buff, 0, DataSize);
+            // Here IsLoaded follows the result of the load, whatever the value.
+            IsLoaded = loaded;
 
             if (IsLoaded && (oldValue != Value))
             {
