@@ -84,8 +84,8 @@ namespace UniversalDeviceManager.Variables
                 if (IsBCD)
                     BCDConverter.BCDToByteArray(dataBytes);
 
-                // The copy starts at index 0, yet dataOffset is passed as its offset.
-                VariableValue.LoadByte(dataBytes, dataOffset);
+                // The copy starts at index 0, so 0 is passed as its offset.
+                VariableValue.LoadByte(dataBytes, 0);
 
                 IsLoaded = true;
             }
