@@ -49,7 +49,7 @@ namespace UniversalDeviceManager.Variables
             if (IsBCD)
                 BCDConverter.BCDToByteArray(tmpBuf);
 
-            // This path applies BCD, while LoadDataFromBuffer never does.
+            // This path applies BCD, as LoadDataFromBuffer does.
             IsLoaded = VariableValue.LoadBytes(tmpBuf, 0, DataSize);
 
             if (IsLoaded && oldValue != Value)
@@ -75,9 +75,12 @@ namespace UniversalDeviceManager.Variables
                 var dataBytes = new byte[DataSize];
                 System.Buffer.BlockCopy(buff, dataOffset, dataBytes, 0, dataBytes.Length);                
 
-                // The bytes are read with the configured order; the copy starts at 0 although
-                // dataOffset is passed.
-                VariableValue.LoadBytes16(dataBytes, dataOffset, _bytesOrder);
+                if (IsBCD)
+                    BCDConverter.BCDToByteArray(dataBytes);
+
+                // The bytes are read with the configured order; the copy starts at 0 because
+                // dataOffset was already applied when copying.
+                VariableValue.LoadBytes16(dataBytes, 0, _bytesOrder);
 
                 IsLoaded = true;
             }
