@@ -67,13 +67,13 @@ namespace UniversalDeviceManager.Variables
             var oldValue = Value;
             IsLoaded = false;
 
-            if (dataOffset + dataBlockSize <= buff.Length)
+            if (dataOffset + DataSize <= buff.Length)
             {
                 var dataBytes = new byte[DataSize];
-                // The copy starts at index 0 of buff, not at dataOffset.
-                System.Buffer.BlockCopy(buff, 0, dataBytes, 0, dataBytes.Length);
+                // The copy starts at dataOffset of buff.
+                System.Buffer.BlockCopy(buff, dataOffset, dataBytes, 0, dataBytes.Length);
 
-                VariableValue.LoadBytes8(dataBytes, dataOffset, _bytesOrder);
+                VariableValue.LoadBytes8(dataBytes, 0, _bytesOrder);
 
                 IsLoaded = true;
             }
