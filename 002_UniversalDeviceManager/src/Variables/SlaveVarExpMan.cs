@@ -82,14 +82,14 @@ namespace UniversalDeviceManager.Variables
             var oldValue = Value;
             IsLoaded = false;
 
-            if (dataOffset + dataBlockSize <= body.Length)
+            if (dataOffset + DataSize <= body.Length)
             {
                 byte[] tmpBuf = new byte[DataSize];
                 System.Buffer.BlockCopy(body, dataOffset, tmpBuf, 0, tmpBuf.Length);                
          
                 var var8 = new Convert8BytesBlock();
                 // Reads the two raw bytes in the configured order before packing them.
-                var8.LoadBytes2(tmpBuf, dataOffset, _bytesOrder);
+                var8.LoadBytes2(tmpBuf, 0, _bytesOrder);
 
                 // LE2_12 passes the bytes low-first; any other order swaps the arguments to
                 // CreateFloat.
