@@ -93,14 +93,12 @@ namespace UniversalDeviceManager.Variables
             var oldValue = Value;
             IsLoaded = false;
 
-            // The bounds check uses dataBlockSize, but DataSize bytes are copied.
-            if (dataOffset + dataBlockSize <= body.Length)
+            if (dataOffset + DataSize <= body.Length)
             {
                 byte[] tmpBuf = new byte[DataSize];
                 System.Buffer.BlockCopy(body, dataOffset, tmpBuf, 0, tmpBuf.Length);     
 
-                // The data is copied to index 0, yet dataOffset is still passed along.
-                VariableValue.LoadBytes4(tmpBuf, dataOffset, _bytesOrder);
+                VariableValue.LoadBytes4(tmpBuf, 0, _bytesOrder);
 
                 IsLoaded = true;
             }
