@@ -77,7 +77,7 @@ namespace UniversalDeviceManager.Variables
                 System.Buffer.BlockCopy(buff, dataOffset, dataBytes, 0, dataBytes.Length);
 
                 // Byte order without BCD conversion.
-                VariableValue.LoadBytes8(dataBytes, dataOffset, _bytesOrder);
+                VariableValue.LoadBytes8(dataBytes, 0, _bytesOrder);
 
                 IsLoaded = true;
             }
