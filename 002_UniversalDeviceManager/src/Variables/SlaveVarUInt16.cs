@@ -61,13 +61,13 @@ namespace UniversalDeviceManager.Variables
         {
             var oldVal = Value;
             Reset();
-            // Only the range is checked against dataOffset; the copy starts at 0 and the offset is
-            // passed on to LoadBytes2.
+            // The range is checked against dataOffset; the copy starts at dataOffset and is decoded
+            // from the start of the copy.
             if (dataOffset + DataSize <= buff.Length)
             {
                 var data = new byte[DataSize];
-                Buffer.BlockCopy(buff, 0, data, 0, data.Length);
-                VariableValue.LoadBytes2(data, dataOffset, _bytesOrder);
+                Buffer.BlockCopy(buff, dataOffset, data, 0, data.Length);
+                VariableValue.LoadBytes2(data, 0, _bytesOrder);
                 IsLoaded = true;
             }
 
