@@ -30,7 +30,6 @@ namespace UniversalDeviceManager.Variables
             {
                 if (IsBCD)
                 {
-                    // The Value getter decodes BCD again from the stored word.
                     var bcdVal = BCDConverter.BCDToUInt64(VariableValue.QWord0);
                     return GetValueOrDefault(bcdVal);
                 }
@@ -48,10 +47,6 @@ namespace UniversalDeviceManager.Variables
             if (buff.Length < DataSize) return IsLoaded;
             var data = new byte[DataSize];
             Buffer.BlockCopy(buff, 0, data, 0, data.Length);
-            // The loaders also convert BCD bytes before storing, so with IsBCD set the getter
-            // decodes data that is already converted.
-            if (IsBCD)
-                BCDConverter.BCDToByteArray(data);
             IsLoaded = VariableValue.LoadBytes(data, 0, DataSize);
             if (IsLoaded && oldVal != Value) ValueChangedEventOn();
             return IsLoaded;
@@ -66,10 +61,7 @@ namespace UniversalDeviceManager.Variables
             {
                 var data = new byte[DataSize];
                 Buffer.BlockCopy(buff, dataOffset, data, 0, data.Length);
-                // The conversion runs on the copy before the byte order is applied.
-                if (IsBCD)
-                    BCDConverter.BCDToByteArray(data);
-                VariableValue.LoadBytes8(data, dataOffset, _bytesOrder);
+                VariableValue.LoadBytes8(data, 0, _bytesOrder);
                 IsLoaded = true;
             }
 
