@@ -78,7 +78,7 @@ namespace UniversalDeviceManager.Variables
                 System.Buffer.BlockCopy(buff, dataOffset, dataBytes, 0, dataBytes.Length);            
 
                 // Applies the configured byte order; LoadBytesFromBuffer ignores it.
-                VariableValue.LoadBytes2(dataBytes, dataOffset, _bytesOrder);
+                VariableValue.LoadBytes2(dataBytes, 0, _bytesOrder);
 
                 IsLoaded = true;
             }

@@ -78,7 +78,7 @@ namespace UniversalDeviceManager.Variables
                 System.Buffer.BlockCopy(buff, dataOffset, dataBytes, 0, dataBytes.Length);            
 
                 // The configured byte order is applied only on this path.
-                VariableValue.LoadBytes4(dataBytes, dataOffset, _bytesOrder);
+                VariableValue.LoadBytes4(dataBytes, 0, _bytesOrder);
 
                 IsLoaded = true;
             }

@@ -66,9 +66,7 @@ namespace UniversalDeviceManager.Variables
             {
                 var data = new byte[DataSize];
                 Buffer.BlockCopy(buff, dataOffset, data, 0, data.Length);
-                // The copy already starts at dataOffset, yet the same offset is passed again with
-                // the copy.
-                VariableValue.LoadBytes3(data, dataOffset, _bytesOrder);
+                VariableValue.LoadBytes3(data, 0, _bytesOrder);
                 IsLoaded = true;
             }
 

@@ -65,7 +65,7 @@ namespace UniversalDeviceManager.Variables
                 var data = new byte[DataSize];
                 Buffer.BlockCopy(buff, dataOffset, data, 0, data.Length);
                 // The byte order from the constructor applies only on this block-and-offset path.
-                VariableValue.LoadBytes4(data, dataOffset, _bytesOrder);
+                VariableValue.LoadBytes4(data, 0, _bytesOrder);
                 IsLoaded = true;
             }
 

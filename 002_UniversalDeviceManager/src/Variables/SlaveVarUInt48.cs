@@ -62,9 +62,7 @@ namespace UniversalDeviceManager.Variables
             {
                 var data = new byte[DataSize];
                 Buffer.BlockCopy(buff, dataOffset, data, 0, data.Length);
-                // The copy already starts at dataOffset, yet dataOffset is passed again to
-                // LoadBytes6.
-                VariableValue.LoadBytes6(data, dataOffset, _bytesOrder);
+                VariableValue.LoadBytes6(data, 0, _bytesOrder);
                 IsLoaded = true;
             }
 
