@@ -360,11 +360,16 @@ namespace UniversalDeviceManager.Transactions
         }
 
         /// <summary>
-        /// Expects two hex digits per byte. An odd length throws ArgumentOutOfRangeException on the
-        /// last pair, and a non-hex digit throws FormatException.
+        /// Two hex digits per byte; an odd length gets a leading zero. A non-hex digit throws
+        /// FormatException.
         /// </summary>
         public static byte[] StringToByteArray(string hex)
         {
+            if (hex.Length % 2 != 0)
+            {
+                hex = "0" + hex;
+            }
+
             int NumberChars = hex.Length;
             byte[] bytes = new byte[NumberChars / 2];
 
