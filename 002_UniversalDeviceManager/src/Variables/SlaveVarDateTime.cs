@@ -94,15 +94,12 @@ namespace UniversalDeviceManager.Variables
             return ParseVariableDateTime.GetString(tmpDT, FormatByte);
         }
 
-        /// <summary>
-        /// The copy length is DataSize, while the bounds check uses dataBlockSize.
-        /// </summary>
         public override bool LoadDataFromBuffer(byte[] body, int dataOffset, int dataBlockSize)
         {
             var oldValue = Value;
             IsLoaded = false;
 
-            if (dataOffset + dataBlockSize <= body.Length)
+            if (dataOffset + DataSize <= body.Length)
             {
                 try
                 {
