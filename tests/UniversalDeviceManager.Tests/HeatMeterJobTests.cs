@@ -11,7 +11,7 @@ using Xunit;
 namespace UniversalDeviceManager.Tests
 {
     /// <summary>
-    /// L14 (KM5) and L18 (VisT, BelnoVex): the heat meter jobs, through the library's public calls
+    /// The KM5 and VisT (BelnoVex) heat meter jobs, through the library's public calls
     /// against the stand-in.
     /// </summary>
     public class HeatMeterJobTests

@@ -11,7 +11,7 @@ using Xunit;
 namespace UniversalDeviceManager.Tests
 {
     /// <summary>
-    /// L11, L12: the Mercury one-phase and three-phase meters, through the library's public calls
+    /// The Mercury one-phase and three-phase meters, through the library's public calls
     /// against the stand-in.
     /// </summary>
     public class MercuryJobTests

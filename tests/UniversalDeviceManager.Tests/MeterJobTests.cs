@@ -9,7 +9,7 @@ using Xunit;
 namespace UniversalDeviceManager.Tests
 {
     /// <summary>
-    /// L13, L15, L16, L17: the CE2727A meter, the M-Bus heat meter, the weighing scale and the
+    /// The CE2727A meter, the M-Bus heat meter, the weighing scale and the
     /// multimeter, through the library's public calls against the stand-in.
     /// </summary>
     public class MeterJobTests

@@ -15,7 +15,7 @@ using Xunit;
 namespace UniversalDeviceManager.Tests
 {
     /// <summary>
-    /// L7-L10: the Modbus RTU jobs (registers and coils, groups, polling, the TB7 and BKT7 archives
+    /// The Modbus RTU jobs (registers and coils, groups, polling, the TB7 and BKT7 archives
     /// and BKT7's vendor registers), through the library's public calls against the stand-in.
     /// </summary>
     public class ModbusJobTests

@@ -12,7 +12,7 @@ using Xunit;
 namespace UniversalDeviceManager.Tests
 {
     /// <summary>
-    /// L5, L6: the Zendadex NEO archive and firmware update, through the library's public calls
+    /// The Zendadex NEO archive and firmware update, through the library's public calls
     /// against the stand-in.
     /// </summary>
     public class ZendadexArchiveFirmwareTests

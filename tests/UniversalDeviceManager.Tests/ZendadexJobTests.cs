@@ -11,7 +11,7 @@ using Xunit;
 namespace UniversalDeviceManager.Tests
 {
     /// <summary>
-    /// L1-L4: the Zendadex NEO jobs, through the library's public calls against the stand-in.
+    /// The Zendadex NEO jobs, through the library's public calls against the stand-in.
     /// </summary>
     public class ZendadexJobTests
     {
