@@ -99,7 +99,7 @@ namespace UniversalDeviceManager.Devices
             // not remove it.
             R_DateTime = new SlaveVarDateTime((uint)MaskOfVar.DateTime, "Дата время")
             {
-                FunctionCodeRead = 4u,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.TimeRead,
                 FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.TimeWrite
             };
         }

@@ -83,22 +83,21 @@ namespace UniversalDeviceManager.Devices
         protected override void LoadMap()
         {
             // Built without InitOptions, unlike the other variables here, so it uses
-            // SlaveVarDateTime's own byte handling. Read code is the literal 4; writes use
-            // TestSystemState.
+            // SlaveVarDateTime's own byte handling.
             this.R_DateTime = new SlaveVarDateTime((uint)MaskOfVar.DateTime, "Дата время")
             {
                 NameKey = VariableName.DATE_TIME,
-                FunctionCodeRead = 4u,
+                FunctionCodeRead = (uint)FunctionCodeZendadexNEO.TimeRead,
                 FunctionCodeWrite = (uint)FunctionCodeZendadexNEO.TimeWrite
             };
-            // Firmware version is read with the settings code SettingByteLength10 and has no write
+            // Firmware version is read with the settings code ParamRead and has no write
             // code, so it is read-only.
             this.R_VersionOS = new SlaveVarUInt32((uint)MaskOfVar.Version,this.InitOptions, "Версия ПО")
             {
                 NameKey = VariableName.FIRMWARE_VERSION,
                 FunctionCodeRead = (uint)FunctionCodeZendadexNEO.ParamRead
             };
-            // All archive values below share AccessToArchive as their read code and the
+            // All archive values below share ArchivesRead as their read code and the
             // little-endian InitOptions, matching the group they are added to.
             this.R_EnergyHeat = new SlaveVarFloat((uint)MaskOfVar.EnergyHeat, this.InitOptions, "Энергия", "Гкал")
             {

@@ -100,7 +100,7 @@ namespace UniversalDeviceManager.Devices
                 SlaveDeviceUtilites.AddGroupOfVariable(archiveGroupOfVariables, this);
             }
 
-            // Settings are read with SettingByteLength10 and written with SettingByteLength11.
+            // Settings are read with ParamRead and written with ParamWrite.
             // These variables are not added to any group here.
             R_AlarmInNormalLevel = new SlaveVarBool((uint)MaskOfVar.AlarmInNormalLevel, this.InitOptions, "Нормальный уровень сторожевого входа", null)
             {
@@ -169,7 +169,7 @@ namespace UniversalDeviceManager.Devices
             archiveGroupOfVariables.Remove(this.R_ArchiveDeviceTemperature);
             this.R_ArchiveDeviceTemperature = null;
 
-            // Pulse counters are floats read with AccessToArchive and have no unit key.
+            // Pulse counters are floats read with ArchivesRead and have no unit key.
             this.R_ArchiveImpIn1 = new SlaveVarFloat((uint)MaskOfVar.ArchiveImpIn1,this.InitOptions, "Количество импульсов на 1 входе", "имп")
             {
                 NameKey = VariableName.PULSE_INPUT_1,
