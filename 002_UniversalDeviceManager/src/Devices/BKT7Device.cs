@@ -31,10 +31,8 @@ namespace UniversalDeviceManager.Devices
             /// </summary>
             public BKT7VariableTag(ASlaveVariable measure, ASlaveVariable accuracy)
             {
-                ASlaveVariable measure1 = measure;
-                ASlaveVariable accuracy1 = accuracy;
-                Measure = measure1;
-                Accuracy = accuracy1;
+                Measure = measure;
+                Accuracy = accuracy;
             }
             internal ASlaveVariable Measure;
             internal ASlaveVariable Accuracy;

@@ -131,31 +131,31 @@ namespace UniversalDeviceManager.Devices
 				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_ALL_TARIFFS,
 				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
-				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
+				MathActionWithVariable = VariableMathAction.MathDiv
 			});
 			this.R_EnergyForTraffic.Add(new SlaveVarUInt32(this.InitOptions, "Энергия нарастающим итогом по 1-му тарифу", "кВт*ч") {
 				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_1,
 				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
-				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
+				MathActionWithVariable = VariableMathAction.MathDiv
 			});
 			this.R_EnergyForTraffic.Add(new SlaveVarUInt32(this.InitOptions, "Энергия нарастающим итогом по 2-му тарифу", "кВт*ч") {
 				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_2,
 				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
-				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
+				MathActionWithVariable = VariableMathAction.MathDiv
 			});
 			this.R_EnergyForTraffic.Add(new SlaveVarUInt32(this.InitOptions, "Энергия нарастающим итогом по 3-му тарифу", "кВт*ч") {
 				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_3,
 				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
-				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
+				MathActionWithVariable = VariableMathAction.MathDiv
 			});
 			this.R_EnergyForTraffic.Add(new SlaveVarUInt32(this.InitOptions, "Энергия нарастающим итогом по 4-му тарифу", "кВт*ч") {
 				NameKey = VariableName.ACTIVE_DIRECT_ENERGY_TARIFF_4,
 				UnitKey = VariableUnit.KILOWATT_HOUR,
 				MathСoefficient = 1000.0,
-				MathActionWithVariable = new Func<object, double, object>(VariableMathAction.MathDiv)
+				MathActionWithVariable = VariableMathAction.MathDiv
 			});
 			this.R_DisplayTable = new SlaveVarArray(6u, "Таблица индикации");
 			this.R_DisplayTable.FunctionCodeRead = 1u;
@@ -231,7 +231,7 @@ namespace UniversalDeviceManager.Devices
 			this.R_PowerOnOffJurnal.FunctionCodeRead = 1u;
 			// Each record holds two BCD timestamps, a code byte and one reserve byte. The loop
 			// runs four times, once per stored event.
-			for (int j = 0; j < 4; j++)
+			for (int i = 0; i < 4; i++)
 			{
 				this.R_PowerOnOffJurnal.Add(new SlaveVarDateTime("Время включения", "ss-mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
 				{
@@ -241,12 +241,12 @@ namespace UniversalDeviceManager.Devices
 				{
 					IsBCD = true
 				});
-				this.R_PowerOnOffJurnal.Add(new SlaveVarByte(string.Format("Код включения (Событие №: {0})", j + 1), null));
+				this.R_PowerOnOffJurnal.Add(new SlaveVarByte(string.Format("Код включения (Событие №: {0})", i + 1), null));
 				this.R_PowerOnOffJurnal.Add(new SlaveVarReserve(1u, "Резерв"));
 			}
 			this.R_TimeDateChangeJurnal = new SlaveVarArray(2817u, "Журнал изменения времени/даты", null, new ASlaveVariable[0]);
 			this.R_TimeDateChangeJurnal.FunctionCodeRead = 1u;
-			for (int k = 0; k < 4; k++)
+			for (int i = 0; i < 4; i++)
 			{
 				this.R_TimeDateChangeJurnal.Add(new SlaveVarDateTime("Время до события", "ss-mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
 				{
@@ -260,7 +260,7 @@ namespace UniversalDeviceManager.Devices
 			}
 			this.R_TimeCorrectionJurnal = new SlaveVarArray(2818u, "Журнал коррекции времени", null, new ASlaveVariable[0]);
 			this.R_TimeCorrectionJurnal.FunctionCodeRead = 1u;
-			for (int l = 0; l < 4; l++)
+			for (int i = 0; i < 4; i++)
 			{
 				this.R_TimeCorrectionJurnal.Add(new SlaveVarDateTime("Время события", "ss-mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
 				{
@@ -271,7 +271,7 @@ namespace UniversalDeviceManager.Devices
 			}
 			this.R_TariffScheduleChangeJurnal = new SlaveVarArray(2819u, "Журнал изменения тарифного расписания", null, new ASlaveVariable[0]);
 			this.R_TariffScheduleChangeJurnal.FunctionCodeRead = 1u;
-			for (int m = 0; m < 4; m++)
+			for (int i = 0; i < 4; i++)
 			{
 				// This journal stamps events only to the hour, so its timestamp is shorter than
 				// the six-field stamps used elsewhere.
@@ -283,7 +283,7 @@ namespace UniversalDeviceManager.Devices
 			}
 			this.R_WriteCommandJurnal = new SlaveVarArray(2820u, "Журнал команд записи", null, new ASlaveVariable[0]);
 			this.R_WriteCommandJurnal.FunctionCodeRead = 1u;
-			for (int n = 0; n < 4; n++)
+			for (int i = 0; i < 4; i++)
 			{
 				this.R_WriteCommandJurnal.Add(new SlaveVarDateTime("Время события", "ss-mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
 				{
@@ -296,9 +296,9 @@ namespace UniversalDeviceManager.Devices
 			this.R_TamperJurnal.FunctionCodeRead = 1u;
 			// Tamper records hold only a minute-resolution timestamp with no seconds field, so
 			// each record is five bytes.
-			for (int num = 0; num < 4; num++)
+			for (int i = 0; i < 4; i++)
 			{
-				this.R_TamperJurnal.Add(new SlaveVarDateTime(string.Format("Время события (Событие №: {0})", num + 1), "mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
+				this.R_TamperJurnal.Add(new SlaveVarDateTime(string.Format("Время события (Событие №: {0})", i + 1), "mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
 				{
 					IsBCD = true
 				});
@@ -306,9 +306,9 @@ namespace UniversalDeviceManager.Devices
 			this.R_TerminalBlockMagazine = new SlaveVarArray(2822u, "Журнал клеммной колодки", null, new ASlaveVariable[0]);
 			this.R_TerminalBlockMagazine.FunctionCodeRead = 1u;
 			// Records in this journal use the same minute-resolution layout as the tamper journal.
-			for (int num2 = 0; num2 < 4; num2++)
+			for (int i = 0; i < 4; i++)
 			{
-				this.R_TerminalBlockMagazine.Add(new SlaveVarDateTime(string.Format("Время события (Событие №: {0})", num2 + 1), "mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
+				this.R_TerminalBlockMagazine.Add(new SlaveVarDateTime(string.Format("Время события (Событие №: {0})", i + 1), "mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
 				{
 					IsBCD = true
 				});
@@ -317,7 +317,7 @@ namespace UniversalDeviceManager.Devices
 			this.R_OverPowerJurnal.FunctionCodeRead = 1u;
 			// The reserve bytes at the start and end of each record keep the two timestamps at
 			// their on-wire offsets within the record.
-			for (int num3 = 0; num3 < 4; num3++)
+			for (int i = 0; i < 4; i++)
 			{
 				this.R_OverPowerJurnal.Add(new SlaveVarReserve(1u, "Резерв"));
 				this.R_OverPowerJurnal.Add(new SlaveVarDateTime("Время превышения порога мощности", "ss-mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
@@ -332,7 +332,7 @@ namespace UniversalDeviceManager.Devices
 			}
 			this.R_OnOffLoadRelayJurnal = new SlaveVarArray(2824u, "Журнал включения/выключения реле нагрузки", null, new ASlaveVariable[0]);
 			this.R_OnOffLoadRelayJurnal.FunctionCodeRead = 1u;
-			for (int num4 = 0; num4 < 4; num4++)
+			for (int i = 0; i < 4; i++)
 			{
 				// Each relay record is the timestamp and state byte, padded with reserves on both
 				// sides.
@@ -346,7 +346,7 @@ namespace UniversalDeviceManager.Devices
 			}
 			this.R_VoltageDipJurnal = new SlaveVarArray(2825u, "Журнал провала напряжения", null, new ASlaveVariable[0]);
 			this.R_VoltageDipJurnal.FunctionCodeRead = 1u;
-			for (int num5 = 0; num5 < 4; num5++)
+			for (int i = 0; i < 4; i++)
 			{
 				// A voltage dip record holds the start and end times, a phase byte, two 16-bit
 				// values and two trailing reserve bytes. Dropping a reserve would shift every
@@ -367,7 +367,7 @@ namespace UniversalDeviceManager.Devices
 			}
 			this.R_SurgeJurnal = new SlaveVarArray(2826u, "Журнал перенапряжения", null, new ASlaveVariable[0]);
 			this.R_SurgeJurnal.FunctionCodeRead = 1u;
-			for (int num6 = 0; num6 < 4; num6++)
+			for (int i = 0; i < 4; i++)
 			{
 				this.R_SurgeJurnal.Add(new SlaveVarReserve(1u, "Резерв"));
 				this.R_SurgeJurnal.Add(new SlaveVarDateTime("Время начала провала", "ss-mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
@@ -385,7 +385,7 @@ namespace UniversalDeviceManager.Devices
 			}
 			this.R_FrequencyDeviationJurnal = new SlaveVarArray(2827u, "Журнал отклонения частоты", null, new ASlaveVariable[0]);
 			this.R_FrequencyDeviationJurnal.FunctionCodeRead = 1u;
-			for (int num7 = 0; num7 < 4; num7++)
+			for (int i = 0; i < 4; i++)
 			{
 				// A frequency record has a reserve byte where the other deviation journals place a
 				// phase byte, because single-phase frequency has no phase number.
@@ -405,7 +405,7 @@ namespace UniversalDeviceManager.Devices
 			}
 			this.R_VoltageDeviationJurnal = new SlaveVarArray(2828u, "Журнал отклонения напряжения", null, new ASlaveVariable[0]);
 			this.R_VoltageDeviationJurnal.FunctionCodeRead = 1u;
-			for (int num8 = 0; num8 < 4; num8++)
+			for (int i = 0; i < 4; i++)
 			{
 				this.R_VoltageDeviationJurnal.Add(new SlaveVarReserve(1u, "Резерв"));
 				this.R_VoltageDeviationJurnal.Add(new SlaveVarDateTime("Время начала отклонения", "ss-mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
@@ -423,7 +423,7 @@ namespace UniversalDeviceManager.Devices
 			}
 			this.R_PeakVoltageJurnal = new SlaveVarArray(2829u, "Журнал пиковых напряжений", null, new ASlaveVariable[0]);
 			this.R_PeakVoltageJurnal.FunctionCodeRead = 1u;
-			for (int num9 = 0; num9 < 4; num9++)
+			for (int i = 0; i < 4; i++)
 			{
 				this.R_PeakVoltageJurnal.Add(new SlaveVarReserve(1u, "Резерв"));
 				this.R_PeakVoltageJurnal.Add(new SlaveVarDateTime("Время начала отклонения", "ss-mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
@@ -443,7 +443,7 @@ namespace UniversalDeviceManager.Devices
 			// meter expects for this journal.
 			this.R_ActiveTotalPowerExcessJurnal = new SlaveVarArray(2849u, "Журнал превышения активной суммарной мощности", null, new ASlaveVariable[0]);
 			this.R_ActiveTotalPowerExcessJurnal.FunctionCodeRead = 1u;
-			for (int num10 = 0; num10 < 4; num10++)
+			for (int i = 0; i < 4; i++)
 			{
 				this.R_ActiveTotalPowerExcessJurnal.Add(new SlaveVarDateTime("Время превышения порога мощности", "mm-hh-dd-MM-yy", SlaveVarDateTime.ValueTypes.Enable, null)
 				{
