@@ -85,7 +85,7 @@ namespace UniversalDeviceManager.ByteConvert
 		public static uint BCDToUInt32(uint binaryDecimalValue)
 		{
 			// Eight nibbles are read, so 0x12345678 gives 12345678.
-			uint result = (uint)(binaryDecimalValue & 0x0f);
+			uint result = binaryDecimalValue & 0x0f;
 			uint multiplier = 10;
 
 			for (int i = 1; i < 8; i++)

@@ -304,7 +304,7 @@ namespace UniversalDeviceManager.Devices
 			// Same default link as PulsarSTKDevice: 9600 baud, no parity, one stop bit, 8 data
 			// bits.
 			return new LinkChannelSettingsSerialPort(9600, System.IO.Ports.Parity.None,
-				System.IO.Ports.StopBits.One, (ushort)8);
+				System.IO.Ports.StopBits.One, 8);
         }
     }
 }

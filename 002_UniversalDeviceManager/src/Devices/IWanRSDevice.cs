@@ -87,7 +87,7 @@ namespace UniversalDeviceManager.Devices
             // getting no task back.
             switch (archiveModel.ArchiveNumber)
             {
-                case 0:
+                case NumberOfArchiveTasks.NUMBER_ARCHIVE_1:
                     return new ZendadexReadArchiveTask(this, archiveModel, taskProgress);
                 default:
                     return null;

@@ -244,8 +244,7 @@ namespace UniversalDeviceManager.Devices
         public override LinkChannelSettingsA GetDefaultChannelSettings()
         {
             // Serial defaults: 9600 baud, 8 data bits, no parity, one stop bit.
-            var result = new LinkChannelSettingsSerialPort(9600, System.IO.Ports.Parity.None, System.IO.Ports.StopBits.One, 8);
-            return result;
+            return new LinkChannelSettingsSerialPort(9600, System.IO.Ports.Parity.None, System.IO.Ports.StopBits.One, 8);
         }
 
         public override AProtocol GetDefaultProtocol()
@@ -259,7 +258,7 @@ namespace UniversalDeviceManager.Devices
         /// </summary>
         internal override HighPriorityTask GetReadArchive(ArchiveArgForTask archiveModel, TaskProgress taskProgress = null)
         {
-            if (archiveModel.ArchiveNumber == 0)
+            if (archiveModel.ArchiveNumber == NumberOfArchiveTasks.NUMBER_ARCHIVE_1)
             {
                 return new KM5ReadArchiveTask(this, archiveModel, taskProgress);
             }

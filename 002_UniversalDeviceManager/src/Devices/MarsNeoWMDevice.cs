@@ -111,7 +111,7 @@ namespace UniversalDeviceManager.Devices
             // Archive 0 is the only one handled; all others return null.
             switch (archiveModel.ArchiveNumber)
             {
-                case 0:
+                case NumberOfArchiveTasks.NUMBER_ARCHIVE_1:
                     return new ZendadexReadArchiveTask(this, archiveModel, taskProgress);
                 default:
                     return null;

@@ -293,7 +293,7 @@ namespace UniversalDeviceManager.Devices
             // Only archive 0 returns a task.
             switch (archiveModel.ArchiveNumber)
             {
-                case 0:
+                case NumberOfArchiveTasks.NUMBER_ARCHIVE_1:
                     return new ZendadexReadArchiveTask(this, archiveModel, taskProgress);
                 default:
                     return null;

@@ -771,7 +771,7 @@ namespace UniversalDeviceManager.Devices
                 // Channel i maps to register 337 + i, so the block runs from 337 to 352 and sits
                 // directly after the RX2 frequency at 336. Changing the array length moves the
                 // upper end of this block.
-                R_RadionFrequency[i] = new SlaveVarUInt64((uint)(337 + i), InitOptions, $"Частота {i}", null)
+                R_RadionFrequency[i] = new SlaveVarUInt64(337 + i, InitOptions, $"Частота {i}", null)
                 {
                     NameKey = VariableIdentification.VariableName.RADIO_FREQUENCY_N,
                     FunctionCodeRead = 10,
@@ -965,7 +965,7 @@ namespace UniversalDeviceManager.Devices
         {
             // Only archive number 0 gets a read task; for any other number this returns null, so
             // callers must check for null before queuing the task.
-            return archiveModel.ArchiveNumber == 0 ? new ZendadexReadArchiveTask(this, archiveModel, taskProgress) : null;
+            return archiveModel.ArchiveNumber == NumberOfArchiveTasks.NUMBER_ARCHIVE_1 ? new ZendadexReadArchiveTask(this, archiveModel, taskProgress) : null;
          }
 
 

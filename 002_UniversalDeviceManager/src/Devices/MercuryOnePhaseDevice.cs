@@ -394,7 +394,7 @@ namespace UniversalDeviceManager.Devices
             // archive task. Both branches are gated by
             // MercuryOnePhasePowerArchiveTask.IsTaskSupported, and any other archive number
             // returns null, so callers must handle null.
-            if (archiveModel.ArchiveNumber == 0 && MercuryOnePhasePowerArchiveTask.IsTaskSupported(this, archiveModel))
+            if (archiveModel.ArchiveNumber == NumberOfArchiveTasks.NUMBER_ARCHIVE_1 && MercuryOnePhasePowerArchiveTask.IsTaskSupported(this, archiveModel))
             {
                 return new MercuryOnePhasePowerArchiveTask(this, archiveModel, taskProgress);
             }

@@ -202,7 +202,7 @@ namespace UniversalDeviceManager.Devices
         {
             switch (archiveModel.ArchiveNumber)
             {
-                case 0:
+                case NumberOfArchiveTasks.NUMBER_ARCHIVE_1:
                     {
                         return new ZendadexReadArchiveTask(this, archiveModel, taskProgress);
                     }

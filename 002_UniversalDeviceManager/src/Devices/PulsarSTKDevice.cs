@@ -160,7 +160,7 @@ namespace UniversalDeviceManager.Devices
         public override LinkChannelSettingsA GetDefaultChannelSettings()
         {
             // Default link: 9600 baud, no parity, one stop bit, 8 data bits.
-            return new LinkChannelSettingsSerialPort(9600, Parity.None, StopBits.One, (ushort)8);
+            return new LinkChannelSettingsSerialPort(9600, Parity.None, StopBits.One, 8);
         }
 
         /// <summary>
@@ -169,7 +169,7 @@ namespace UniversalDeviceManager.Devices
         /// </summary>
         internal override HighPriorityTask GetReadArchive(ArchiveArgForTask archiveModel, TaskProgress taskProgress = null)
         {
-            if ((byte)archiveModel.ArchiveNumber == 0)
+            if (archiveModel.ArchiveNumber == NumberOfArchiveTasks.NUMBER_ARCHIVE_1)
                 return new ZendadexReadArchiveTask(this, archiveModel, taskProgress);
 
             return null;

@@ -114,7 +114,7 @@ namespace UniversalDeviceManager.Devices
 					{
 						// Returns null both when no variable has the key and when the first one
 						// found is of another type.
-						return (object)ivar as TVariable;
+						return ivar as TVariable;
 					}
 				}
 			}

@@ -1112,7 +1112,7 @@ namespace UniversalDeviceManager.Devices
         {
             // An archive task is built only for archive number 0. Any other number returns null,
             // and callers must handle that.
-            if (param.ArchiveNumber == 0)
+            if (param.ArchiveNumber == NumberOfArchiveTasks.NUMBER_ARCHIVE_1)
             {
                 // The archive task drives the meter through this device's groups: it selects a
                 // block by writing G_CurrentArchiveBlock, then reads G_VariableArchive.

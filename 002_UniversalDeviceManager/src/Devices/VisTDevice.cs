@@ -602,7 +602,7 @@ namespace UniversalDeviceManager.Devices
         {
             // Only archive number 0 has a reading task; any other number yields null, so callers
             // must handle a null task.
-            if (archiveModel.ArchiveNumber == 0x0)
+            if (archiveModel.ArchiveNumber == NumberOfArchiveTasks.NUMBER_ARCHIVE_1)
                 return new BelnoVexReadArchiveTask(this, archiveModel, taskProgress);
             return null;
         }

@@ -60,9 +60,8 @@ namespace UniversalDeviceManager.Variables
                 return false;
             }
 
-            bool loaded = VariableValue.LoadBytes(buff, 0, DataSize);
             // Here IsLoaded follows the result of the load, whatever the value.
-            IsLoaded = loaded;
+            IsLoaded = VariableValue.LoadBytes(buff, 0, DataSize);
 
             if (IsLoaded && (oldValue != Value))
             {

@@ -34,8 +34,7 @@ namespace UniversalDeviceManager.Variables
         public override byte[] GetDataBuffer()
         {
             // Returns zero bytes of the reserved width, for example 3 zeros for a 3-byte gap.
-            var val = new byte[QuantityOfBits / 8];
-            return val;
+            return new byte[QuantityOfBits / 8];
         }
     }
 }

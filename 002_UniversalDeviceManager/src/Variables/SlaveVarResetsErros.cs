@@ -21,8 +21,7 @@ namespace UniversalDeviceManager.Variables
             var lowVal = val & 0x0000FFFF;
             var highVal = (val & 0xFFFF0000) >> 16;
             // 0x0003_0005 gives "3" followed by "0000000000000101".
-            var s = highVal + Convert.ToString(lowVal, 2).PadLeft(16, '0');
-            return s;
+            return highVal + Convert.ToString(lowVal, 2).PadLeft(16, '0');
         }
 
         public override string GetValueToString()
