@@ -78,8 +78,8 @@ namespace UniversalDeviceManager.Devices
         {
             // These command codes are sent as FunctionCodeCommand values, and the current group is
             // read with 0xfd7b. Both share the 0xfd7x range used by the M-Bus protocol wrapper.
-            C_ClearSelected = new SlaveVarCommand("Команда сброса устройства") { FunctionCodeCommand = 0xfd7c };
-            C_DeviceSelect = new SlaveVarCommand("Команда выделения устройства") { FunctionCodeCommand = 0xfd7d };
+            C_ClearSelected = new SlaveVarCommand("Команда сброса устройства") { FunctionCodeCommand = (uint)MeterBusEN14343Function.CHANNEL_CLEAR_CMD };
+            C_DeviceSelect = new SlaveVarCommand("Команда выделения устройства") { FunctionCodeCommand = (uint)MeterBusEN14343Function.CHANNEL_SELECTED };
             // Timings are set here because LoadMap runs before polling. At 2400 baud a frame is
             // slow, so the answer timeout is 2.5 s and there is a 250 ms gap between packets.
             IOTimings.MaxWaitAnswerMS = 2500;
@@ -162,7 +162,7 @@ namespace UniversalDeviceManager.Devices
 
             GroupOfCurrentVariables = new GroupOfVariables(MainGroupsOfVariables.CurrentValue)
             {
-                FunctionCodeRead = 0xfd7b,
+                FunctionCodeRead = (uint)MeterBusEN14343Function.CURRENT_READ,
             };
 
 

@@ -327,64 +327,64 @@ namespace UniversalDeviceManager.Devices
         {
             C_OpenConnect = new SlaveVarCommand("Открыть соединение с устройством")
             {
-                FunctionCodeCommand = 0x01
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.CALL_CMD
             };
             C_ClosedConnect = new SlaveVarCommand("Закрыть соединение с устройством")
             {
-                FunctionCodeCommand = 0x04
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.END_CMD
             };
             C_Start = new SlaveVarCommand("Запуска поверочного накопления")
             {
-                FunctionCodeCommand = 0x02
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.START_CMD
             };
             C_Stop = new SlaveVarCommand("Остановка поверочного накоплени")
             {
-                FunctionCodeCommand = 0x03
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.STOP_CMD
             };
             C_SelectChannel = new SlaveVarCommand("Выделить канал устройства")
             {
-                FunctionCodeCommand = 0x05
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.VDN_CMD
             };
             C_NextChannel = new SlaveVarCommand("Переключить на следующий канал устройства")
             {
-                FunctionCodeCommand = 0x06
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.NEXT_CHANNEL_CMD
             };
             C_BackChannel = new SlaveVarCommand("Переключить на предыдущий канал устройства")
             {
-                FunctionCodeCommand = 0x07
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.BACK_CHANNEL_CMD
             };
             // Codes 0x08 to 0x0A only prepare a record on the device; the record is then read
             // through the archive group.
             C_SelectArchiveRow = new SlaveVarCommand("Указание прибору подготовить для передачи указанную в качестве параметра запись")
             {
-                FunctionCodeCommand = 0x08
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.ARCHIVE_SET_CMD
             };
             C_SelectArchiveNew = new SlaveVarCommand("Указание прибору подготовить для передачи последнюю (самую новую) архивную запись текущего виртуального прибора.")
             {
-                FunctionCodeCommand = 0x09
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.ARCHIVE_NEW_CMD
             };
             C_SelectArchiveOld = new SlaveVarCommand("Указание прибору подготовить для передачи первую (самую старую) архивную запись текущего виртуального прибора.")
             {
-                FunctionCodeCommand = 0x0A
+                FunctionCodeCommand = (uint)FunctionCodeBelnoVex.ARCHIVE_OLD_CMD
             };
 
             R_GetArchiveHeader = new SlaveVarBytes("Запрос заголовка архива текущего виртуального прибора")
             {
-                FunctionCodeRead = 0x0B
+                FunctionCodeRead = (uint)FunctionCodeBelnoVex.ARCHIVE_H
             };
             R_Time = new SlaveVarDateTime("Время устройства")
             {
-                FunctionCodeRead = 0x12
+                FunctionCodeRead = (uint)FunctionCodeBelnoVex.TIME_READ
             };
             R_Date = new SlaveVarDateTime("Дата устройства")
             {
-                FunctionCodeRead = 0x13
+                FunctionCodeRead = (uint)FunctionCodeBelnoVex.DATE_READ
             };
             // The raw version is divided by 100 (see VariableMathAction.MathDiv), so raw 215 gives
             // 2.15.
             R_DeviceVersion = new SlaveVarUInt32(InitOptions, "Версия устройства")
             {
-                FunctionCodeRead = 0x14,
+                FunctionCodeRead = (uint)FunctionCodeBelnoVex.VER_READ,
                 MathСoefficient = 100,
                 MathActionWithVariable = VariableMathAction.MathDiv
             };
@@ -427,11 +427,11 @@ namespace UniversalDeviceManager.Devices
             R_Energy.Add(new SlaveVarUInt64(InitOptions, "Нарастающий итог тепловой энергии", "Гкал"));
             R_Energy.Add(new SlaveVarByte("Точность представления тепловой энергии"));
 
-            // Reads every running total with function code 0x0F. The arrays are added in ascending
+            // Reads every running total with function code MON_G. The arrays are added in ascending
             // flag order, which also keeps the layout order.
             G_Group = new GroupOfVariables("Параметры наработки прибора")
             {
-                FunctionCodeRead = 0x0F
+                FunctionCodeRead = (uint)FunctionCodeBelnoVex.MON_G
             };
             G_Group.Add(R_TotalHours);
             G_Group.Add(R_TotalFeedVolume);
@@ -508,10 +508,10 @@ namespace UniversalDeviceManager.Devices
             R_MaskCurrentErrors.Add(new SlaveVarByte());
 
 
-            // Reads all current readings with function code 0x15.
+            // Reads all current readings with function code MON_C.
             G_CurrentGroup = new GroupOfVariables("Текущие параметры прибора")
             {
-                FunctionCodeRead = 0x15
+                FunctionCodeRead = (uint)FunctionCodeBelnoVex.MON_C
             };
 
             G_CurrentGroup.Add(R_VolumetricServingRate);

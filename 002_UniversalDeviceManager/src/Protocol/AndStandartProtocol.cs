@@ -28,7 +28,7 @@ namespace UniversalDeviceManager.Protocol
 			System.Buffer.BlockCopy(locRcvBuf, 0, localBuffer, 0, localBuffer.Length);
 
 
-			if (variable.FunctionCodeRead == 81) {
+			if (variable.FunctionCodeRead == (uint)FunctionCodeAndGP.Q) {
 
 				var checkStab = AndStandartUtility.IsValueStability(localBuffer);
 
@@ -72,9 +72,9 @@ namespace UniversalDeviceManager.Protocol
 		public override TransactionResult ParsePacketCommand(ASlaveCommand variable, ref int trNumber, byte[] sndBuf, int sendedBytes, byte[] locRcvBuf, int readedBytes)
 		{
 			if(
-				variable.FunctionCodeCommand == 85
-				|| variable.FunctionCodeCommand == 4407628
-				|| variable.FunctionCodeCommand == 90
+				variable.FunctionCodeCommand == (uint)FunctionCodeAndGP.U
+				|| variable.FunctionCodeCommand == (uint)FunctionCodeAndGP.CAL
+				|| variable.FunctionCodeCommand == (uint)FunctionCodeAndGP.Z
 				) {
 				return TransactionResult.Done;
 			}

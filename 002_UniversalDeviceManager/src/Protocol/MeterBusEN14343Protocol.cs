@@ -17,11 +17,11 @@ namespace UniversalDeviceManager.Protocol
 
         public override int MakePacketCommand(SlaveDevice device, ASlaveCommand variable, byte[] param, byte[] sndBuf)
         {
-            if (variable.FunctionCodeCommand == 0xFD7Cu)
+            if (variable.FunctionCodeCommand == (uint)MeterBusEN14343Function.CHANNEL_CLEAR_CMD)
             {
                 return MeterBusUtilits.BufferCopy(MeterBusUtilits.PacketCmdClearSelected(), sndBuf);
             }
-            else if (variable.FunctionCodeCommand == 0xFD7Du)
+            else if (variable.FunctionCodeCommand == (uint)MeterBusEN14343Function.CHANNEL_SELECTED)
             {
                 return MeterBusUtilits.BufferCopy(MeterBusUtilits.PacketCmdSelectedDevice(UInt32.Parse(device.SerialNumber)), sndBuf);
             }
@@ -31,9 +31,9 @@ namespace UniversalDeviceManager.Protocol
 
         public override TransactionResult ParsePacketCommand(ASlaveCommand variable, ref int trNumber, byte[] sndBuf, int sendedBytes, byte[] locRcvBuf, int readedBytes)
         {
-            if (variable.FunctionCodeCommand == 0xFD7Cu)
+            if (variable.FunctionCodeCommand == (uint)MeterBusEN14343Function.CHANNEL_CLEAR_CMD)
                 return TransactionResult.Done;
-            else if (readedBytes == 0x01 && locRcvBuf[0] == 0xE5 && variable.FunctionCodeCommand == 0xFD7Du)
+            else if (readedBytes == 0x01 && locRcvBuf[0] == 0xE5 && variable.FunctionCodeCommand == (uint)MeterBusEN14343Function.CHANNEL_SELECTED)
                 return TransactionResult.Done;
             return TransactionResult.ProtocolException;
         }
