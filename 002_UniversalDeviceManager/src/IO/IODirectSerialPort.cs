@@ -277,9 +277,9 @@ namespace UniversalDeviceManager.IO
                             break;
                         }
 
-                        Thread.Sleep(3);
-                        currTimeout -= 3;
-                        maxWaitAnswerMS -= 3;
+                        Thread.Sleep(MIN_SLEEEP_THREAD);
+                        currTimeout -= MIN_SLEEEP_THREAD;
+                        maxWaitAnswerMS -= MIN_SLEEEP_THREAD;
                     }
                     while (currTimeout > 0 && maxWaitAnswerMS > 0);
                 }

@@ -33,7 +33,7 @@ namespace UniversalDeviceManager.Protocol
         {
             // Re-encodes the device text as UTF-8, so Cyrillic letters take two bytes each and the
             // output can be longer than the 16 input bytes.
-            return System.Text.Encoding.UTF8.GetBytes(GetEncodingToString(buff)); ;
+            return System.Text.Encoding.UTF8.GetBytes(GetEncodingToString(buff));
         }
 
         internal static readonly int HEADER_COUNT = 5;

@@ -66,7 +66,7 @@ namespace UniversalDeviceManager.Protocol
             body.AddRange(BitConverter.GetBytes(CRCHash.GetCRC16(body.ToArray())));
             
             // sndBuf must hold at least 8 bytes for a read request.
-            Buffer.BlockCopy(body.ToArray(), 0, sndBuf, 0, ((IEnumerable<byte>)body).Count<byte>());
+            Buffer.BlockCopy(body.ToArray(), 0, sndBuf, 0, body.Count);
 
 
             return body.Count();
@@ -189,9 +189,9 @@ namespace UniversalDeviceManager.Protocol
                 0,
                 sndBuf,
                 0,
-                ((IEnumerable<byte>)body).Count<byte>());
+                body.Count);
             
-            return ((IEnumerable<byte>)body).Count<byte>();
+            return body.Count;
         }
         #endregion
 
@@ -455,7 +455,7 @@ namespace UniversalDeviceManager.Protocol
             if (code > 6 && (code != 15 && code != 16))
                 throw new NotSupportedException(string.Format("Код функции: {0} - не поддерживается протоколом {1}!"
                     , code
-                    , nameof(ModbusRTUProtocol)));;
+                    , nameof(ModbusRTUProtocol)));
         }
 
         #endregion

@@ -128,7 +128,7 @@ namespace UniversalDeviceManager.Protocol {
 		public static byte[] GetUsefulDataForUpdate(short archiveType, uint maskChannel, DateTime startTime, DateTime endTime) {
 			// Layout: 4-byte channel mask, 2-byte archive type (both little-endian), then start
 			// and end time as year%100, month, day, hour, minute, second.
-			var ret = new byte[18];
+			var ret = new byte[USEFUL_DATA_SIZE];
 
 			var tBuff = BitConverter.GetBytes(maskChannel);
 			ret[0] = tBuff[0];
@@ -209,7 +209,7 @@ namespace UniversalDeviceManager.Protocol {
 				return ret;
 			}
 
-			return TransactionResult.Done; ;
+			return TransactionResult.Done;
 		}
 
 		/// <summary>
@@ -504,13 +504,13 @@ namespace UniversalDeviceManager.Protocol {
 				return buffer;
 
 			if (buffer.Length < 8) {
-				var temp8 = new byte[8 - buffer.Length + buffer.Length];
+				var temp8 = new byte[8];
 				Buffer.BlockCopy(buffer, 0, temp8, 0, buffer.Length);
 				return temp8;
 			}
 
 			if (buffer.Length < 16) {
-				var temp16 = new byte[16 - buffer.Length + buffer.Length];
+				var temp16 = new byte[16];
 				Buffer.BlockCopy(buffer, 0, temp16, 0, buffer.Length);
 				return temp16;
 			}

@@ -75,21 +75,21 @@ namespace UniversalDeviceManager.Transactions
 
             // Each answer carries up to 8 half-hours of one four-hour block. When starting
             // mid-block, only the slots from the offset to the block's end are taken.
-            if (allCountBlock < 8)
+            if (allCountBlock < BLOCK_FRAME_VARIABLES_COUNT)
             {
                 paramsParsePacet.BlockCount = allCountBlock;
                 // Сотых долей шага не бывает :) - половина выходит очень редко ...
                 // По этому в данном случае в одном блоке число усредненных блоков оказывается больше
-                if ((paramsParsePacet.BlockCount + paramsParsePacet.BlockOffsetPosition) > 8)
+                if ((paramsParsePacet.BlockCount + paramsParsePacet.BlockOffsetPosition) > BLOCK_FRAME_VARIABLES_COUNT)
                 {
                     // Example: offset 6 with 5 slots left takes 8 - 6 = 2 now, and the rest from
                     // the next block.
-                    paramsParsePacet.BlockCount = 8 - paramsParsePacet.BlockOffsetPosition;
+                    paramsParsePacet.BlockCount = BLOCK_FRAME_VARIABLES_COUNT - paramsParsePacet.BlockOffsetPosition;
                 }
             }
             else
             {
-                paramsParsePacet.BlockCount = 8 - paramsParsePacet.BlockOffsetPosition;
+                paramsParsePacet.BlockCount = BLOCK_FRAME_VARIABLES_COUNT - paramsParsePacet.BlockOffsetPosition;
             }
 
             var modelDatas = ProtocolMercuryOnePhaseUtilits.ParsePacetActivePower(paramsParsePacet);

@@ -155,7 +155,7 @@ namespace UniversalDeviceManager.Transactions
         {
             if (_stages == Stages.GET_DEVICE_TYPE)
             {
-                TransactionResult result = _readHighPriority.ProcessAnswer(ref newTrNumber, sndBuf, sendedBytes, rcvBuf, receivedBytes); ;
+                TransactionResult result = _readHighPriority.ProcessAnswer(ref newTrNumber, sndBuf, sendedBytes, rcvBuf, receivedBytes);
 
                 if (result != TransactionResult.Done)
                 {
@@ -177,7 +177,7 @@ namespace UniversalDeviceManager.Transactions
             }
             else if (_stages == Stages.GET_STATUS_BOOT_LOADER)
             {
-                TransactionResult result = _readHighPriority.ProcessAnswer(ref newTrNumber, sndBuf, sendedBytes, rcvBuf, receivedBytes); ;
+                TransactionResult result = _readHighPriority.ProcessAnswer(ref newTrNumber, sndBuf, sendedBytes, rcvBuf, receivedBytes);
 
                 // A missing parameter is handled like a zero status and leads to the password
                 // step.
@@ -337,7 +337,7 @@ namespace UniversalDeviceManager.Transactions
             // The 12 bytes subtracted are the 10-byte header plus 2 trailing bytes, and any
             // leftover partial block is dropped by the division. A 1612-byte file gives
             // (1612-12)/16 = 100 blocks.
-            return (Int16)((firmwareFile.Length - 12) / 16);
+            return (Int16)((firmwareFile.Length - (FILE_HEADER + FILE_END)) / 16);
         }
 
         private FrimwareFileHeader GetFrimwareFileHeader(byte[] firmwareFile)
