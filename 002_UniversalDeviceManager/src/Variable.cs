@@ -71,10 +71,10 @@ namespace UniversalDeviceManager
             return new ReadHighPriorityTask(device, variable);
         }
         /// <summary>
-        /// Despite its name, this builds a command task, not a read task. It clears the command
-        /// variable's loaded flag so a later check can tell whether this run reloaded it.
+        /// Clears the command variable's loaded flag so a later check can tell whether this run
+        /// reloaded it.
         /// </summary>
-        private static HighPriorityTask CrerateReadTask(SlaveDevice device, VariableCommandParam commandParam)
+        private static HighPriorityTask CreateCommandTask(SlaveDevice device, VariableCommandParam commandParam)
         {
             commandParam.VariableCommand.IsLoaded = false;
             return new RunningCommandTask(device, commandParam);
@@ -86,12 +86,12 @@ namespace UniversalDeviceManager
         /// </summary>
         public static HighPriorityTask GetCommandTask(SlaveDevice device, SlaveVarCommand cmd)
         {
-            return CrerateReadTask(device, new VariableCommandParam(cmd));
+            return CreateCommandTask(device, new VariableCommandParam(cmd));
         }
 
         public static HighPriorityTask GetCommandTask(SlaveDevice device, VariableCommandParam commandParam)
         {
-            return CrerateReadTask(device, commandParam);
+            return CreateCommandTask(device, commandParam);
         }
         #endregion
 
@@ -502,16 +502,12 @@ namespace UniversalDeviceManager
             return GetValue(variable, task);
         }
 
-        /// <summary>
-        /// The public overloads pass their secondsTimeout into timeoutMs; it is turned into
-        /// milliseconds for StartAsync.
-        /// </summary>
         private static async Task<VariableResult<byte>> GetValueAsync(SlaveVarByte variable, ReadHighPriorityTask task,
-                CancellationToken cansel = default, int timeoutMs = -1)
+                CancellationToken cansel = default, int secondsTimeout = -1)
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(cansel, ToMilliseconds(timeoutMs));
+                HighPriorityTaskEventArgs res = await task.StartAsync(cansel, ToMilliseconds(secondsTimeout));
                 return new VariableResult<byte>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -533,7 +529,7 @@ namespace UniversalDeviceManager
             int secondsTimeout)
         {
             ReadHighPriorityTask task = new ReadHighPriorityTask(device, variable);
-            return await GetValueAsync(variable, task, timeoutMs: secondsTimeout);
+            return await GetValueAsync(variable, task, secondsTimeout: secondsTimeout);
         }
 
         public static async Task<VariableResult<byte>> GetValueAsync(SlaveDevice device, SlaveVarByte variable,
@@ -647,11 +643,11 @@ namespace UniversalDeviceManager
         }
 
         private static async Task<VariableResult<byte[]>> GetValueAsync(SlaveVarBytes variable,
-            ReadHighPriorityTask task, CancellationToken cansel = default, int timeoutMs = -1)
+            ReadHighPriorityTask task, CancellationToken cansel = default, int secondsTimeout = -1)
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(cansel, ToMilliseconds(timeoutMs));
+                HighPriorityTaskEventArgs res = await task.StartAsync(cansel, ToMilliseconds(secondsTimeout));
                 return new VariableResult<byte[]>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -675,7 +671,7 @@ namespace UniversalDeviceManager
             int secondsTimeout)
         {
             ReadHighPriorityTask task = new ReadHighPriorityTask(device, variable);
-            return await GetValueAsync(variable, task, timeoutMs: secondsTimeout);
+            return await GetValueAsync(variable, task, secondsTimeout: secondsTimeout);
         }
 
         public static async Task<VariableResult<byte[]>> GetValueAsync(SlaveDevice device, SlaveVarBytes variable,
@@ -770,11 +766,11 @@ namespace UniversalDeviceManager
         }
 
         private static async Task<VariableResult<DateTime>> GetValueAsync(SlaveVarDateTime variable,
-                HighPriorityTask task, CancellationToken token = default, int timeoutMs = -1)
+                HighPriorityTask task, CancellationToken token = default, int secondsTimeout = -1)
         {
             try
             {
-                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(timeoutMs));
+                HighPriorityTaskEventArgs res = await task.StartAsync(token, ToMilliseconds(secondsTimeout));
                 return new VariableResult<DateTime>(variable.Value, res.TrResult, task.Message);
             }
             catch (OperationCanceledException)
@@ -802,7 +798,7 @@ namespace UniversalDeviceManager
             int secondsTimeout)
         {
             ReadHighPriorityTask task = new ReadHighPriorityTask(device, variable);
-            return await GetValueAsync(variable, task, timeoutMs: secondsTimeout);
+            return await GetValueAsync(variable, task, secondsTimeout: secondsTimeout);
         }
         public static async Task<VariableResult<DateTime>> GetValueAsync(SlaveDevice device, SlaveVarDateTime variable,
             CancellationToken token, int secondsTimeout)
@@ -1283,13 +1279,11 @@ namespace UniversalDeviceManager
             }
             catch (OperationCanceledException)
             {
-                // The explicit (short) cast makes the generic argument match
-                // VariableResult<short>.
-                return new VariableResult<short>((short)0, TransactionResult.Cancelled, task.Message);
+                return new VariableResult<short>(0, TransactionResult.Cancelled, task.Message);
             }
             catch (TimeoutException)
             {
-                return new VariableResult<short>((short)0, TransactionResult.TaskLifeTimeout, task.Message);
+                return new VariableResult<short>(0, TransactionResult.TaskLifeTimeout, task.Message);
             }
         }
         public static async Task<VariableResult<short>> GetValueAsync(SlaveDevice device, SlaveVarInt16 variable)
@@ -1656,11 +1650,11 @@ namespace UniversalDeviceManager
             }
             catch (OperationCanceledException)
             {
-                return new VariableResult<sbyte>((sbyte)0, TransactionResult.Cancelled, task.Message);
+                return new VariableResult<sbyte>(0, TransactionResult.Cancelled, task.Message);
             }
             catch (TimeoutException)
             {
-                return new VariableResult<sbyte>((sbyte)0, TransactionResult.TaskLifeTimeout, task.Message);
+                return new VariableResult<sbyte>(0, TransactionResult.TaskLifeTimeout, task.Message);
             }
         }
         public static async Task<VariableResult<sbyte>> GetValueAsync(SlaveDevice device, SlaveVarSByte variable)
@@ -1931,11 +1925,11 @@ namespace UniversalDeviceManager
             }
             catch (OperationCanceledException)
             {
-                return new VariableResult<ushort>((ushort)0, TransactionResult.Cancelled, task.Message);
+                return new VariableResult<ushort>(0, TransactionResult.Cancelled, task.Message);
             }
             catch (TimeoutException)
             {
-                return new VariableResult<ushort>((ushort)0, TransactionResult.TaskLifeTimeout, task.Message);
+                return new VariableResult<ushort>(0, TransactionResult.TaskLifeTimeout, task.Message);
             }
         }
         public static async Task<VariableResult<ushort>> GetValueAsync(SlaveDevice device, SlaveVarUInt16 variable)
@@ -2199,11 +2193,11 @@ namespace UniversalDeviceManager
             }
             catch (OperationCanceledException)
             {
-                return new VariableResult<uint>((uint)0, TransactionResult.Cancelled, task.Message);
+                return new VariableResult<uint>(0, TransactionResult.Cancelled, task.Message);
             }
             catch (TimeoutException)
             {
-                return new VariableResult<uint>((uint)0, TransactionResult.TaskLifeTimeout, task.Message);
+                return new VariableResult<uint>(0, TransactionResult.TaskLifeTimeout, task.Message);
             }
         }
         public static async Task<VariableResult<uint>> GetValueAsync(SlaveDevice device, SlaveVarUInt32 variable)
