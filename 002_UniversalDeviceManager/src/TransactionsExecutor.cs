@@ -202,8 +202,8 @@ namespace UniversalDeviceManager
         /// </summary>
         private void GetAndProcessHighPriorityTransaction(ShedulerArgument sheduler, HighPriorityTask task)
         {
-            int res, bytesNeedRead, bytesNeedWrite;
-            int bytesComminicationLen = 0;
+            int bytesSent, bytesNeedRead, bytesNeedWrite;
+            int trNumber = 0;
 
             //задвача отменена. прерываем
             sheduler.CancellationToken.ThrowIfCancellationRequested();
@@ -230,13 +230,13 @@ namespace UniversalDeviceManager
                 {
                     do
                     {
-                        int toSend = 0;
+                        int bytesReceived = 0;
 
                         task.IsTaskCancel();// отработать прерывание задачи
                         // The task sets the outgoing length, how many bytes to expect
-                        // (bytesNeedRead) and may change the answer timeout. bytesComminicationLen
+                        // (bytesNeedRead) and may change the answer timeout. trNumber
                         // is task state carried across packets, and zero ends the exchange.
-                        bytesNeedWrite = task.WriteCommandToSndBuf(ref bytesComminicationLen, sheduler.SndBuf, ref maxAwaitAnswerMS, out bytesNeedRead);//запихнуть в драйвер команду протокола или часть её для отправки
+                        bytesNeedWrite = task.WriteCommandToSndBuf(ref trNumber, sheduler.SndBuf, ref maxAwaitAnswerMS, out bytesNeedRead);//запихнуть в драйвер команду протокола или часть её для отправки
                         if (bytesNeedWrite > 0)
                         {
                             if (preamble.PreambleType == PreambleModel.PreambleEnum.INCLUDES)
@@ -254,11 +254,11 @@ namespace UniversalDeviceManager
                             //делаем до трех попыток отправки пакета
                             int sendPacketCount = 3; //как только устройство ответит мы попытку прерываем. три попытки нужны на случай помех в линии
                             // Each retry must start from the same task state, because
-                            // ProcessAnswer can change bytesComminicationLen.
-                            var tmpLastResult = bytesComminicationLen; //запоминаем в локал переменную
+                            // ProcessAnswer can change trNumber.
+                            var savedTrNumber = trNumber; //запоминаем в локал переменную
                             do //диапаон отправки пакета
                             {
-                                bytesComminicationLen = tmpLastResult; //восстанавливаем из локал переменной
+                                trNumber = savedTrNumber; //восстанавливаем из локал переменной
 
                                 // Timings are reapplied on every attempt, since the same channel
                                 // serves devices with different settings.
@@ -270,12 +270,12 @@ namespace UniversalDeviceManager
                                     sheduler.IOChannel.ClearRxBuffer();
 
                                     //после буферизации в IO-уровень - отправляем команду
-                                    res = sheduler.IOChannel.Send(sheduler.SndBuf, 0, bytesNeedWrite, 0);
+                                    bytesSent = sheduler.IOChannel.Send(sheduler.SndBuf, 0, bytesNeedWrite, 0);
                                     task.DeviceSource.TimeOfLastTransaction = Stopwatch.GetTimestamp();
-                                    _exchange?.Invoke(task, sheduler, res, LogEventType.PacketSent);
+                                    _exchange?.Invoke(task, sheduler, bytesSent, LogEventType.PacketSent);
 
                                     //если отправка выполнена успешно - читаем ответ устройства
-                                    if (res == bytesNeedWrite)
+                                    if (bytesSent == bytesNeedWrite)
                                     {
                                         //ждем ответ от устройства
                                         var bytesAvailable = sheduler.IOChannel.WaitAnswer(maxAwaitAnswerMS);
@@ -295,25 +295,25 @@ namespace UniversalDeviceManager
                                                 task.IsTaskCancel();
 
                                                 //догружаем фиксированный в запросе пакет байт
-                                                int res3 = sheduler.IOChannel.ReceiveNext(sheduler.RcvBuf, 0, bytesNeedRead);
+                                                int bytesRead = sheduler.IOChannel.ReceiveNext(sheduler.RcvBuf, 0, bytesNeedRead);
 
-                                                if (res3 == bytesNeedRead) //если все байты прочитаны
+                                                if (bytesRead == bytesNeedRead) //если все байты прочитаны
                                                 {
-                                                    toSend = res3;
+                                                    bytesReceived = bytesRead;
                                                     //проверяем необходимость дополнительного чтения пакета
-                                                    int extra = task.GetLastDataBlockSize(tmpLastResult, sheduler.SndBuf, sheduler.RcvBuf, res3);
+                                                    int extra = task.GetLastDataBlockSize(savedTrNumber, sheduler.SndBuf, sheduler.RcvBuf, bytesRead);
                                                     if (extra > 0)
                                                     {
                                                         // догружаем из буфера еще нужного пути
-                                                        res3 = sheduler.IOChannel.ReceiveNext(sheduler.RcvBuf, res3, extra);
-                                                        toSend += res3;
+                                                        bytesRead = sheduler.IOChannel.ReceiveNext(sheduler.RcvBuf, bytesRead, extra);
+                                                        bytesReceived += bytesRead;
                                                     }
                                                 }
                                             }
                                             else
                                             {
                                                 // читаем ответ напрямую
-                                                toSend = sheduler.IOChannel.Receive(sheduler.RcvBuf, 0, maxAwaitAnswerMS);
+                                                bytesReceived = sheduler.IOChannel.Receive(sheduler.RcvBuf, 0, maxAwaitAnswerMS);
                                             }
                                         }
 
@@ -327,13 +327,13 @@ namespace UniversalDeviceManager
                                             // request as the task built it, with the length
                                             // reduced to match.
                                             PreambleModel.RemovePreamble(preamble.Length, sheduler.SndBuf);
-                                            res -= preamble.Length;
+                                            bytesSent -= preamble.Length;
                                         }
 
-                                        _exchange?.Invoke(task, sheduler, toSend, LogEventType.PacketReceived);
+                                        _exchange?.Invoke(task, sheduler, bytesReceived, LogEventType.PacketReceived);
 
                                         task.IsTaskCancel();// отработать прерывание задачи
-                                        task.LastTransactionResult = task.ProcessAnswer(ref bytesComminicationLen, sheduler.SndBuf, res, sheduler.RcvBuf, toSend);
+                                        task.LastTransactionResult = task.ProcessAnswer(ref trNumber, sheduler.SndBuf, bytesSent, sheduler.RcvBuf, bytesReceived);
 
                                         // A channel that drops during the exchange overrides
                                         // whatever result the task parsed.
@@ -343,7 +343,7 @@ namespace UniversalDeviceManager
                                         }
 
                                         // No answer or bad data spends one attempt. After the
-                                        // third, bytesComminicationLen becomes 0, so the outer
+                                        // third, trNumber becomes 0, so the outer
                                         // loop ends even though the inner loop condition still
                                         // holds.
                                         if (task.LastTransactionResult == TransactionResult.NoAnswer || task.LastTransactionResult == TransactionResult.DataError)
@@ -352,7 +352,7 @@ namespace UniversalDeviceManager
                                             if (sendPacketCount == 0)
                                             {
                                                 //попытки исчерпаны - прекращаем обмен
-                                                bytesComminicationLen = 0;
+                                                trNumber = 0;
                                             }
                                             // Continue jumps to the loop condition, so the echo
                                             // check below is skipped for these retries.
@@ -387,7 +387,7 @@ namespace UniversalDeviceManager
                         {
                             task.LastTransactionResult = TransactionResult.ChannelNotReady;
                         }
-                    } while (task.TaskWorkEnabled && bytesComminicationLen > 0 && bytesNeedWrite > 0 && sheduler.IOChannel.IsConnected && task.LastTransactionResult == TransactionResult.Done && !sheduler.CancellationToken.IsCancellationRequested);
+                    } while (task.TaskWorkEnabled && trNumber > 0 && bytesNeedWrite > 0 && sheduler.IOChannel.IsConnected && task.LastTransactionResult == TransactionResult.Done && !sheduler.CancellationToken.IsCancellationRequested);
                 }
                 catch (NotImplementedException e)
                 {
