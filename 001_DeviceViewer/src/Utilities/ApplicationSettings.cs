@@ -7,7 +7,7 @@ namespace DeviceViewer.Utilities
 {
     public static class ApplicationSettings
     {
-        private const string USER_NAME = @"Software\DeviceViewer";
+        private const string SETTINGS_KEY_PATH = @"Software\DeviceViewer";
         private const string KEY_LAST_COM = @"LastComPort";
         private const string KEY_LAST_SPEED_COM = "LastSpeedCom";
 
@@ -18,11 +18,11 @@ namespace DeviceViewer.Utilities
         private static string GetValueKey(string nameKey)
         {
             var userReg = Registry.CurrentUser;
-            var setting = userReg.OpenSubKey(USER_NAME);
+            var setting = userReg.OpenSubKey(SETTINGS_KEY_PATH);
             
             if (setting == null)
             {
-                setting = userReg.CreateSubKey(USER_NAME);
+                setting = userReg.CreateSubKey(SETTINGS_KEY_PATH);
             }
 
             var result = setting.GetValue(nameKey, string.Empty).ToString();
@@ -35,11 +35,11 @@ namespace DeviceViewer.Utilities
         private static void SetValueKey(string nameKey, string value)
         {
             var userReg = Registry.CurrentUser;
-            var setting = userReg.OpenSubKey(USER_NAME, true);
+            var setting = userReg.OpenSubKey(SETTINGS_KEY_PATH, true);
 
             if (setting == null)
             {
-                setting = userReg.CreateSubKey(USER_NAME, true);
+                setting = userReg.CreateSubKey(SETTINGS_KEY_PATH, true);
             }
 
             setting.SetValue(nameKey, value, RegistryValueKind.String);

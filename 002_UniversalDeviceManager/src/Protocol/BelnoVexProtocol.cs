@@ -81,7 +81,7 @@ namespace UniversalDeviceManager.Protocol
             if (readedBytes == 0)
                 return TransactionResult.NoAnswer;
             string str = Encoding.ASCII.GetString(locRcvBuf, 0, readedBytes);
-            return BelnoVexUtilites.СheckForErrors(str);
+            return BelnoVexUtilites.CheckForErrors(str);
         }
 
         public override TransactionResult ParsePacket(ASlaveVariable variable, ref int trNumber, byte[] sndBuf, int sendedBytes, byte[] locRcvBuf, int readedBytes)

@@ -82,7 +82,7 @@ namespace UniversalDeviceManager.Protocol
         /// An empty or missing body is a protocol error; a body starting with "E" is mapped by its
         /// code, anything else counts as Done.
         /// </summary>
-        internal static TransactionResult СheckForErrors(string str)
+        internal static TransactionResult CheckForErrors(string str)
         {
             string body = GetBody(str);
 

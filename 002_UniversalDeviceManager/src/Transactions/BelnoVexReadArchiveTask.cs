@@ -109,7 +109,7 @@ namespace UniversalDeviceManager.Transactions
                     string resultval = Encoding.ASCII.GetString(data);
 
 
-                    var result = BelnoVexUtilites.СheckForErrors(resultval);
+                    var result = BelnoVexUtilites.CheckForErrors(resultval);
                     // An undefined-function error here is reported as no answer.
                     if (result == TransactionResult.UndefinedFcodeError)
                         return TransactionResult.NoAnswer;
@@ -224,7 +224,7 @@ namespace UniversalDeviceManager.Transactions
                 {
                     string resultval = Encoding.ASCII.GetString(data);
 
-                    var result = BelnoVexUtilites.СheckForErrors(resultval);
+                    var result = BelnoVexUtilites.CheckForErrors(resultval);
                     return result;
                 }
 
