@@ -165,15 +165,15 @@ namespace UniversalDeviceManager.Protocol
             if (writeBuff.Length > 8)
                 return -1;
 
-            var header = Convert.ToByte(variable.FunctionCodeWrite);
+            var functionCode = Convert.ToByte(variable.FunctionCodeWrite);
 
             var body = new List<byte>();
             body.Add(network.Value);
-            body.Add(header);
+            body.Add(functionCode);
             body.Add((byte)(variable.Mask >> 8));
             body.Add((byte)(variable.Mask & 0xFF));
 
-            if (header == 0x10 || header == 0x0F)
+            if (functionCode == 0x10 || functionCode == 0x0F)
             {
                 var quantity = variable.GetQuantityOfCells();
                 body.Add((byte)(quantity >> 8));
@@ -211,22 +211,22 @@ namespace UniversalDeviceManager.Protocol
 
             ModbusRTUProtocol.CheckFunctionCode((byte)group.FunctionCodeWrite);
 
-            byte header = Convert.ToByte(group.FunctionCodeWrite);
+            byte functionCode = Convert.ToByte(group.FunctionCodeWrite);
 
             var body = new List<byte>();
             body.Add(network.Value);
-            body.Add(header);
+            body.Add(functionCode);
             body.Add((byte)(group.Mask >> 8));
             body.Add((byte)(group.Mask & 0xFF));
             
-            if (header == 0x10 || header == 0x0F)
+            if (functionCode == 0x10 || functionCode == 0x0F)
             {
                 var quantity = (uint)group.Sum(r => r.GetQuantityOfCells());
                 body.Add((byte)(quantity >> 8));
                 body.Add((byte)(quantity & 0xFF));
                 var data = group.SelectMany(s => ToVariableOrder(s, s.GetDataBuffer())).ToArray();
                 // Coils go packed one per bit, least significant bit first, as fc 1 reads them.
-                if (header == 0x0F)
+                if (functionCode == 0x0F)
                 {
                     var coils = new BitArray(group.Select(s => s.GetDataBuffer().Any(b => b != 0)).ToArray());
                     data = new byte[(coils.Length + 7) / 8];

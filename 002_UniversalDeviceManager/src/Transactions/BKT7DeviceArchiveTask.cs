@@ -73,10 +73,10 @@ namespace UniversalDeviceManager.Transactions
 
             if (trNumber == 3)
             {
-                byte[] pWriteArchDateTime = BKT7ProtocolUtilites.CreateVariableWrite(symbAdress, _variables);
-                Buffer.BlockCopy(pWriteArchDateTime, 0, sndBuf, 0, pWriteArchDateTime.Length);
+                byte[] pWriteVariables = BKT7ProtocolUtilites.CreateVariableWrite(symbAdress, _variables);
+                Buffer.BlockCopy(pWriteVariables, 0, sndBuf, 0, pWriteVariables.Length);
 
-                return pWriteArchDateTime.Length;
+                return pWriteVariables.Length;
             }
 
             // Even steps from 4 upward set the archive pointer to _offset. The odd step after each
@@ -90,10 +90,10 @@ namespace UniversalDeviceManager.Transactions
             }
             else
             {
-                byte[] pReadDateTtime = BKT7ProtocolUtilites.MakePacetReadCurrentVariable(symbAdress);
-                Buffer.BlockCopy(pReadDateTtime, 0, sndBuf, 0, pReadDateTtime.Length);
+                byte[] pReadRecord = BKT7ProtocolUtilites.MakePacetReadCurrentVariable(symbAdress);
+                Buffer.BlockCopy(pReadRecord, 0, sndBuf, 0, pReadRecord.Length);
 
-                return pReadDateTtime.Length;
+                return pReadRecord.Length;
             }
         }
 

@@ -221,8 +221,8 @@ namespace UniversalDeviceManager.Transactions
                                                 // Precision is the number of decimal places n. The raw
                                                 // value is divided by 10^n: MathDiv takes n as that
                                                 // exponent. Example: 2 gives 100, so 1234 reads as 12.34.
-                                                var size = reader.ReadByte();
-                                                variable.MathСoefficient = size;
+                                                var decimalPlaces = reader.ReadByte();
+                                                variable.MathСoefficient = decimalPlaces;
                                                 variable.MathActionWithVariable =
                                                     VariableMathAction.MathDiv;
                                                 reader.ReadBytes(2);
