@@ -67,10 +67,8 @@ namespace UniversalDeviceManager
                 }
             };
 
-            // SetConfiguration is called through the base type, so this line must stay after
-            // SerialNumber and IOTimings are set.
-            SlaveDevice _slaveDevice = deviceDesr;
-            _slaveDevice.SetConfiguration(new SlaveDeviceConnectionInfo
+            // This line must stay after SerialNumber and IOTimings are set.
+            deviceDesr.SetConfiguration(new SlaveDeviceConnectionInfo
             {
                 LinkChannelSettings = new LinkChannelSettingsSerialPort(com, baudrate, parity, stopBits, datsBits) { IsEcho = baudrate == 600 },
                 ProtocolData = deviceDesr.GetDefaultProtocol(),
@@ -94,8 +92,7 @@ namespace UniversalDeviceManager
                 PacketToPacketIntervalMS = 100
             };
 
-            SlaveDevice _slaveDevice = device;
-            _slaveDevice.SetConfiguration(new SlaveDeviceConnectionInfo
+            device.SetConfiguration(new SlaveDeviceConnectionInfo
             {
                 LinkChannelSettings =
                     new LinkChannelSettingsSerialPort(com, baudrate, parity, stopBits, datsBits)
