@@ -473,8 +473,7 @@ namespace DeviceViewer.ViewModels
 
                 // The combo index is zero-based and the period type starts at one: index 0 (hour)
                 // maps to 1, 1 to 2, 2 to 3.
-                var archType = ArchiveTypeIndex + 1;
-                var peritodType = (VariablePeriodType)(byte)archType;
+                var peritodType = (VariablePeriodType)(ArchiveTypeIndex + 1);
 
                 // The range is split into slices by ArchiveArgForTask.ArchiveSplitPeriods with an
                 // argument of 5; the slice count sets the progress maximum.

@@ -689,7 +689,7 @@ namespace DeviceViewer.Controls.NbIot
 
             // The limit is twice the digit count of ulong.MaxValue: 20 digits times 2 gives 40
             // characters. A longer password is rejected before anything is sent to the device.
-            var maxLenght = ((ulong)ulong.MaxValue).ToString().Length * 2;
+            var maxLenght = ulong.MaxValue.ToString().Length * 2;
             if (passwordIot.Length > maxLenght)
             {
                 _appAssistant.SendMessageToLog(

@@ -263,8 +263,8 @@ namespace DeviceViewer.Controls.WiredParameters
         /// </summary>
         private async Task DebouncingTimeInWriteAction(int channel)
         {
-            var sVal = String.Empty;
-            var _value = _debouncingTimeIn1;
+            var text = String.Empty;
+            var variable = _debouncingTimeIn1;
 
             // Each channel maps to its own text property and device variable; the initial values
             // above only hold the variables until the switch replaces them.
@@ -272,26 +272,26 @@ namespace DeviceViewer.Controls.WiredParameters
             {
                 case 1:
                     {
-                        sVal = DebouncingTimeIn1;
-                        _value = _debouncingTimeIn1;
+                        text = DebouncingTimeIn1;
+                        variable = _debouncingTimeIn1;
                     }
                     break;
                 case 2:
                     {
-                        sVal = DebouncingTimeIn2;
-                        _value = _debouncingTimeIn2;
+                        text = DebouncingTimeIn2;
+                        variable = _debouncingTimeIn2;
                     }
                     break;
                 case 3:
                     {
-                        sVal = DebouncingTimeIn3;
-                        _value = _debouncingTimeIn3;
+                        text = DebouncingTimeIn3;
+                        variable = _debouncingTimeIn3;
                     }
                     break;
                 case 4:
                     {
-                        sVal = DebouncingTimeIn4;
-                        _value = _debouncingTimeIn4;
+                        text = DebouncingTimeIn4;
+                        variable = _debouncingTimeIn4;
                     }
                     break;
                 // Only the four wrappers call this method, with fixed channels 1 to 4, so this
@@ -303,9 +303,9 @@ namespace DeviceViewer.Controls.WiredParameters
 
             // Parsing as uint rejects empty text, signs, decimals and anything above
             // uint.MaxValue, and logs a warning naming the selected variable.
-            if (!uint.TryParse(sVal, out var val))
+            if (!uint.TryParse(text, out var val))
             {
-                _appAssistant.SendMessageToLog($"Значение параметра {_value.Name} - некорректно!", DeviceFlashStatus.Warring);
+                _appAssistant.SendMessageToLog($"Значение параметра {variable.Name} - некорректно!", DeviceFlashStatus.Warring);
                 return;
             }
 
@@ -313,7 +313,7 @@ namespace DeviceViewer.Controls.WiredParameters
             // with a warning.
             if (val > 1000 || val < 0)
             {
-                _appAssistant.SendMessageToLog($"Значение параметра {_value.Name} должно быть в диапазоне 0 - 1000 мс", DeviceFlashStatus.Warring);
+                _appAssistant.SendMessageToLog($"Значение параметра {variable.Name} должно быть в диапазоне 0 - 1000 мс", DeviceFlashStatus.Warring);
                 return;
             }
 
@@ -325,16 +325,12 @@ namespace DeviceViewer.Controls.WiredParameters
 
             // The write call is synchronous, so it runs on a pool thread to keep the UI responsive
             // while the device answers.
-            var result = await Task.Factory.StartNew(() =>
-            {
-                var setResult = Variable.SetValue(_appAssistant.Device, _value, val);
-                return setResult;
-            });
+            var result = await Task.Factory.StartNew(() => Variable.SetValue(_appAssistant.Device, variable, val));
 
             if (result.IsSuccessfully)
-                _appAssistant.SendMessageToLog($"Параметр: {_value.Name} - " + $"Значение: {val} - Успешно записан!", DeviceFlashStatus.Success);
+                _appAssistant.SendMessageToLog($"Параметр: {variable.Name} - " + $"Значение: {val} - Успешно записан!", DeviceFlashStatus.Success);
             else
-                _appAssistant.SendMessageToLog($"Ошибка при записи параметр: {_value.Name} - " + $"Статус: {result.ResultStatus}!", DeviceFlashStatus.Error);
+                _appAssistant.SendMessageToLog($"Ошибка при записи параметр: {variable.Name} - " + $"Статус: {result.ResultStatus}!", DeviceFlashStatus.Error);
         }
 
         /// <summary>
@@ -372,8 +368,8 @@ namespace DeviceViewer.Controls.WiredParameters
         private async Task CountMechCapacityInMaxM3WriteAction(int channel)
         {
             // Starts empty and is replaced by the selected channel's text inside the switch.
-            var sVal = String.Empty;
-            var _value = _countMechCapacityIn1MaxM3;
+            var text = String.Empty;
+            var variable = _countMechCapacityIn1MaxM3;
 
             // The channel selects which input's text and device variable are used, in the same way
             // as the debounce switch.
@@ -381,26 +377,26 @@ namespace DeviceViewer.Controls.WiredParameters
             {
                 case 1:
                     {
-                        sVal = CountMechCapacityIn1MaxM3;
-                        _value = _countMechCapacityIn1MaxM3;
+                        text = CountMechCapacityIn1MaxM3;
+                        variable = _countMechCapacityIn1MaxM3;
                     }
                     break;
                 case 2:
                     {
-                        sVal = CountMechCapacityIn2MaxM3;
-                        _value = _countMechCapacityIn2MaxM3;
+                        text = CountMechCapacityIn2MaxM3;
+                        variable = _countMechCapacityIn2MaxM3;
                     }
                     break;
                 case 3:
                     {
-                        sVal = CountMechCapacityIn3MaxM3;
-                        _value = _countMechCapacityIn3MaxM3;
+                        text = CountMechCapacityIn3MaxM3;
+                        variable = _countMechCapacityIn3MaxM3;
                     }
                     break;
                 case 4:
                     {
-                        sVal = CountMechCapacityIn4MaxM3;
-                        _value = _countMechCapacityIn4MaxM3;
+                        text = CountMechCapacityIn4MaxM3;
+                        variable = _countMechCapacityIn4MaxM3;
                     }
                     break;
                 // Any channel outside 1 to 4 is logged as an error and nothing is written.
@@ -409,9 +405,9 @@ namespace DeviceViewer.Controls.WiredParameters
                     return;
             }
 
-            if (!uint.TryParse(sVal, out var val))
+            if (!uint.TryParse(text, out var val))
             {
-                _appAssistant.SendMessageToLog($"Значение параметра {_value.Name} - некорректно!", DeviceFlashStatus.Warring);
+                _appAssistant.SendMessageToLog($"Значение параметра {variable.Name} - некорректно!", DeviceFlashStatus.Warring);
                 return;
             }
 
@@ -419,7 +415,7 @@ namespace DeviceViewer.Controls.WiredParameters
             // warning.
             if (val > 9 || val < 0)
             {
-                _appAssistant.SendMessageToLog($"Значение параметра {_value.Name} должно быть в диапазоне 0 - 9", DeviceFlashStatus.Warring);
+                _appAssistant.SendMessageToLog($"Значение параметра {variable.Name} должно быть в диапазоне 0 - 9", DeviceFlashStatus.Warring);
                 return;
             }
 
@@ -431,16 +427,12 @@ namespace DeviceViewer.Controls.WiredParameters
                 return;
 
             // The synchronous write runs off the UI thread, in the same way as the debounce write.
-            var result = await Task.Factory.StartNew(() =>
-            {
-                var setResult = Variable.SetValue(_appAssistant.Device, _value, val);
-                return setResult;
-            });
+            var result = await Task.Factory.StartNew(() => Variable.SetValue(_appAssistant.Device, variable, val));
 
             if (result.IsSuccessfully)
-                _appAssistant.SendMessageToLog($"Параметр: {_value.Name} - " + $"Значение: {val} - Успешно записан!", DeviceFlashStatus.Success);
+                _appAssistant.SendMessageToLog($"Параметр: {variable.Name} - " + $"Значение: {val} - Успешно записан!", DeviceFlashStatus.Success);
             else
-                _appAssistant.SendMessageToLog($"Ошибка при записи параметр: {_value.Name} - " + $"Статус: {result.ResultStatus}!", DeviceFlashStatus.Error);
+                _appAssistant.SendMessageToLog($"Ошибка при записи параметр: {variable.Name} - " + $"Статус: {result.ResultStatus}!", DeviceFlashStatus.Error);
         }
 
         /// <summary>
