@@ -349,21 +349,21 @@ namespace UniversalDeviceManager.Devices
             };
 
             //Группа чтения архива настроек сохранения архивов 
-            uint iG1 = 0;
+            uint registerAddress = 0;
             
             // The archive date block starts at register 2676. The nine date variables that follow
             // sit back to back from this address.
-            iG1 = 2676;//2676
+            registerAddress = 2676;//2676
             // All nine date variables share one group, so the whole span can be read in one
             // function 3 request, as long as their cell counts stay contiguous.
-            G_InfoStartEndDatesOfArchives = new GroupOfVariables(iG1, "Информация о датах начала/конца архивов")
+            G_InfoStartEndDatesOfArchives = new GroupOfVariables(registerAddress, "Информация о датах начала/конца архивов")
             {
                 FunctionCodeRead = 3
             };
 
             // Each address is the running total of the cells used by the previous variables.
             // Changing the size or order of any entry shifts every later address.
-            R_TimeStartArchiveHour = new SlaveVarDateTime(iG1, "Время начала архивных данных (Час)",
+            R_TimeStartArchiveHour = new SlaveVarDateTime(registerAddress, "Время начала архивных данных (Час)",
                 "MM-dd-hh-yy-ss-mm")
             {
                 InitOptions = InitOptionsWord,
@@ -372,72 +372,72 @@ namespace UniversalDeviceManager.Devices
             G_InfoStartEndDatesOfArchives.Add(R_TimeStartArchiveHour);
             // This advances past the cell count of this date, so the next date starts right after
             // it.
-            iG1 += R_TimeStartArchiveHour.GetQuantityOfCells();
+            registerAddress += R_TimeStartArchiveHour.GetQuantityOfCells();
             
-            R_TimeStartArchiveDay = new SlaveVarDateTime(iG1, "Время начала архивных данных (День)",
+            R_TimeStartArchiveDay = new SlaveVarDateTime(registerAddress, "Время начала архивных данных (День)",
                 "MM-dd-hh-yy-ss-mm")
             {
                 InitOptions = InitOptionsWord,
                 FunctionCodeRead = 3
             };
             G_InfoStartEndDatesOfArchives.Add(R_TimeStartArchiveDay);
-            iG1 += R_TimeStartArchiveDay.GetQuantityOfCells();
+            registerAddress += R_TimeStartArchiveDay.GetQuantityOfCells();
             
-            R_TimeStartArchiveMonthly = new SlaveVarDateTime(iG1, "Время начала архивных данных (Месяц)",
+            R_TimeStartArchiveMonthly = new SlaveVarDateTime(registerAddress, "Время начала архивных данных (Месяц)",
                 "MM-dd-hh-yy-ss-mm")
             {
                 InitOptions = InitOptionsWord,
                 FunctionCodeRead = 3
             };
             G_InfoStartEndDatesOfArchives.Add(R_TimeStartArchiveMonthly);
-            iG1 += R_TimeStartArchiveMonthly.GetQuantityOfCells();
+            registerAddress += R_TimeStartArchiveMonthly.GetQuantityOfCells();
             
-            R_TimeStartArchiveFinal = new SlaveVarDateTime(iG1, "Время начала архивных данных (Итоговый)",
+            R_TimeStartArchiveFinal = new SlaveVarDateTime(registerAddress, "Время начала архивных данных (Итоговый)",
                 "MM-dd-hh-yy-ss-mm")
             {
                 InitOptions = InitOptionsWord,
                 FunctionCodeRead = 3
             };
             G_InfoStartEndDatesOfArchives.Add(R_TimeStartArchiveFinal);
-            iG1 += R_TimeStartArchiveFinal.GetQuantityOfCells();
+            registerAddress += R_TimeStartArchiveFinal.GetQuantityOfCells();
 
-            R_TimeEndArchiveHour = new SlaveVarDateTime(iG1, "Время окончания архивных данных (Час)",
+            R_TimeEndArchiveHour = new SlaveVarDateTime(registerAddress, "Время окончания архивных данных (Час)",
                 "MM-dd-hh-yy-ss-mm")
             {
                 InitOptions = InitOptionsWord,
                 FunctionCodeRead = 3
             };
             G_InfoStartEndDatesOfArchives.Add(R_TimeEndArchiveHour);
-            iG1 += R_TimeEndArchiveHour.GetQuantityOfCells();
+            registerAddress += R_TimeEndArchiveHour.GetQuantityOfCells();
             
-            R_TimeEndArchiveDay = new SlaveVarDateTime(iG1, "Время окончания архивных данных (День)",
+            R_TimeEndArchiveDay = new SlaveVarDateTime(registerAddress, "Время окончания архивных данных (День)",
                 "MM-dd-hh-yy-ss-mm")
             {
                 InitOptions = InitOptionsWord,
                 FunctionCodeRead = 3
             };
             G_InfoStartEndDatesOfArchives.Add(R_TimeEndArchiveDay);
-            iG1 += R_TimeEndArchiveDay.GetQuantityOfCells();
+            registerAddress += R_TimeEndArchiveDay.GetQuantityOfCells();
             
-            R_TimeEndArchiveMonthly = new SlaveVarDateTime(iG1, "Время окончания архивных данных (Месяц)",
+            R_TimeEndArchiveMonthly = new SlaveVarDateTime(registerAddress, "Время окончания архивных данных (Месяц)",
                 "MM-dd-hh-yy-ss-mm")
             {
                 InitOptions = InitOptionsWord,
                 FunctionCodeRead = 3
             };
             G_InfoStartEndDatesOfArchives.Add(R_TimeEndArchiveMonthly);
-            iG1 += R_TimeEndArchiveMonthly.GetQuantityOfCells();
+            registerAddress += R_TimeEndArchiveMonthly.GetQuantityOfCells();
             
-            R_TimeEndArchiveFinal = new SlaveVarDateTime(iG1, "Время окончания архивных данных (Итоговый)",
+            R_TimeEndArchiveFinal = new SlaveVarDateTime(registerAddress, "Время окончания архивных данных (Итоговый)",
                 "MM-dd-hh-yy-ss-mm")
             {
                 InitOptions = InitOptionsWord,
                 FunctionCodeRead = 3
             };
             G_InfoStartEndDatesOfArchives.Add(R_TimeEndArchiveFinal);
-            iG1 += R_TimeEndArchiveFinal.GetQuantityOfCells();
+            registerAddress += R_TimeEndArchiveFinal.GetQuantityOfCells();
             
-            R_TimeResetArchive = new SlaveVarDateTime(iG1, "Время сброса архива", "MM-dd-hh-yy-ss-mm")
+            R_TimeResetArchive = new SlaveVarDateTime(registerAddress, "Время сброса архива", "MM-dd-hh-yy-ss-mm")
             {
                 InitOptions = InitOptionsWord,
                 FunctionCodeRead = 3
@@ -446,10 +446,10 @@ namespace UniversalDeviceManager.Devices
             G_InfoStartEndDatesOfArchives.Add(R_TimeResetArchive);
 
             //Группа текущих архивировок
-            iG1 = 99;
+            registerAddress = 99;
             // The block request group starts at register 99. It is written with function 16 to
             // choose which archive record the meter exposes, and read back with function 3.
-            G_CurrentArchiveBlock = new GroupOfVariables(iG1, "Тип читаемых архивных данных")
+            G_CurrentArchiveBlock = new GroupOfVariables(registerAddress, "Тип читаемых архивных данных")
             {
                 FunctionCodeRead = 3,
                 FunctionCodeWrite = 16
@@ -457,7 +457,7 @@ namespace UniversalDeviceManager.Devices
             
             // Block date, archive type and record number are laid out in this order from 99.
             // SetValueCurrentVariableGroup fills them in the same order.
-            R_CurrentBlockArchiveTime = new SlaveVarDateTime(iG1, "Дата и время архивного блока", "MM-dd-hh-yy-ss-mm")
+            R_CurrentBlockArchiveTime = new SlaveVarDateTime(registerAddress, "Дата и время архивного блока", "MM-dd-hh-yy-ss-mm")
             {
                 NameKey = VariableName.DATE_TIME,
                 InitOptions = InitOptionsWord,
@@ -465,34 +465,34 @@ namespace UniversalDeviceManager.Devices
                 FunctionCodeWrite = 16
             };
             G_CurrentArchiveBlock.Add(R_CurrentBlockArchiveTime);
-            iG1 += R_CurrentBlockArchiveTime.GetQuantityOfCells();
+            registerAddress += R_CurrentBlockArchiveTime.GetQuantityOfCells();
             
             //Группа текущих архивировок
-            R_CurrentBlockArchiveType = new SlaveVarUInt16(iG1, InitOptionsWord, "Тип архива")
+            R_CurrentBlockArchiveType = new SlaveVarUInt16(registerAddress, InitOptionsWord, "Тип архива")
             {
                 FunctionCodeRead = 3,
                 FunctionCodeWrite = 16
             };
             // The type register follows directly after the cells of the block date.
             G_CurrentArchiveBlock.Add(R_CurrentBlockArchiveType);
-            iG1 += R_CurrentBlockArchiveType.GetQuantityOfCells();
+            registerAddress += R_CurrentBlockArchiveType.GetQuantityOfCells();
 
             // The record number is placed after the type, but it is never added to
             // G_CurrentArchiveBlock. A write of the group therefore covers only the date and the
             // type, and the number has to be handled on its own.
-            R_CurrentBlockArchiveNumber = new SlaveVarUInt16(iG1, InitOptionsWord, "Номер записи ")
+            R_CurrentBlockArchiveNumber = new SlaveVarUInt16(registerAddress, InitOptionsWord, "Номер записи ")
             {
                 FunctionCodeRead = 3,
                 FunctionCodeWrite = 16
             };
-            // This advance has no effect, because iG1 is reset to 2740 on the next step.
-            iG1 += R_CurrentBlockArchiveNumber.GetQuantityOfCells();
+            // This advance has no effect, because registerAddress is reset to 2740 on the next step.
+            registerAddress += R_CurrentBlockArchiveNumber.GetQuantityOfCells();
 
             //Группа замера переменных в архиве
-            iG1 = 2740;//2740
+            registerAddress = 2740;//2740
             // The archive record is read as one block starting at 2740. The order of the Add calls
             // below defines how the response is split into values.
-            G_VariableArchive = new GroupOfVariables(iG1, "Архивные данные")
+            G_VariableArchive = new GroupOfVariables(registerAddress, "Архивные данные")
             {
                 FunctionCodeRead = 3,
             };
@@ -500,14 +500,14 @@ namespace UniversalDeviceManager.Devices
             // This date uses the shorter four-field format "MM-dd-hh-yy", so its cell count can
             // differ from the six-field dates above. The addresses after it are based on its own
             // count.
-            G_VariableArchive.Add(new SlaveVarDateTime(iG1, "Дата и время", "MM-dd-hh-yy")
+            G_VariableArchive.Add(new SlaveVarDateTime(registerAddress, "Дата и время", "MM-dd-hh-yy")
             {
                 NameKey = VariableName.DATE_TIME,
                 InitOptions = InitOptionsWord,
             });
             // G_VariableArchive.Last() is the variable that was just added, so the address moves
             // on by its size.
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
             // i counts three passes while j carries the pipe number, 1 to 3 for input 1. Each pass
             // lays out temperature, pressure, volume flow and mass flow, interleaved pipe by pipe.
@@ -515,148 +515,148 @@ namespace UniversalDeviceManager.Devices
             {
                 // In the archive the values are grouped per pipe. In the current-value map at 3543
                 // they are grouped by quantity. The two layouts are not interchangeable.
-                G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(t{j} Тв1) Температура {j}", "ºС")
+                G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(t{j} Тв1) Температура {j}", "ºС")
                 {
                     UnitKey  = VariableUnit.DEGREE_CELSIUS
                 });
-                iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+                registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
                 
-                G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(P{j} Тв1) Давление {j}", "кгс/см2")
+                G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(P{j} Тв1) Давление {j}", "кгс/см2")
                 {
                     UnitKey = VariableUnit.KILOGRAM_PER_SQUARE_CENTIMETRE
                 });
-                iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+                registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
                 
-                G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(Gо{j} Тв1) Объемный расход {j}", "м3/ч")
+                G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(Gо{j} Тв1) Объемный расход {j}", "м3/ч")
                 {
                     UnitKey = VariableUnit.CUBIC_METER_HOUR
                 });
-                iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+                registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
                 
                 // This entry has no UnitKey, so only the text unit "т" describes it.
-                G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(Gм{j} Тв1) Массовый расход {j}", "т"));
-                iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+                G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(Gм{j} Тв1) Массовый расход {j}", "т"));
+                registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             }
 
             // This is the same pattern for input 2, where j runs over pipes 4 to 6.
             for (int i = 0, j = 4; i < 3; i++, j++) //Тв2
             {
-                G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(t{j} Тв2) Температура {j}", "ºС")
+                G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(t{j} Тв2) Температура {j}", "ºС")
                 {
                     UnitKey  = VariableUnit.DEGREE_CELSIUS
                 });
-                iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+                registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
                 
-                G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(P{j} Тв2) Давление {j}", "кгс/см2")
+                G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(P{j} Тв2) Давление {j}", "кгс/см2")
                 {
                     UnitKey = VariableUnit.KILOGRAM_PER_SQUARE_CENTIMETRE
                 });
-                iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+                registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
                 
-                G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(Gо{j} Тв2) Объемный расход {j}", "м3/ч")
+                G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(Gо{j} Тв2) Объемный расход {j}", "м3/ч")
                 {
                     UnitKey = VariableUnit.CUBIC_METER_HOUR
                 });
-                iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+                registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
                 
-                G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(Gм{j} Тв2) Массовый расход {j}", "т"));
-                iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+                G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(Gм{j} Тв2) Массовый расход {j}", "т"));
+                registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             }
             
             // The input 1 summary block follows the twelve pipe values: air, cold water, pressure,
             // dt, dM, three heat sums and two hour counters.
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ1 tнв) Температура наружного воздуха", "ºС"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ1 tнв) Температура наружного воздуха", "ºС"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
 
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ1 tx) Температура холодной воды", "ºС"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ1 tx) Температура холодной воды", "ºС"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ1 Pх) Давление холодной воды", "кгс/см2"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ1 Pх) Давление холодной воды", "кгс/см2"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             // The NameKey tags this value as the channel 1 temperature difference for lookup by
             // key.
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ1 dt) Разность температур", "ºС")
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ1 dt) Разность температур", "ºС")
             {
                 UnitKey  = VariableUnit.DEGREE_CELSIUS,
                 NameKey = VariableName.TEMPERATURE_DIFFERENCE_CHANNEL_1
             });
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ1 dM) Разность масс", "т"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ1 dM) Разность масс", "т"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ1 Qтв) Тепло по тепловому вводу", "Втт"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ1 Qтв) Тепло по тепловому вводу", "Втт"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ1 Q12) Тепло контура труб 1,2", "Втт"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ1 Q12) Тепло контура труб 1,2", "Втт"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ1 Qг) Тепло горячего водоснабжения", "Втт"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ1 Qг) Тепло горячего водоснабжения", "Втт"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
             // The hour counters are 16-bit words, so each one takes less space than the floats
             // around it.
-            G_VariableArchive.Add(new SlaveVarUInt16(iG1, InitOptionsWord, $"(ТВ1 ВНР) Время нормальной работы", "час.")
+            G_VariableArchive.Add(new SlaveVarUInt16(registerAddress, InitOptionsWord, $"(ТВ1 ВНР) Время нормальной работы", "час.")
             {
                 UnitKey = VariableUnit.HOUR,
                 NameKey = VariableName.WORK_TIME_WITHOUT_ERRORS_CHANNEL_1
             });
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
-            G_VariableArchive.Add(new SlaveVarUInt16(iG1, InitOptionsWord, $"(ТВ1 ВОС)  Время отсутствия счета", "час.")
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarUInt16(registerAddress, InitOptionsWord, $"(ТВ1 ВОС)  Время отсутствия счета", "час.")
             {
                 UnitKey = VariableUnit.HOUR,
                 NameKey = VariableName.WORK_TIME_WITH_ERRORS_CHANNEL_1
             });
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
 
 
             // The input 2 summary block mirrors input 1, with channel 2 name keys.
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ2 tнв) Температура наружного воздуха", "ºС"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ2 tнв) Температура наружного воздуха", "ºС"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
 
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ2 tx) Температура холодной воды", "ºС"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ2 tx) Температура холодной воды", "ºС"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ2 Pх) Давление холодной воды", "кгс/см2"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ2 dt) Разность температур", "ºС")
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ2 Pх) Давление холодной воды", "кгс/см2"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ2 dt) Разность температур", "ºС")
             {
                 UnitKey  = VariableUnit.DEGREE_CELSIUS,
                 NameKey = VariableName.TEMPERATURE_DIFFERENCE_CHANNEL_2
             });
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ2 dM) Разность масс", "т"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ2 dM) Разность масс", "т"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ2 Qтв) Тепло по тепловому вводу", "Втт"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ2 Qтв) Тепло по тепловому вводу", "Втт"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ2 Q12) Тепло контура труб 1,2", "Втт"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ2 Q12) Тепло контура труб 1,2", "Втт"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ТВ2 Qг) Тепло горячего водоснабжения", "Втт"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ТВ2 Qг) Тепло горячего водоснабжения", "Втт"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarUInt16(iG1, InitOptionsWord, $"(ТВ2 ВНР) Время нормальной работы", "час.")
+            G_VariableArchive.Add(new SlaveVarUInt16(registerAddress, InitOptionsWord, $"(ТВ2 ВНР) Время нормальной работы", "час.")
             {
                 UnitKey = VariableUnit.HOUR,
                 NameKey = VariableName.WORK_TIME_WITHOUT_ERRORS_CHANNEL_2
             });
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
-            G_VariableArchive.Add(new SlaveVarUInt16(iG1, InitOptionsWord, $"(ТВ2 ВОС)  Время отсутствия счета", "час.")
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarUInt16(registerAddress, InitOptionsWord, $"(ТВ2 ВОС)  Время отсутствия счета", "час.")
             {
                 UnitKey = VariableUnit.HOUR,
                 NameKey = VariableName.WORK_TIME_WITH_ERRORS_CHANNEL_2
             });
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
 
             // This pulse-input value is added with no unit text and no UnitKey.
-            G_VariableArchive.Add(new SlaveVarFloat(iG1, InitOptionsWord, $"(ДП) Значение «расхода» по параметру, измеренному на дополнительном импульсном входе в режиме счета импульсов"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarFloat(registerAddress, InitOptionsWord, $"(ДП) Значение «расхода» по параметру, измеренному на дополнительном импульсном входе в режиме счета импульсов"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
 
             //Диагностика
-            G_VariableArchive.Add(new SlaveVarArray(iG1, InitOptionsWord, "НС по трубам 1-6")
+            G_VariableArchive.Add(new SlaveVarArray(registerAddress, InitOptionsWord, "НС по трубам 1-6")
             {
                 new SlaveVarByte("(Тв1) НС труба 1"),
                 new SlaveVarByte("(Тв1) НС труба 2"),
@@ -665,363 +665,363 @@ namespace UniversalDeviceManager.Devices
                 new SlaveVarByte("(Тв1) НС труба 5"),
                 new SlaveVarByte("(Тв1) НС труба 6")
             });
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarInt16(iG1, InitOptionsWord, "НС ТВ1"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarInt16(registerAddress, InitOptionsWord, "НС ТВ1"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarInt16(iG1, InitOptionsWord, $"НС ТВ2"));
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            G_VariableArchive.Add(new SlaveVarInt16(registerAddress, InitOptionsWord, $"НС ТВ2"));
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
-            G_VariableArchive.Add(new SlaveVarUInt16(iG1, InitOptionsWord, $"НС по ДП"));
+            G_VariableArchive.Add(new SlaveVarUInt16(registerAddress, InitOptionsWord, $"НС по ДП"));
             // This is the end of the archive record. The running address is not used again,
-            // because iG1 is reset to 3543.
-            iG1 += G_VariableArchive.Last().GetQuantityOfCells();
+            // because registerAddress is reset to 3543.
+            registerAddress += G_VariableArchive.Last().GetQuantityOfCells();
             
             
             //Группа замера переменных реального времени
-            iG1 = 3543;//3543
+            registerAddress = 3543;//3543
             // The current values start at 3543. Six temperatures, then six pressures, volume
             // flows, mass flows, heat flows and enthalpies follow in turn, grouped by quantity.
-            G_CurrentVariableGroup = new GroupOfVariables(iG1, "Группа текущие значения")
+            G_CurrentVariableGroup = new GroupOfVariables(registerAddress, "Группа текущие значения")
             {
                 FunctionCodeRead = 3
             };
             
             //Температура 1
-            R_Temperature1 = new SlaveVarFloat(iG1, InitOptionsWord, "(t1 Тв1) Температура 1", "ºС")
+            R_Temperature1 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(t1 Тв1) Температура 1", "ºС")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Temperature1);
-            iG1 += R_Temperature1.GetQuantityOfCells();
+            registerAddress += R_Temperature1.GetQuantityOfCells();
             
             //Температура 2
-            R_Temperature2 = new SlaveVarFloat(iG1, InitOptionsWord, "(t2 Тв1)Температура 2", "ºС")
+            R_Temperature2 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(t2 Тв1)Температура 2", "ºС")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Temperature2);
-            iG1 += R_Temperature2.GetQuantityOfCells();
+            registerAddress += R_Temperature2.GetQuantityOfCells();
             
             //Температура 3
-            R_Temperature3 = new SlaveVarFloat(iG1, InitOptionsWord, "(t3 Тв1)Температура 3", "ºС")
+            R_Temperature3 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(t3 Тв1)Температура 3", "ºС")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Temperature3);
-            iG1 += R_Temperature3.GetQuantityOfCells();
+            registerAddress += R_Temperature3.GetQuantityOfCells();
             
             //Температура 4
-            R_Temperature4 = new SlaveVarFloat(iG1, InitOptionsWord, "(t4 Тв2)Температура 4", "ºС")
+            R_Temperature4 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(t4 Тв2)Температура 4", "ºС")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Temperature4);
-            iG1 += R_Temperature4.GetQuantityOfCells();
+            registerAddress += R_Temperature4.GetQuantityOfCells();
             
             //Температура 5
-            R_Temperature5 = new SlaveVarFloat(iG1, InitOptionsWord, "(t5 Тв2) Температура 5", "ºС")
+            R_Temperature5 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(t5 Тв2) Температура 5", "ºС")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Temperature5);
-            iG1 += R_Temperature5.GetQuantityOfCells();
+            registerAddress += R_Temperature5.GetQuantityOfCells();
             
             //Температура 6
-            R_Temperature6 = new SlaveVarFloat(iG1, InitOptionsWord, "(t6 Тв2) Температура 6", "ºС")
+            R_Temperature6 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(t6 Тв2) Температура 6", "ºС")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Temperature6);
-            iG1 += R_Temperature6.GetQuantityOfCells();
+            registerAddress += R_Temperature6.GetQuantityOfCells();
             
             //Давление 1
-            R_Pressure1 = new SlaveVarFloat(iG1, InitOptionsWord, "(P1 Тв1) Давление 1", "кгс/см2")
+            R_Pressure1 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(P1 Тв1) Давление 1", "кгс/см2")
             {
                 FunctionCodeRead = 3,
                 InitOptions = InitOptionsWord
             };
             G_CurrentVariableGroup.Add(R_Pressure1);
-            iG1 += R_Pressure1.GetQuantityOfCells();
+            registerAddress += R_Pressure1.GetQuantityOfCells();
             
             //Давление 2
-            R_Pressure2 = new SlaveVarFloat(iG1, InitOptionsWord, "(P2 Тв1) Давление 2", "кгс/см2")
+            R_Pressure2 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(P2 Тв1) Давление 2", "кгс/см2")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Pressure2);
-            iG1 += R_Pressure2.GetQuantityOfCells();
+            registerAddress += R_Pressure2.GetQuantityOfCells();
             
             //Давление 3
-            R_Pressure3 = new SlaveVarFloat(iG1, InitOptionsWord, "(P3 Тв1) Давление 3", "кгс/см2")
+            R_Pressure3 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(P3 Тв1) Давление 3", "кгс/см2")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Pressure3);
-            iG1 += R_Pressure3.GetQuantityOfCells();
+            registerAddress += R_Pressure3.GetQuantityOfCells();
             
             //Давление 4
-            R_Pressure4 = new SlaveVarFloat(iG1, InitOptionsWord, "(P4 Тв2) Давление 4", "кгс/см2")
+            R_Pressure4 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(P4 Тв2) Давление 4", "кгс/см2")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Pressure4);
-            iG1 += R_Pressure4.GetQuantityOfCells();
+            registerAddress += R_Pressure4.GetQuantityOfCells();
             
             //Давление 5
-            R_Pressure5 = new SlaveVarFloat(iG1, InitOptionsWord, "(P5 Тв2) Давление 5", "кгс/см2")
+            R_Pressure5 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(P5 Тв2) Давление 5", "кгс/см2")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Pressure5);
-            iG1 += R_Pressure5.GetQuantityOfCells();
+            registerAddress += R_Pressure5.GetQuantityOfCells();
             
             //Давление 6
-            R_Pressure6 = new SlaveVarFloat(iG1, InitOptionsWord, "(P6 Тв2) Давление 6", "кгс/см2")
+            R_Pressure6 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(P6 Тв2) Давление 6", "кгс/см2")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Pressure6);
-            iG1 += R_Pressure6.GetQuantityOfCells();
+            registerAddress += R_Pressure6.GetQuantityOfCells();
             
             //Объемный расход 1
-            R_VolumetricFlow1 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gо1 Тв1) Объемный расход 1", "м3/ч")
+            R_VolumetricFlow1 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gо1 Тв1) Объемный расход 1", "м3/ч")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_VolumetricFlow1);
-            iG1 += R_VolumetricFlow1.GetQuantityOfCells();
+            registerAddress += R_VolumetricFlow1.GetQuantityOfCells();
             
             //Объемный расход 2
-            R_VolumetricFlow2 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gо2 Тв1) Объемный расход 2", "м3/ч")
+            R_VolumetricFlow2 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gо2 Тв1) Объемный расход 2", "м3/ч")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_VolumetricFlow2);
-            iG1 += R_VolumetricFlow2.GetQuantityOfCells();
+            registerAddress += R_VolumetricFlow2.GetQuantityOfCells();
             
             //Объемный расход 3
-            R_VolumetricFlow3 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gо3 Тв1) Объемный расход 3", "м3/ч")
+            R_VolumetricFlow3 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gо3 Тв1) Объемный расход 3", "м3/ч")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_VolumetricFlow3);
-            iG1 += R_VolumetricFlow3.GetQuantityOfCells();
+            registerAddress += R_VolumetricFlow3.GetQuantityOfCells();
 
             //Объемный расход 4
-            R_VolumetricFlow4 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gо4 Тв2) Объемный расход 4", "м3/ч")
+            R_VolumetricFlow4 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gо4 Тв2) Объемный расход 4", "м3/ч")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_VolumetricFlow4);
-            iG1 += R_VolumetricFlow4.GetQuantityOfCells();
+            registerAddress += R_VolumetricFlow4.GetQuantityOfCells();
             
             //Объемный расход 5
-            R_VolumetricFlow5 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gо5 Тв2) Объемный расход 5", "м3/ч")
+            R_VolumetricFlow5 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gо5 Тв2) Объемный расход 5", "м3/ч")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_VolumetricFlow5);
-            iG1 += R_VolumetricFlow5.GetQuantityOfCells();
+            registerAddress += R_VolumetricFlow5.GetQuantityOfCells();
             
             //Объемный расход 6
-            R_VolumetricFlow6 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gо6 Тв2) Объемный расход 6", "м3/ч")
+            R_VolumetricFlow6 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gо6 Тв2) Объемный расход 6", "м3/ч")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_VolumetricFlow6);
-            iG1 += R_VolumetricFlow6.GetQuantityOfCells();
+            registerAddress += R_VolumetricFlow6.GetQuantityOfCells();
             
             //Массовый расход 1
-            R_MassSpending1 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gм1 Тв1) Массовый расход 1", "т")
+            R_MassSpending1 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gм1 Тв1) Массовый расход 1", "т")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_MassSpending1);
-            iG1 += R_MassSpending1.GetQuantityOfCells();
+            registerAddress += R_MassSpending1.GetQuantityOfCells();
             
             //Массовый расход 2
-            R_MassSpending2 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gм2 Тв1) Массовый расход 2", "т")
+            R_MassSpending2 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gм2 Тв1) Массовый расход 2", "т")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_MassSpending2);
-            iG1 += R_MassSpending2.GetQuantityOfCells();
+            registerAddress += R_MassSpending2.GetQuantityOfCells();
             
             //Массовый расход 3
-            R_MassSpending3 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gм3 Тв1) Массовый расход 3", "т")
+            R_MassSpending3 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gм3 Тв1) Массовый расход 3", "т")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_MassSpending3);
-            iG1 += R_MassSpending3.GetQuantityOfCells();
+            registerAddress += R_MassSpending3.GetQuantityOfCells();
             
             //Массовый расход 4
-            R_MassSpending4 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gм4 Тв2) Массовый расход 4", "т")
+            R_MassSpending4 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gм4 Тв2) Массовый расход 4", "т")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_MassSpending4);
-            iG1 += R_MassSpending4.GetQuantityOfCells();
+            registerAddress += R_MassSpending4.GetQuantityOfCells();
             
             //Массовый расход 5
-            R_MassSpending5 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gм5 Тв2) Массовый расход 5", "т")
+            R_MassSpending5 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gм5 Тв2) Массовый расход 5", "т")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_MassSpending5);
-            iG1 += R_MassSpending5.GetQuantityOfCells();
+            registerAddress += R_MassSpending5.GetQuantityOfCells();
             
             //Массовый расход 6
-            R_MassSpending6 = new SlaveVarFloat(iG1, InitOptionsWord, "(Gм6 Тв2) Массовый расход 6", "т")
+            R_MassSpending6 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Gм6 Тв2) Массовый расход 6", "т")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_MassSpending6);
-            iG1 += R_MassSpending6.GetQuantityOfCells();
+            registerAddress += R_MassSpending6.GetQuantityOfCells();
             
             //Тепловой поток 1
-            R_HeatFlow1 = new SlaveVarFloat(iG1, InitOptionsWord, "(Ф1 Тв1) Тепловой поток 1", "Втт")
+            R_HeatFlow1 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Ф1 Тв1) Тепловой поток 1", "Втт")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_HeatFlow1);
-            iG1 += R_HeatFlow1.GetQuantityOfCells();
+            registerAddress += R_HeatFlow1.GetQuantityOfCells();
             
             //Тепловой поток 2
-            R_HeatFlow2 = new SlaveVarFloat(iG1, InitOptionsWord, "(Ф2 Тв1) Тепловой поток 2", "Втт")
+            R_HeatFlow2 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Ф2 Тв1) Тепловой поток 2", "Втт")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_HeatFlow2);
-            iG1 += R_HeatFlow2.GetQuantityOfCells();
+            registerAddress += R_HeatFlow2.GetQuantityOfCells();
             
             //Тепловой поток 3
-            R_HeatFlow3 = new SlaveVarFloat(iG1, InitOptionsWord, "(Ф3 Тв1) Тепловой поток 3", "Втт")
+            R_HeatFlow3 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Ф3 Тв1) Тепловой поток 3", "Втт")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_HeatFlow3);
-            iG1 += R_HeatFlow3.GetQuantityOfCells();
+            registerAddress += R_HeatFlow3.GetQuantityOfCells();
            
             //Тепловой поток 4
-            R_HeatFlow4 = new SlaveVarFloat(iG1, InitOptionsWord, "(Ф4 Тв2) Тепловой поток 4", "Втт")
+            R_HeatFlow4 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Ф4 Тв2) Тепловой поток 4", "Втт")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_HeatFlow4);
-            iG1 += R_HeatFlow4.GetQuantityOfCells();
+            registerAddress += R_HeatFlow4.GetQuantityOfCells();
             
             //Тепловой поток 5
-            R_HeatFlow5 = new SlaveVarFloat(iG1, InitOptionsWord, "(Ф5 Тв2) Тепловой поток 5", "Втт")
+            R_HeatFlow5 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Ф5 Тв2) Тепловой поток 5", "Втт")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_HeatFlow5);
-            iG1 += R_HeatFlow5.GetQuantityOfCells();
+            registerAddress += R_HeatFlow5.GetQuantityOfCells();
             
             //Тепловой поток 6
-            R_HeatFlow6 = new SlaveVarFloat(iG1, InitOptionsWord, "(Ф6 Тв2) Тепловой поток 6", "Втт")
+            R_HeatFlow6 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Ф6 Тв2) Тепловой поток 6", "Втт")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_HeatFlow6);
-            iG1 += R_HeatFlow6.GetQuantityOfCells();
+            registerAddress += R_HeatFlow6.GetQuantityOfCells();
             
             //Энтальпия 1
-            R_Enthalpy1 = new SlaveVarFloat(iG1, InitOptionsWord, "(h1 Тв1) Энтальпия 1", "Дж")
+            R_Enthalpy1 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(h1 Тв1) Энтальпия 1", "Дж")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Enthalpy1);
-            iG1 += R_Enthalpy1.GetQuantityOfCells();
+            registerAddress += R_Enthalpy1.GetQuantityOfCells();
             
             //Энтальпия 2
-            R_Enthalpy2 = new SlaveVarFloat(iG1, InitOptionsWord, "(h2 Тв1) Энтальпия 2", "Дж")
+            R_Enthalpy2 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(h2 Тв1) Энтальпия 2", "Дж")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Enthalpy2);
-            iG1 += R_Enthalpy2.GetQuantityOfCells();
+            registerAddress += R_Enthalpy2.GetQuantityOfCells();
             
             //Энтальпия 3
-            R_Enthalpy3 = new SlaveVarFloat(iG1, InitOptionsWord, "(h3 Тв1) Энтальпия 3", "Дж")
+            R_Enthalpy3 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(h3 Тв1) Энтальпия 3", "Дж")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Enthalpy3);
-            iG1 += R_Enthalpy3.GetQuantityOfCells();
+            registerAddress += R_Enthalpy3.GetQuantityOfCells();
             
             //Энтальпия 4
-            R_Enthalpy4 = new SlaveVarFloat(iG1, InitOptionsWord, "(h4 Тв2) Энтальпия 4", "Дж")
+            R_Enthalpy4 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(h4 Тв2) Энтальпия 4", "Дж")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Enthalpy4);
-            iG1 += R_Enthalpy4.GetQuantityOfCells();
+            registerAddress += R_Enthalpy4.GetQuantityOfCells();
             
             //Энтальпия 5
-            R_Enthalpy5 = new SlaveVarFloat(iG1, InitOptionsWord, "(h5 Тв2) Энтальпия 5", "Дж")
+            R_Enthalpy5 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(h5 Тв2) Энтальпия 5", "Дж")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Enthalpy5);
-            iG1 += R_Enthalpy5.GetQuantityOfCells();
+            registerAddress += R_Enthalpy5.GetQuantityOfCells();
             
             //Энтальпия 6
-            R_Enthalpy6 = new SlaveVarFloat(iG1, InitOptionsWord, "(h6 Тв2) Энтальпия 6", "Дж")
+            R_Enthalpy6 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(h6 Тв2) Энтальпия 6", "Дж")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_Enthalpy6);
-            iG1 += R_Enthalpy6.GetQuantityOfCells();
+            registerAddress += R_Enthalpy6.GetQuantityOfCells();
             
             //Значения теплового потока ввода 1
-            R_HeatFlowInputs1 = new SlaveVarFloat(iG1, InitOptionsWord, "(Фтв1) Значения теплового потока ввода 1", "Втт")
+            R_HeatFlowInputs1 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Фтв1) Значения теплового потока ввода 1", "Втт")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_HeatFlowInputs1);
-            iG1 += R_HeatFlowInputs1.GetQuantityOfCells();
+            registerAddress += R_HeatFlowInputs1.GetQuantityOfCells();
             
             //Значения теплового потока ввода 2
-            R_HeatFlowInputs2 = new SlaveVarFloat(iG1, InitOptionsWord, "(Фтв2) Значения теплового потока ввода 2", "Втт")
+            R_HeatFlowInputs2 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(Фтв2) Значения теплового потока ввода 2", "Втт")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_HeatFlowInputs2);
-            iG1 += R_HeatFlowInputs2.GetQuantityOfCells();
+            registerAddress += R_HeatFlowInputs2.GetQuantityOfCells();
             
             //Энтальпии холодной воды ввода 1
-            R_EnthalpyOfColdWaterInputs1 = new SlaveVarFloat(iG1, InitOptionsWord, "(hx1) Энтальпии холодной воды ввода 1",
+            R_EnthalpyOfColdWaterInputs1 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(hx1) Энтальпии холодной воды ввода 1",
                 "Дж")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_EnthalpyOfColdWaterInputs1);
-            iG1 += R_EnthalpyOfColdWaterInputs1.GetQuantityOfCells();
+            registerAddress += R_EnthalpyOfColdWaterInputs1.GetQuantityOfCells();
             
             //Энтальпии холодной воды ввода 2
-            R_EnthalpyOfColdWaterInputs2 = new SlaveVarFloat(iG1, InitOptionsWord, "(hx2) Энтальпии холодной воды ввода 2",
+            R_EnthalpyOfColdWaterInputs2 = new SlaveVarFloat(registerAddress, InitOptionsWord, "(hx2) Энтальпии холодной воды ввода 2",
                 "Дж")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_EnthalpyOfColdWaterInputs2);
-            iG1 += R_EnthalpyOfColdWaterInputs2.GetQuantityOfCells();
+            registerAddress += R_EnthalpyOfColdWaterInputs2.GetQuantityOfCells();
             
             //Значение «расхода» по параметру, измеренному на дополнительном импульсном входе в режиме счета импульсов
-            R_PulseFlowRate = new SlaveVarFloat(iG1, InitOptionsWord,
+            R_PulseFlowRate = new SlaveVarFloat(registerAddress, InitOptionsWord,
                 "(ДП) Значение «расхода» по параметру, измеренному на дополнительном импульсном входе в режиме счета импульсов")
             {
                 FunctionCodeRead = 3
             };
             G_CurrentVariableGroup.Add(R_PulseFlowRate);
-            iG1 += R_PulseFlowRate.GetQuantityOfCells();
+            registerAddress += R_PulseFlowRate.GetQuantityOfCells();
 
             //НС по трубам 1-6
-            R_NS_Tube = new SlaveVarArray(iG1, "НС по трубам 1-6");
+            R_NS_Tube = new SlaveVarArray(registerAddress, "НС по трубам 1-6");
             // R_NS_Tube is sized and given an address in the running layout, but it is never added
             // to G_CurrentVariableGroup, so a group read does not include it. The addresses after
             // it still skip past its cells.
@@ -1036,21 +1036,21 @@ namespace UniversalDeviceManager.Devices
             R_NS_Tube.Add(new SlaveVarByte("(Тв1) НС труба 6")); 
             // This advances by the cell count of the whole byte array, so that NS TV1 lines up
             // after it.
-            iG1 += R_NS_Tube.GetQuantityOfCells();
+            registerAddress += R_NS_Tube.GetQuantityOfCells();
             
             // The fault words for the inputs are signed 16-bit values, while the pulse-input fault
             // word is unsigned.
-            R_NS_Input1 = new SlaveVarInt16(iG1, InitOptionsWord, "НС ТВ1");
+            R_NS_Input1 = new SlaveVarInt16(registerAddress, InitOptionsWord, "НС ТВ1");
             R_NS_Input1.FunctionCodeRead = 3;
             G_CurrentVariableGroup.Add(R_NS_Input1);
-            iG1 += R_NS_Input1.GetQuantityOfCells();
+            registerAddress += R_NS_Input1.GetQuantityOfCells();
             
-            R_NS_Input2 = new SlaveVarInt16(iG1, InitOptionsWord, $"НС ТВ2");
+            R_NS_Input2 = new SlaveVarInt16(registerAddress, InitOptionsWord, $"НС ТВ2");
             R_NS_Input2.FunctionCodeRead = 3;
             G_CurrentVariableGroup.Add(R_NS_Input2);
-            iG1 += R_NS_Input2.GetQuantityOfCells();
+            registerAddress += R_NS_Input2.GetQuantityOfCells();
             
-            R_NS_PulseFlowRate = new SlaveVarUInt16(iG1, InitOptionsWord, $"НС по ДП");
+            R_NS_PulseFlowRate = new SlaveVarUInt16(registerAddress, InitOptionsWord, $"НС по ДП");
             R_NS_PulseFlowRate.FunctionCodeRead = 3;
             // This is the last current-value entry, so the address is not advanced.
             G_CurrentVariableGroup.Add(R_NS_PulseFlowRate);
