@@ -14,7 +14,7 @@ namespace DeviceStandIn
     /// </summary>
     public sealed class ZendadexNeoAnswerer : IProtocolAnswerer
     {
-        // Zendadex NEO error codes (library mapping: ZendadexNEOProtocol.cs GetErrorCode, :102-118).
+        // Zendadex NEO error codes (library mapping: ZendadexNEOProtocolUtilites.GetErrorCode).
         public const byte ErrUndefinedFcode = 0x01;   // UndefinedFcodeError
         public const byte ErrBitmask = 0x02;          // RequestBitmaskError: no such current-value mask
         public const byte ErrLength = 0x03;           // RequestLengthError: payload size does not fit the fc
@@ -39,7 +39,7 @@ namespace DeviceStandIn
             {
                 // Address broadcast: only meant for a single device on the line. The answer has the
                 // request's shape: marker, fc 254, serial as 4 BCD bytes right before the CRC
-                // (NetworkUtilities.cs:64-83 reads the 4 bytes before the CRC, reversed, as BCD).
+                // (NetworkUtilities reads the 4 bytes before the CRC, reversed, as BCD).
                 return WithCrc(BroadcastMarker.Concat(new[] { FcAddress }).Concat(Bcd(device.Serial)).ToArray());
             }
             if (req[5] != req.Length || !Bcd(device.Serial).SequenceEqual(req.Take(4))) return null;
@@ -72,7 +72,7 @@ namespace DeviceStandIn
                     return Reply(req, new[] { (byte)(t.Year % 100), (byte)t.Month, (byte)t.Day, (byte)t.Hour, (byte)t.Minute, (byte)t.Second });
                 }
                 case 3: // write current value: mask(4) data (not padded). Ack with the mask: the library's
-                        // "00 00" path re-reads the value at offset 2, which is only right for fc 11 (:324-329 vs :353-358).
+                        // "00 00" path re-reads the value at offset 2, which is only right for fc 11.
                 {
                     if (p.Length < 5) return Error(req, ErrLength);
                     uint mask = BitConverter.ToUInt32(p, 0);
@@ -94,7 +94,7 @@ namespace DeviceStandIn
                         return Reply(req, new byte[2]);
                     }
                     if (passwordParam && !dev.WritesOpen && !(boot && BootloaderOpen(dev)))
-                        return Error(req, ErrParamInterval); // -> InvalidPassword in ZendadexUpdatingFirmwareTask.cs:222-227
+                        return Error(req, ErrParamInterval); // -> InvalidPassword in ZendadexUpdatingFirmwareTask
                     if (boot) return Bootloader(dev, req, param, data);
                     if (StandInDevice.Get(dev.Parameters, param) == null) return Error(req, ErrParamMissing);
                     if (!dev.WritesAllowed) return Error(req, ErrWriteProtected);
@@ -203,7 +203,7 @@ namespace DeviceStandIn
         static byte[] Reply(byte[] req, byte[] payload) =>
             payload.Length + 10 > 255 ? Error(req, ErrTooMuchData) : Frame(req, req[4], payload);
 
-        /// <summary>Error frame: SN 00 0B code ID CRC (rcv[4] == 0, code at rcv[6]; ZendadexNEOProtocol.cs:268-277).</summary>
+        /// <summary>Error frame: SN 00 0B code ID CRC (rcv[4] == 0, code at rcv[6]).</summary>
         static byte[] Error(byte[] req, byte code) => Frame(req, 0x00, new[] { code });
 
         static byte[] Frame(byte[] req, byte fc, byte[] payload)
