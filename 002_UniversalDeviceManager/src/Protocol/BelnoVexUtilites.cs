@@ -266,16 +266,16 @@ namespace UniversalDeviceManager.Protocol
         internal static int MakePacketArchive(in MakeReadArchiveCmdArg arg, byte[] sndBuf)
         {
             byte[] main = null;
-            // Only function codes 12, 13 and 14 are supported; any other code throws.
-            if ((byte)arg.FunctionCode == 12)
+            // Only the three ARCHIVE_CURRENT codes are supported; any other code throws.
+            if (arg.FunctionCode == (byte)FunctionCodeBelnoVex.ARCHIVE_CURRENT)
             {
                 main = Encoding.ASCII.GetBytes("/ARC/DLD =\r");
             }
-            else if ((byte)arg.FunctionCode == 13)
+            else if (arg.FunctionCode == (byte)FunctionCodeBelnoVex.ARCHIVE_CURRENT_NEXT)
             {
                 main = Encoding.ASCII.GetBytes("/ARC/DLD +\r");
             }
-            else if ((byte)arg.FunctionCode == 14)
+            else if (arg.FunctionCode == (byte)FunctionCodeBelnoVex.ARCHIVE_CURRENT_BACK)
             {
                 main = Encoding.ASCII.GetBytes("/ARC/DLD -\r");
             }

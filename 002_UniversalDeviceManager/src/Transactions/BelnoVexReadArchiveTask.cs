@@ -54,7 +54,7 @@ namespace UniversalDeviceManager.Transactions
             if (_state == ArchiveState.GET_ARCHIVE_ELEMENT)
             {
                 var arg = MakeReadArchiveCmdArg.GetDefault(DeviceSource);
-                arg.FunctionCode = 0x0E;
+                arg.FunctionCode = (byte)FunctionCodeBelnoVex.ARCHIVE_CURRENT_BACK;
 
                 return BelnoVexUtilites.MakePacketArchive(arg, sndBuf);
             }
@@ -80,7 +80,7 @@ namespace UniversalDeviceManager.Transactions
             if (_state == ArchiveState.GET_CURRENT_ELEMENT)
             {
                 var arg = MakeReadArchiveCmdArg.GetDefault(DeviceSource);
-                arg.FunctionCode = 0x0C;
+                arg.FunctionCode = (byte)FunctionCodeBelnoVex.ARCHIVE_CURRENT;
 
                 return BelnoVexUtilites.MakePacketArchive(arg, sndBuf);
             }
