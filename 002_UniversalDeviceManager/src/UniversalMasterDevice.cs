@@ -300,6 +300,7 @@ namespace UniversalDeviceManager {
 
             ShedulerArgument sheduler = CreateSheduler(workingParam);
             try {
+                restart:
                 try {
                     while (!sheduler.CancellationToken.IsCancellationRequested) {
                         ConnectIO(sheduler);
@@ -340,12 +341,13 @@ namespace UniversalDeviceManager {
                     // finally block then removes the channel and marks it Destroyed before
                     // releasing the lock, so a waiting AddDevice sees Destroyed.
                     Monitor.Enter(sheduler.WorkingParam.SynchronizationUnit);
-                    // If an AddDevice command is pending, the lock is released without marking the
-                    // set Destroyed.
+                    // If an AddDevice command is pending, the lock is released and the scheduler
+                    // starts over, so the queued device is taken in.
                     if (!workingParam.TaskListOfCommands.Any(r => r.Command == ServiceCommand.AddDevice)) {
                         return;
                     }
                     Monitor.Exit(sheduler.WorkingParam.SynchronizationUnit);
+                    goto restart;
                 }
                 catch (OperationCanceledException) {
                     // On cancellation the lock is likewise kept until the finally block has marked
@@ -380,6 +382,7 @@ namespace UniversalDeviceManager {
                 } else {
                     lock (sheduler.WorkingParam.SynchronizationUnit) {
                         _mastersOfNets.TryRemove(workingParam.LinkChannelSettings, out var _);
+                        workingParam.Status = HandlerStatus.Destroyed;
                     }
                 }
             }

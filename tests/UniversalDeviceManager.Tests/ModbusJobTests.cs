@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using DeviceStandIn;
@@ -220,6 +221,37 @@ namespace UniversalDeviceManager.Tests
                 // The first read may run right after the stopped group, the second after the next loop is set.
                 Assert.Equal(TransactionResult.Done, Variable.GetValue(device, device.R_OutputStatus).ResultStatus);
                 Assert.Equal(TransactionResult.Done, Variable.GetValue(device, device.R_OutputStatus).ResultStatus);
+            }
+        }
+
+        [Fact]
+        public void ADeviceAddedAsTheLastOneIsRemovedIsTakenIn()
+        {
+            using (var line = new StandInLine(Outputs(35)))
+            {
+                var first = line.Add<ModuleMainDevice>("35");
+                var second = Device.Create<ModuleMainDevice>("35", line.Port);
+                int schedulerThread = 0;
+                line.Master.ExchangeMessageEvent += (sender, arg) => schedulerThread = Environment.CurrentManagedThreadId;
+                Assert.Equal(TransactionResult.Done, Variable.GetValue(first, first.R_OutputStatus).ResultStatus);
+                // The add is queued as the scheduler, left without devices, throws to end its work.
+                EventHandler<FirstChanceExceptionEventArgs> onThrow = (sender, e) =>
+                {
+                    if (e.Exception is TaskCanceledException && Environment.CurrentManagedThreadId == schedulerThread && Interlocked.Exchange(ref schedulerThread, 0) != 0)
+                        line.Master.AddDevice(second);
+                };
+                AppDomain.CurrentDomain.FirstChanceException += onThrow;
+                try
+                {
+                    line.Master.RemoveDevice(first);
+
+                    Assert.True(SpinWait.SpinUntil(() => line.Master.GetAllDeviceIdentifications().Contains(second.DeviceId), TimeSpan.FromSeconds(10)));
+                    Assert.Equal(TransactionResult.Done, Variable.GetValue(second, second.R_OutputStatus).ResultStatus);
+                }
+                finally
+                {
+                    AppDomain.CurrentDomain.FirstChanceException -= onThrow;
+                }
             }
         }
 
