@@ -143,6 +143,7 @@ namespace UniversalDeviceManager.Tests
             var dto = new DynamicDeviceDto { Name = "Счетчик" };
             var group = new DynamicVariableGroupDto { Name = "Текущие значения", FunctionCodeRead = 1 };
             group.Variable.Add(new DynamicVariableDto { Mask = 0x80, Name = "Объем", Type = VariableDeviceType.FLOAT, IsReadable = true });
+            group.Variable.Add(new DynamicVariableDto { Mask = 0x80, Name = "Объем байтами", Type = VariableDeviceType.UINT32, BytesOrder = VariableBytesOrder.BE_4321, IsReadable = true });
             dto.Groups.Add(group);
 
             using (var line = new StandInLine(StandInLine.Zendadex()))
@@ -151,11 +152,15 @@ namespace UniversalDeviceManager.Tests
                 Device.Create(device, "12345678", line.Port);
                 line.Master.AddDevice(device);
 
-                var variable = device.GroupOfVariables["Текущие значения"].Single();
+                var variable = device.GroupOfVariables["Текущие значения"].First();
                 var result = Variable.GetValue(device, variable);
+                var reversed = (SlaveVarUInt32)device.GroupOfVariables["Текущие значения"].Last();
 
                 Assert.Equal(TransactionResult.Done, result.ResultStatus);
                 Assert.Equal(12.5f, ((SlaveVarFloat)variable).Value);
+                // 12.5f is 00 00 48 41 on the wire.
+                Assert.Equal(TransactionResult.Done, Variable.GetValue(device, reversed).ResultStatus);
+                Assert.Equal(0x00004841u, reversed.Value);
             }
         }
     }

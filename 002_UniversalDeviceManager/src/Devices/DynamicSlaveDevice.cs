@@ -149,9 +149,9 @@ namespace UniversalDeviceManager.Devices
 			    foreach (var dynamicVariable in dynamicGroup.Variable)
 			    {
 				    ASlaveVariable variableT = null;
-				    // Every multi-byte type uses little-endian order; the DTO's BytesOrder is
-				    // ignored.
-				    VariableInitOptions initByte = VariableInitOptions.Create(ByteOrderType.LE_12345678);
+				    // Multi-byte types take the DTO's BytesOrder, whose orders stand in the same
+				    // places as ByteOrderType's.
+				    VariableInitOptions initByte = VariableInitOptions.Create((ByteOrderType)dynamicVariable.BytesOrder);
 
 				    if (dynamicVariable.Type == VariableDeviceType.SBYTE)
 				    {
