@@ -25,6 +25,9 @@ namespace DeviceStandIn
         /// </summary>
         public Dictionary<string, string> Bkt7Properties { get; set; } = new Dictionary<string, string>();
 
+        /// <summary>BKT7 quality byte sent after each value, keyed like Bkt7Elements; 0xC0 (good) when absent.</summary>
+        public Dictionary<string, string> Bkt7Qualities { get; set; } = new Dictionary<string, string>();
+
         /// <summary>Archive bounds (fc 3 from 0x3FF6), "yyyy-MM-ddTHH:mm": first hour record, end, first month record.</summary>
         public string Bkt7ArchiveStartHour { get; set; }
         public string Bkt7ArchiveEnd { get; set; }
@@ -125,7 +128,7 @@ namespace DeviceStandIn
                             : StandInDevice.Get(dev.Bkt7Elements, element) ?? StandInDevice.Get(dev.Bkt7Properties, element);
                         if (v == null) return null;
                         data.AddRange(v);
-                        data.Add(QualityGood);
+                        data.Add(StandInDevice.Get(dev.Bkt7Qualities, element)?[0] ?? QualityGood);
                         data.Add(0);
                     }
                     break;

@@ -312,6 +312,7 @@ namespace UniversalDeviceManager.Tests
             var device = new StandInDevice { Protocol = "BKT7", NetworkNumber = 7 };
             device.Bkt7Elements["0x40000000"] = "6608";     // t1, Int16 2150
             device.Bkt7Elements["0x40000003"] = "40E20100"; // V1, Int32 123456
+            device.Bkt7Qualities["0x40000000"] = "40";      // t1 uncertain, V1 good
             device.Bkt7Properties["0x400000AC"] = "0200F843"; // t unit "°C" (cp866)
             device.Bkt7Properties["0x400000B9"] = "02";       // t decimals
             device.Bkt7Properties["0x400000AE"] = "0200AC33"; // V unit "м3" (cp866)

@@ -246,10 +246,11 @@ namespace UniversalDeviceManager.Transactions
                         ASlaveVariable ar = asv.Clone() as ASlaveVariable;
                         byte vQuality = copyBuff[item.DataSize];
 
-                        // Good quality loads the real bytes. Any quality other than BAD or
-                        // CONFIG_ERROR still adds the variable, but with zeroed data. BAD and
+                        // Good and uncertain quality load the real bytes. Any other quality than
+                        // BAD or CONFIG_ERROR still adds the variable, but with zeroed data. BAD and
                         // CONFIG_ERROR values are dropped, though their bytes are still skipped.
-                        if (vQuality == BKT7ProtocolUtilites.OPC_QUALITY_GOOD)
+                        if (vQuality == BKT7ProtocolUtilites.OPC_QUALITY_GOOD || vQuality == BKT7ProtocolUtilites.OPC_QUALITY_UNCERTAIN
+                            || vQuality == BKT7ProtocolUtilites.OPC_QUALITY_SENSOR_CAL)
                         {
                             if (!ar.LoadDataFromBuffer(copyBuff, 0, ar.DataSize))
                                 return Return(TransactionResult.ProtocolException, ref newTrNumber);

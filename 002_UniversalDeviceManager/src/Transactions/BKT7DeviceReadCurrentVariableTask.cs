@@ -160,7 +160,7 @@ namespace UniversalDeviceManager.Transactions
                             var dataTemp = new byte[variable.DataSize + 2];
                             Buffer.BlockCopy(buffer, index, dataTemp, 0, dataTemp.Length);
                             var quality = dataTemp[variable.DataSize];
-                            if (quality == OPC_QUALITY_GOOD)
+                            if (quality == OPC_QUALITY_GOOD || quality == OPC_QUALITY_UNCERTAIN || quality == OPC_QUALITY_SENSOR_CAL)
                             {
                                 if (!variable.LoadDataFromBuffer(dataTemp, 0, variable.DataSize))
                                 {
