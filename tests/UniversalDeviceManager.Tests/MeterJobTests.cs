@@ -108,6 +108,9 @@ namespace UniversalDeviceManager.Tests
                 Assert.Equal(TransactionResult.Done, nplc.ResultStatus);
                 Assert.Equal("2", table.ScpiRange);
                 Assert.Equal("10", table.ScpiNplc);
+                // 9.9E+37, the overload reading, is beyond decimal.
+                table.ScpiCurrentDC = 9.9e37;
+                Assert.Equal(TransactionResult.BadAnswer, Variable.GetValue(dmm, dmm.R_GetCurrentDC).ResultStatus);
             }
         }
 

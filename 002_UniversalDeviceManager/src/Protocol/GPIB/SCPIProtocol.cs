@@ -61,7 +61,7 @@ namespace UniversalDeviceManager.Protocol.GPIB
             var valueString = SCPIProtocolUtilites.GetValue(locRcvBuf, readedBytes);
             var buff = SCPIProtocolUtilites.GetFloat(valueString);
 
-            if (!variable.LoadDataFromBuffer(buff, 0, buff.Length))
+            if (buff == null || !variable.LoadDataFromBuffer(buff, 0, buff.Length))
                 return TransactionResult.BadAnswer;
 
             return TransactionResult.Done;

@@ -19,8 +19,10 @@ namespace UniversalDeviceManager.Protocol.GPIB
             var isNegative = value[0] == '-';
             value = value.Substring(1, value.Length - 2);
             // The value is parsed through decimal with the invariant culture, so a '.' decimal
-            // point is required. Values outside the decimal range throw an exception.
-            var f = (float)decimal.Parse(value, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture);
+            // point is required. A value outside the decimal range, or no number, gives null.
+            if (!decimal.TryParse(value, NumberStyles.AllowDecimalPoint | NumberStyles.AllowExponent, CultureInfo.InvariantCulture, out var number))
+                return null;
+            var f = (float)number;
             if (isNegative)
             {
                 f *= -1;
