@@ -3,6 +3,7 @@ using System.Linq;
 using DeviceStandIn;
 using UniversalDeviceManager.Devices;
 using UniversalDeviceManager.Devices.Rigol;
+using UniversalDeviceManager.Extensions.Variable;
 using UniversalDeviceManager.Variables;
 using Xunit;
 
@@ -37,6 +38,12 @@ namespace UniversalDeviceManager.Tests
                 Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), ((SlaveVarDateTime)journal.Value[0]).Value);
                 Assert.Equal(new DateTime(2026, 1, 1, 23, 59, 0), ((SlaveVarDateTime)journal.Value[1]).Value);
                 Assert.Equal("1", journal.Value[2].GetValueToString());
+                // The firmware version is packed in two bytes: 3, 25.
+                var info = new byte[meter.R_DeviceInfo.DataSize];
+                info[0] = 3;
+                info[1] = 25;
+                Assert.True(meter.R_DeviceInfo.SetBytes(info));
+                Assert.Equal(3.25f, ((SlaveVarExpMan)meter.R_DeviceInfo.First()).Value);
             }
         }
 

@@ -137,8 +137,8 @@ namespace UniversalDeviceManager.Variables
             var tmpBuf = new byte[DataSize];
             Buffer.BlockCopy(buff, 0, tmpBuf, 0, tmpBuf.Length);
 
-            // Stores raw bytes with no unpacking, unlike LoadDataFromBuffer.
-            IsLoaded = VariableValue.LoadBytes(tmpBuf, 0, DataSize);
+            // The two packed bytes, low first, are unpacked as LoadDataFromBuffer does for LE2_12.
+            IsLoaded = VariableValue.LoadBytes(BitConverter.GetBytes(AssistantMath.CreateFloat(tmpBuf[0], tmpBuf[1])), 0, 4);
 
             if (IsLoaded && oldValue != Value)
                 ValueChangedEventOn();
