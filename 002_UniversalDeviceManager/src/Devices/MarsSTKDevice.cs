@@ -172,9 +172,9 @@ namespace UniversalDeviceManager.Devices
 
             // This variable and the two after it are created but not added to a group here. A
             // subclass can add them, as MarsNeoWMDevice does with VolumeWaterMoreV_Qmax.
-            R_WaterVolumeBelow_T_Hreshold = new SlaveVarFloat(0x00002000, InitOptions, "Объем воды ниже T порог", "м3") { NameKey = VariableIdentification.VariableName.TEMPERATURE_DEVICE, UnitKey = VariableIdentification.VariableUnit.CUBIC_METER, FunctionCodeRead = 6 };
-            R_WaterVolumeBelowEqualTo_T_Hreshold = new SlaveVarFloat(0x00004000, InitOptions, "Объем воды ниже или равно T порог", "м3") { NameKey = VariableIdentification.VariableName.TEMPERATURE_DEVICE, UnitKey = VariableIdentification.VariableUnit.CUBIC_METER, FunctionCodeRead = 6 };
-            VolumeWaterMoreV_Qmax = new SlaveVarFloat(0x00008000, InitOptions, "Обьем воды больше > V Qmax", "м3") { NameKey = VariableIdentification.VariableName.TEMPERATURE_DEVICE, UnitKey = VariableIdentification.VariableUnit.CUBIC_METER, FunctionCodeRead = 6 };
+            R_WaterVolumeBelow_T_Hreshold = new SlaveVarFloat(0x00002000, InitOptions, "Объем воды ниже T порог", "м3") { NameKey = VariableIdentification.VariableName.WATER_VOLUME_BELOW_T_THRESHOLD, UnitKey = VariableIdentification.VariableUnit.CUBIC_METER, FunctionCodeRead = 6 };
+            R_WaterVolumeBelowEqualTo_T_Hreshold = new SlaveVarFloat(0x00004000, InitOptions, "Объем воды ниже или равно T порог", "м3") { NameKey = VariableIdentification.VariableName.NONE, UnitKey = VariableIdentification.VariableUnit.CUBIC_METER, FunctionCodeRead = 6 };
+            VolumeWaterMoreV_Qmax = new SlaveVarFloat(0x00008000, InitOptions, "Обьем воды больше > V Qmax", "м3") { NameKey = VariableIdentification.VariableName.WATER_VOLUME_QMAX, UnitKey = VariableIdentification.VariableUnit.CUBIC_METER, FunctionCodeRead = 6 };
 
             // The fault-and-error variable must be in this group, because LoadMap(version) removes
             // it from the group on firmware older than 2.14.
